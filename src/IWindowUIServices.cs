@@ -1,0 +1,10 @@
+namespace CalUI
+{
+    /// <summary>
+    /// Called before user data is saved.
+    /// </summary>
+    public interface IWindowUIServices
+    {
+        void OnBeforeSavingUserData();
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using CalMAN_Workflow;
+
+namespace CalUI
+{
+    /// <summary>
+    /// Interaction logic for OrientationPropControl.xaml
+    /// </summary>
+    public partial class OrientationPropControl : UserControl, IPropertyControl
+    {
+        public OrientationPropControl()
+        {
+            InitializeComponent();
+        }
+
+        #region IPropertyControl Members
+
+        /// <summary>
+        /// Must equal the runtime type of the view model in the master list, or the master panel
+        /// keeps this control collapsed.
+        /// </summary>
+        public Type ViewModelType
+        {
+            get { return (typeof(OrientationProperty)); }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,13 @@
+namespace Cal.CalIO
+{
+    /// <summary>
+    /// The kind of run a data set or an IO command belongs to.
+    /// </summary>
+    public enum RunType
+    {
+        NONE,
+        BASE,
+        Measure,
+        Meter
+    }
+}

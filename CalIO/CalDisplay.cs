@@ -13,16 +13,14 @@ namespace Cal.CalIO
     public class LutFormat
     {
         /// <summary>Text file, one line per step with the R, G and B outputs (0..1).</summary>
-        public static readonly LutFormat Text1D = new LutFormat("Text 1D LUT", "1D LUT (*.txt)|*.txt");
-        public static readonly LutFormat Cube = new LutFormat("Cube 3D LUT", "3D LUT (*.cube)|*.cube");
+        public static readonly LutFormat Text1D = new LutFormat("1D LUT (*.txt)|*.txt");
+        public static readonly LutFormat Cube = new LutFormat("3D LUT (*.cube)|*.cube");
 
-        public LutFormat(string name, string fileSearchFilter)
+        public LutFormat(string fileSearchFilter)
         {
-            Name = name;
             FileSearchFilter = fileSearchFilter;
         }
 
-        public string Name { get; private set; }
         /// <summary>File dialog filter, e.g. "1D LUT (*.txt)|*.txt".</summary>
         public string FileSearchFilter { get; private set; }
     }

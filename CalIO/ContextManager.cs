@@ -88,16 +88,13 @@ namespace Cal.CalIO
         public MeterHardwareResponse[] GetMetersUSB()
         {
             meterConnectCancelled = false;
-            foreach (IMeterDriver finder in DeviceDrivers.CreateAll<IMeterDriver>().Where(d => d.Definition.SerialMask == 0 && !d.Definition.UsesIPAddress))
+            foreach (MeterDeviceInfo info in DeviceDrivers.SupportedMeters.Values.Where(d => d.SerialMask == 0 && !d.UsesIPAddress))
             {
-                using (finder)
-                {
-                    foreach (string serial in finder.FindUSB())
-                    {
-                        if (!meterConnectCancelled)
-                            AddMeter(new MeterInitObject(finder.Definition.Value, serial, finder.Definition));
-                    }
-                }
+                string[] serials;
+                using (IMeterDriver finder = DeviceDrivers.Create<IMeterDriver>(info.Value))
+                    serials = finder.FindUSB();
+                foreach (string serial in serials.TakeWhile(s => !meterConnectCancelled))
+                    AddMeter(new MeterInitObject(info.Value, serial, info));
             }
             return ConnectedMeterResponses;
         }
@@ -301,13 +298,16 @@ namespace Cal.CalIO
             if (driver != null)
                 driver.Dispose();
             response.Status = HardwareConnectionStatus.Disconnected;
-            lock (contexts)
-            {
-                foreach (CalContext context in contexts)
-                    context.Forget(response);
-            }
+            foreach (CalContext context in Contexts())
+                context.Forget(response);
             OnPropertyChanged(propertyName);
             return true;
+        }
+
+        private CalContext[] Contexts()
+        {
+            lock (contexts)
+                return contexts.ToArray();
         }
 
         private void BeginIO()
@@ -328,11 +328,8 @@ namespace Cal.CalIO
             {
                 field = value;
                 OnPropertyChanged(propertyName);
-                lock (contexts)
-                {
-                    foreach (CalContext context in contexts)
-                        context.ManagerChanged(propertyName);
-                }
+                foreach (CalContext context in Contexts())
+                    context.ManagerChanged(propertyName);
             }
         }
 

@@ -102,12 +102,6 @@ namespace Cal.CalIO
             }
         }
 
-        /// <summary>New driver instances, one per driver type of the given interface.</summary>
-        internal static IEnumerable<T> CreateAll<T>() where T : class
-        {
-            return Types().Where(t => typeof(T).IsAssignableFrom(t)).Select(t => (T)Activator.CreateInstance(t));
-        }
-
         /// <summary>A new driver of the given interface whose definition has the given ID, or null.</summary>
         internal static T Create<T>(int id) where T : class
         {
@@ -152,7 +146,7 @@ namespace Cal.CalIO
             Type[] contracts = { typeof(IMeterDriver), typeof(ISourceDriver), typeof(IDisplayDriver) };
             driverTypes = new List<Type>();
             definitions = new Dictionary<Type, HardwareDeviceInfo>();
-            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetReferencedAssemblies().Any(r => r.Name == calIO)))
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic && a.GetReferencedAssemblies().Any(r => r.Name == calIO)))
             {
                 Type[] types;
                 try

@@ -161,11 +161,6 @@ namespace Cal.CalIO
 
         public string Name { get; private set; }
         public double Value { get; private set; }
-
-        public override string ToString()
-        {
-            return Name;
-        }
     }
 
     /// <summary>

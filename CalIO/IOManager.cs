@@ -30,7 +30,7 @@ namespace Cal.CalIO
             this.state = state;
         }
 
-        public IIOHardwareAction Action { get; private set; }
+        internal IIOHardwareAction Action { get; private set; }
 
         /// <summary>What stopped the action, or null when it ran through.</summary>
         public Exception Error { get; private set; }
@@ -88,6 +88,7 @@ namespace Cal.CalIO
     {
         private static readonly IOManager instance = new IOManager();
         private readonly List<ContextIOCommand> queue = new List<ContextIOCommand>();
+        private ContextIOCommand running;
         private Thread worker;
 
         public static IOManager Instance { get { return instance; } }
@@ -121,7 +122,7 @@ namespace Cal.CalIO
             {
                 dropped = queue.Where(c => c.Contexts.Contains(context)).ToList();
                 queue.RemoveAll(dropped.Contains);
-                if (context.HardwareInIO)
+                if (running != null && running.Contexts.Contains(context))
                     context.CancelRequested = true;
             }
             context.Pause.Set();
@@ -133,25 +134,25 @@ namespace Cal.CalIO
         {
             while (true)
             {
-                ContextIOCommand command;
                 lock (queue)
                 {
                     while (queue.Count == 0)
                         Monitor.Wait(queue);
-                    command = queue[0];
+                    running = queue[0];
                     queue.RemoveAt(0);
-                    foreach (CalContext context in command.Contexts)
-                        context.HardwareInIO = true;
                 }
-                Run(command, command.Contexts);
+                Run(running, running.Contexts);
             }
         }
 
-        private static void Run(IOCommand command, CalContext[] contexts)
+        private void Run(IOCommand command, CalContext[] contexts)
         {
             Exception error = null;
+            CalContext[] inIO = contexts.Where(c => c != null).ToArray();
             try
             {
+                foreach (CalContext context in inIO)
+                    context.HardwareInIO = true;
                 foreach (CalContext context in contexts)
                 {
                     if (context != null && !context.Proceed())
@@ -165,11 +166,15 @@ namespace Cal.CalIO
             }
             finally
             {
-                foreach (CalContext context in contexts.Where(c => c != null))
+                lock (queue)
                 {
-                    context.CancelRequested = false;
-                    context.HardwareInIO = false;
+                    if (running == command)
+                        running = null;
+                    foreach (CalContext context in inIO)
+                        context.CancelRequested = false;
                 }
+                foreach (CalContext context in inIO)
+                    context.HardwareInIO = false;
             }
             command.Complete(error);
         }

@@ -22,7 +22,7 @@ namespace Cal.CalIO
         public static readonly PropertyInfo PC_Color_Prop = typeof(MeasureDataPoint).GetProperty("PC_Color");
 
         private static readonly string[] measuredNames = { "X", "Y", "Z", "x", "y", "Yn", "PC_Red", "PC_Green", "PC_Blue", "PC_Color" };
-        private static readonly string[] targetNames = { "Target_X", "Target_Y", "Target_Z", "Target_x", "Target_y", "Target_Yn" };
+        private static readonly string[] targetNames = { "Target_X", "Target_Y", "Target_Z", "Target_Yn" };
         private double _WhiteY;
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -40,8 +40,6 @@ namespace Cal.CalIO
         public double Target_X { get; private set; }
         public double Target_Y { get; private set; }
         public double Target_Z { get; private set; }
-        public double Target_x { get { return Chromaticity(Target_X, Target_X, Target_Y, Target_Z); } }
-        public double Target_y { get { return Chromaticity(Target_Y, Target_X, Target_Y, Target_Z); } }
         public double Target_Yn { get { return Relative(Target_Y); } }
 
         /// <summary>Luminance of the reference white, in cd/m².</summary>

@@ -1,11 +1,10 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Collections.Specialized;
 
 namespace Cal.CalIO
 {
     /// <summary>
-    /// An observable collection that can replace its items with one reset notification.
+    /// An observable collection filled from a sequence.
     /// </summary>
     public class ObservableRangeCollection<T> : ObservableCollection<T>
     {
@@ -17,17 +16,5 @@ namespace Cal.CalIO
         {
         }
 
-        /// <summary>
-        /// Replaces every item and raises a single Reset.
-        /// </summary>
-        public void ReplaceRange(IEnumerable<T> items)
-        {
-            Items.Clear();
-            foreach (T item in items)
-                Items.Add(item);
-            OnPropertyChanged(new System.ComponentModel.PropertyChangedEventArgs("Count"));
-            OnPropertyChanged(new System.ComponentModel.PropertyChangedEventArgs("Item[]"));
-            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
-        }
     }
 }

@@ -109,7 +109,8 @@ namespace CalUI.Tests
         {
             CalContext context = manager.GetNewContext(null);
             context.PauseRequested = true;
-            var first = new ContextIOCommand(new MeterCommand(RunType.Measure, MeterCommandTypes.ReadAmbientDarkAdaptationXYZ), context);
+            var read = new MeterCommand(RunType.Measure, MeterCommandTypes.ReadAmbientDarkAdaptationXYZ);
+            var first = new ContextIOCommand(read, context);
             var second = new ContextIOCommand(new MeterCommand(RunType.Measure, MeterCommandTypes.ReadAmbientDarkAdaptationXYZ), context);
             IOManager.Instance.EnqueueSyncCommand(first);
             IOManager.Instance.EnqueueSyncCommand(second);
@@ -120,7 +121,7 @@ namespace CalUI.Tests
             Assert.True(SpinWait.SpinUntil(() => first.Error != null && !context.HardwareInIO, 5000));
             Assert.IsType<OperationCanceledException>(first.Error);
             Assert.IsType<OperationCanceledException>(second.Error);
-            Assert.Null(((MeterCommand)first.Action).Reading);
+            Assert.Null(read.Reading);
         }
 
         [Fact]

@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using System.IO.Ports;
+
+namespace Cal.CalIO
+{
+    public partial class ConfigurationManager
+    {
+        /// <summary>
+        /// The meters the device drivers support, by product ID.
+        /// </summary>
+        public Dictionary<int, MeterDeviceInfo> SupportedMeters { get { return DeviceDrivers.SupportedMeters; } }
+        public Dictionary<string, SourceDeviceInfo> SupportedSources { get { return DeviceDrivers.SupportedSources; } }
+        public Dictionary<string, DisplayDeviceInfo> SupportedDisplays { get { return DeviceDrivers.SupportedDisplays; } }
+        public SerialMeterManufacturer[] SupportedSerialMeters { get { return DeviceDrivers.SupportedSerialMeters; } }
+
+        /// <summary>
+        /// The machine's serial ports by name, numbered from 1; with includeAuto, "Auto" (0)
+        /// comes first, meaning every port.
+        /// </summary>
+        public Dictionary<string, int> SerialPorts(bool includeAuto)
+        {
+            var ports = new Dictionary<string, int>();
+            if (includeAuto)
+            {
+                ports.Add("Auto", 0);
+            }
+            string[] names = SerialPort.GetPortNames();
+            for (int i = 0; i < names.Length; i++)
+            {
+                ports[names[i]] = i + 1;
+            }
+            return ports;
+        }
+    }
+}

@@ -1,0 +1,57 @@
+using Cal.CalIO;
+
+namespace CalMAN_Workflow
+{
+    public abstract partial class CalAppContext
+    {
+        private ContextManager contextManager;
+        private CalContext globalContext;
+        private CalContext currentIOContext;
+
+        /// <summary>
+        /// The connected meters, sources and displays.
+        /// </summary>
+        public ContextManager TheContextManager
+        {
+            get { return contextManager ?? (contextManager = new ContextManager()); }
+        }
+
+        /// <summary>
+        /// The application-wide hardware: the context that follows the context manager's
+        /// current meter, source and display.
+        /// </summary>
+        public IHardwareConsumer GlobalHardware
+        {
+            get { return GlobalContext; }
+        }
+
+        private CalContext GlobalContext
+        {
+            get { return globalContext ?? (globalContext = TheContextManager.GetNewContext(ContextOptions)); }
+        }
+
+        /// <summary>
+        /// The IO context measurements run in: the one the workflow set, else the global one.
+        /// </summary>
+        public CalContext CurrentIOContext
+        {
+            get { return currentIOContext ?? GlobalContext; }
+            set
+            {
+                if (currentIOContext != value)
+                {
+                    currentIOContext = value;
+                    OnPropertyChanged("CurrentIOContext");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The options new IO contexts are created with.
+        /// </summary>
+        protected virtual IOptions ContextOptions
+        {
+            get { return null; }
+        }
+    }
+}

@@ -93,6 +93,11 @@ namespace Cal.CalIO
 
         public static IOManager Instance { get { return instance; } }
 
+        /// <summary>
+        /// Raised, on the IO thread, when a device action fails (not when it is cancelled).
+        /// </summary>
+        public static event EventHandler<UnhandledExceptionEventArgs> HardwareError;
+
         public void EnqueueSyncCommand(ContextIOCommand command)
         {
             command.Queued();
@@ -176,6 +181,8 @@ namespace Cal.CalIO
                 foreach (CalContext context in inIO)
                     context.HardwareInIO = false;
             }
+            if (error != null && !(error is OperationCanceledException) && HardwareError != null)
+                HardwareError(command, new UnhandledExceptionEventArgs(error, false));
             command.Complete(error);
         }
     }

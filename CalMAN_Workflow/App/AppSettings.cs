@@ -26,7 +26,18 @@ namespace CalMAN_Workflow
         /// <summary>
         /// An update package was downloaded and can be installed.
         /// </summary>
-        public bool UpdatePackageReady { get; set; }
+        public bool UpdatePackageReady
+        {
+            get { return !string.IsNullOrEmpty(UpdatePackageName) && File.Exists(UpdatePackageName); }
+        }
+
+        /// <summary>
+        /// Tells listeners that UpdatePackageReady may have changed (after a download).
+        /// </summary>
+        public void UpdatePackageReady_PropertyChanged()
+        {
+            OnPropertyChanged("UpdatePackageReady");
+        }
 
         /// <summary>
         /// The path of the downloaded update package.

@@ -213,13 +213,13 @@ namespace CalUI
                 ParentLocation.TrimUnusedDefaultWorkstations();
 
                 ParentLocation.SelectedWorkstation = ws;
-                // With no CalAppContext as DataContext, the sender is cast to CalAppContext
-                // instead.
+                // With no CalAppContext as DataContext, a CalAppContext passed as sender takes the
+                // workstation; a clicked Button does not.
                 if (MainAppContext != null)
                 {
                     MainAppContext.ActiveCalibrationSession.Workstation = ws;
                 }
-                else
+                else if (sender is CalAppContext)
                 {
                     ((CalAppContext)sender).ActiveCalibrationSession.Workstation = ws;
                 }

@@ -2,18 +2,21 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 
-namespace CalAppPlatform
+namespace Cal.CalDB
 {
     /// <summary>
-    /// Turns images into the bytes they are stored as (PNG).
+    /// Turns images (logos) into the bytes they are stored and sent as.
     /// </summary>
     public static class ImageByteConverter
     {
+        /// <summary>
+        /// The image as PNG bytes; null for no image.
+        /// </summary>
         public static byte[] GetBytes(Image image)
         {
             if (image == null)
             {
-                return new byte[0];
+                return null;
             }
             using (var stream = new MemoryStream())
             {

@@ -146,7 +146,7 @@ namespace Cal.CalIO
             Type[] contracts = { typeof(IMeterDriver), typeof(ISourceDriver), typeof(IDisplayDriver) };
             driverTypes = new List<Type>();
             definitions = new Dictionary<Type, HardwareDeviceInfo>();
-            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic && a.GetReferencedAssemblies().Any(r => r.Name == calIO)))
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic && a.Location.EndsWith(".dll", StringComparison.OrdinalIgnoreCase) && a.GetReferencedAssemblies().Any(r => r.Name == calIO)))
             {
                 Type[] types;
                 try
@@ -157,7 +157,7 @@ namespace Cal.CalIO
                 {
                     types = e.Types.Where(t => t != null).ToArray();
                 }
-                foreach (Type type in types.Where(t => t.IsClass && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null && contracts.Any(c => c.IsAssignableFrom(t))))
+                foreach (Type type in types.Where(t => t.IsClass && !t.IsAbstract && contracts.Any(c => c.IsAssignableFrom(t)) && t.GetConstructor(Type.EmptyTypes) != null))
                 {
                     using (IDisposable driver = (IDisposable)Activator.CreateInstance(type))
                     {

@@ -21,7 +21,7 @@ namespace Cal.CalIO
     /// Loads the core: the platform start-up data, the configuration and the thread hardware
     /// callbacks are marshalled to.
     /// </summary>
-    public class Bootstrapper
+    public partial class Bootstrapper
     {
         public Bootstrapper(WinCOM_Bootstrapper platform, SynchronizationContext uiContext)
         {

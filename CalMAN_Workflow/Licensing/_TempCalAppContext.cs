@@ -1,0 +1,1 @@
+namespace CalMAN_Workflow { public abstract partial class CalAppContext : CalBinding.SimpleDependencyObject { } }

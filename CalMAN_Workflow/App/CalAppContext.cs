@@ -1,5 +1,6 @@
 using System.Xml;
 using Cal.CalIO;
+using CalAppPlatform;
 using CalBinding;
 
 namespace CalMAN_Workflow
@@ -15,7 +16,16 @@ namespace CalMAN_Workflow
         {
             Loader = loader;
             CurrentAppSettings = AppSettings.Load(loader.ConfigManager.UsersFileInfo.SettingsFilePath);
+            // Without a licence, only the program's own simulated devices are usable: the
+            // simulated meter, and the source and display with ID 61.
+            InitializeLicensing(loader.LicenseControler, LicensePermissions.Evaluation((int)MeterProductID.Simulated,
+                SimulatedDeviceID, "SIMULATED_SOURCE", SimulatedDeviceID, "SIMULATED_DISPLAY"));
         }
+
+        /// <summary>
+        /// The device ID of the simulated pattern source and display.
+        /// </summary>
+        public const int SimulatedDeviceID = 61;
 
         /// <summary>
         /// The brand file the program was started with (names, images, colours).

@@ -150,7 +150,7 @@ namespace CalUI
 
             // For the WorkFlow agent, this overrides the visibility set by
             // DoSelectedActionObjectUpdates.
-            if (SelectedActionableObject.Command == ActionAgents.WorkFlow.ToString())
+            if (SelectedActionableObject.Command == ActionAgents.Workflow.ToString())
             {
                 if (selected == WorkflowActions.OpenWorkflowFile.ToString())
                 {
@@ -263,7 +263,7 @@ namespace CalUI
 
             try
             {
-                if ((this.ActionObjects.SelectedItem as ActionableObject).Command == ActionAgents.WorkFlow.ToString())
+                if ((this.ActionObjects.SelectedItem as ActionableObject).Command == ActionAgents.Workflow.ToString())
                 {
                     if (this.FilteredObjectActions.Items.Count > 0 && this.FilteredObjectActions.SelectedItem != null)
                     {

@@ -1,0 +1,88 @@
+using System.Collections.ObjectModel;
+using System.Xml.Serialization;
+using Cal.CalIO;
+using CalBinding;
+
+namespace CalMAN_Workflow
+{
+    /// <summary>
+    /// A tab of a layout or a page of a report: a page of child windows.
+    /// </summary>
+    public abstract partial class DataHistoryReportPageBase : WorkflowComponent
+    {
+        [XmlIgnore]
+        public abstract ObservableCollection<ChildWindow> ChildWindows { get; }
+    }
+
+    /// <summary>
+    /// One data set measured on a layout (a tab of the layout): the layout's child windows
+    /// showing the data held in calContext.
+    /// </summary>
+    public partial class DataHistory : DataHistoryReportPageBase
+    {
+        public static readonly SimpleDependencyProperty calContextProperty = SimpleDependencyProperty.Register("calContext", typeof(CalContext), typeof(DataHistory));
+
+        public DataHistory()
+        {
+            calContext = new CalContext();
+        }
+
+        /// <summary>
+        /// The measured data of this history.
+        /// </summary>
+        [XmlIgnore]
+        public CalContext calContext
+        {
+            get { return (CalContext)GetValue(calContextProperty); }
+            set { SetValue(calContextProperty, value); }
+        }
+
+        [XmlIgnore]
+        public override ObservableCollection<ChildWindow> ChildWindows
+        {
+            get
+            {
+                var layout = Parent as Layout;
+                return layout == null ? new ObservableCollection<ChildWindow>() : layout.ChildWindows;
+            }
+        }
+
+        /// <summary>
+        /// Drops the measured data: the history starts over with an empty data set.
+        /// </summary>
+        public override void ClearData()
+        {
+            calContext = new CalContext();
+            DataChanged();
+        }
+    }
+
+    /// <summary>
+    /// A page of a report, holding its own child windows.
+    /// </summary>
+    public partial class ReportPage : DataHistoryReportPageBase
+    {
+        private readonly ObservableCollection<ChildWindow> childWindows;
+
+        public ReportPage()
+        {
+            childWindows = new OwnedCollection<ChildWindow>(this);
+        }
+
+        [XmlIgnore]
+        public override ObservableCollection<ChildWindow> ChildWindows
+        {
+            get { return childWindows; }
+        }
+
+        /// <summary>
+        /// The child windows in their saved form.
+        /// </summary>
+        [XmlArray("ChildWindows"), XmlArrayItem("ChildWindow")]
+        public ChildWindowSaved[] SavedChildWindows
+        {
+            get { return ChildWindowSaved.Save(childWindows); }
+            set { ChildWindowSaved.Restore(childWindows, value); }
+        }
+    }
+}

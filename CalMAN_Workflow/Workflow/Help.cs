@@ -1,0 +1,126 @@
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Xml.Serialization;
+using CalBinding;
+
+namespace CalMAN_Workflow
+{
+    /// <summary>
+    /// An element the user can make active (a workflow entry or a child window); the property
+    /// and help panels show the active one.
+    /// </summary>
+    public interface IActivate
+    {
+        string ElementName { get; }
+
+        ReadOnlyObservableCollection<PropertiesControlVM> PropertyList { get; }
+
+        IHelpContent HelpContent { get; }
+    }
+
+    /// <summary>
+    /// Whether an element's help holds any text.
+    /// </summary>
+    public enum HelpContentType
+    {
+        Invalid,
+        RTF
+    }
+
+    /// <summary>
+    /// The help of an element: rich text and the help topics it points to.
+    /// </summary>
+    public interface IHelpContent : INotifyPropertyChanged
+    {
+        byte[] RTF_File { get; set; }
+
+        ObservableCollection<HelpTopic> HelpTopics { get; }
+    }
+
+    /// <summary>
+    /// A topic of the program's help system.
+    /// </summary>
+    public class HelpTopic
+    {
+        public HelpTopic()
+        {
+        }
+
+        public HelpTopic(string topicID)
+        {
+            TopicID = topicID;
+        }
+
+        [XmlAttribute]
+        public string TopicID { get; set; }
+
+        /// <summary>
+        /// Topics are the same when their ids are.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            var other = obj as HelpTopic;
+            return other != null && other.TopicID == TopicID;
+        }
+
+        public override int GetHashCode()
+        {
+            return TopicID == null ? 0 : TopicID.GetHashCode();
+        }
+
+        public override string ToString()
+        {
+            return TopicID;
+        }
+    }
+
+    /// <summary>
+    /// An element's help as the workflow file holds it.
+    /// </summary>
+    public class HelpContent_ElementBase_XML
+    {
+        private readonly ObservableCollection<HelpTopic> helpTopics = new ObservableCollection<HelpTopic>();
+
+        [XmlAttribute]
+        public HelpContentType ContentType { get; set; }
+
+        public byte[] RTF_File { get; set; }
+
+        public ObservableCollection<HelpTopic> HelpTopics
+        {
+            get { return helpTopics; }
+        }
+    }
+
+    /// <summary>
+    /// The help of an element, edited in the help panel and kept in its saved form.
+    /// </summary>
+    public class BasicHelpContent : SimpleDependencyObject, IHelpContent
+    {
+        private readonly HelpContent_ElementBase_XML content;
+
+        public BasicHelpContent(HelpContent_ElementBase_XML content)
+        {
+            this.content = content;
+        }
+
+        /// <summary>
+        /// The help text (RTF); storing text marks the content as RTF, storing none as Invalid.
+        /// </summary>
+        public byte[] RTF_File
+        {
+            get { return content.RTF_File; }
+            set
+            {
+                content.RTF_File = value;
+                content.ContentType = (value == null || value.Length == 0) ? HelpContentType.Invalid : HelpContentType.RTF;
+                OnPropertyChanged("RTF_File");
+            }
+        }
+
+        public ObservableCollection<HelpTopic> HelpTopics
+        {
+            get { return content.HelpTopics; }
+        }
+    }
+}

@@ -47,6 +47,14 @@ namespace CalMAN_Workflow
         }
 
         /// <summary>
+        /// A new IO context on the application's hardware.
+        /// </summary>
+        public CalContext NewIOContext()
+        {
+            return TheContextManager.GetNewContext(ContextOptions);
+        }
+
+        /// <summary>
         /// The options new IO contexts are created with.
         /// </summary>
         protected virtual IOptions ContextOptions

@@ -16,6 +16,11 @@ namespace CalMAN_Workflow
         {
             Loader = loader;
             CurrentAppSettings = AppSettings.Load(loader.ConfigManager.UsersFileInfo.SettingsFilePath);
+            string workflows = loader.ConfigManager.LoaderPaths.GetPath("Workflows");
+            if (workflows != null)
+            {
+                WFLoadSave.WorkflowPath = workflows + System.IO.Path.DirectorySeparatorChar;
+            }
             // Without a licence, only the program's own simulated devices are usable: the
             // simulated meter, and the source and display with ID 61.
             InitializeLicensing(loader.LicenseControler, LicensePermissions.Evaluation((int)MeterProductID.Simulated,

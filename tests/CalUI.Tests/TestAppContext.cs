@@ -1,0 +1,45 @@
+using System.IO;
+using Cal.CalIO;
+using CalMAN_Workflow;
+using CalWinCOM;
+
+namespace CalUI.Tests
+{
+    /// <summary>
+    /// An application context for tests: its user data lives in a fresh temporary folder, and
+    /// the windows the UI would open are only counted.
+    /// </summary>
+    public class TestAppContext : CalAppContext
+    {
+        public TestAppContext() : base(NewLoader())
+        {
+        }
+
+        public int WindowsShown { get; private set; }
+
+        private static Bootstrapper NewLoader()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "CalUI.Tests", Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            string loader = Path.Combine(folder, "Loader.ccfx");
+            File.WriteAllText(loader, "<Loader><Path Name=\"UserData\" Value=\"UserData\"/><Path Name=\"Workflows\" Value=\"Workflows\"/></Loader>");
+            return new Bootstrapper(new WinCOM_Bootstrapper(new LoaderInfo(loader), "test", null), null);
+        }
+
+        public override void ShowAboutWindow() { WindowsShown++; }
+        public override void ShowPreferences() { WindowsShown++; }
+        public override void ShowLicensing() { WindowsShown++; }
+        public override void ShowLogging() { WindowsShown++; }
+        public override void ShowLevelsEditor() { WindowsShown++; }
+        public override void ShowDiscIR_Editor() { WindowsShown++; }
+        public override void ShowGamutTargetEditor() { WindowsShown++; }
+        public override void ShowMeterProfiler() { WindowsShown++; }
+        public override void ShowFindSource() { WindowsShown++; }
+        public override void ShowFindDisplay() { WindowsShown++; }
+        public override void ShowStartCalibration() { WindowsShown++; }
+        public override void ShowFindCalibration() { WindowsShown++; }
+        public override void EditCalibration() { WindowsShown++; }
+        protected override void ShowSaveCalibration() { WindowsShown++; }
+        protected override void SaveCalibrationFile(string path) { WFLoadSave.SaveWorkflowToFile(CurrentWorkflow, path, WorkflowSaveRestoreTypes.Full, false); }
+    }
+}

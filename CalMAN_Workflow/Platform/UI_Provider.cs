@@ -16,3 +16,20 @@ namespace CalAppPlatform
         public static IUI_Provider Provider { get; set; }
     }
 }
+
+namespace CalMAN_Workflow
+{
+    /// <summary>
+    /// The main window of the user interface.
+    /// </summary>
+    public partial interface IMainUI
+    {
+    }
+
+    /// <summary>
+    /// The main window's hardware status panels.
+    /// </summary>
+    public partial interface IHardwaresStatusUI
+    {
+    }
+}

@@ -16,7 +16,7 @@ namespace CalUI
     /// <summary>
     /// This class provides functionality to CDAL that asks WPF for rendering of elements in CDAL
     /// </summary>
-    public class WPF_UI_Provider : IUI_Provider
+    public partial class WPF_UI_Provider : IUI_Provider
     {
         /// <summary>
         /// /// Sets the main windows to be displayed.

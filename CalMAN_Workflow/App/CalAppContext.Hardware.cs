@@ -27,7 +27,15 @@ namespace CalMAN_Workflow
 
         private CalContext GlobalContext
         {
-            get { return globalContext ?? (globalContext = TheContextManager.GetNewContext(ContextOptions)); }
+            get
+            {
+                // The global context measures with the current workflow's options.
+                if (globalContext == null || globalContext.Options != ContextOptions)
+                {
+                    globalContext = NewIOContext();
+                }
+                return globalContext;
+            }
         }
 
         /// <summary>
@@ -55,11 +63,11 @@ namespace CalMAN_Workflow
         }
 
         /// <summary>
-        /// The options new IO contexts are created with.
+        /// The options new IO contexts are created with: the current workflow's.
         /// </summary>
-        protected virtual IOptions ContextOptions
+        private IOptions ContextOptions
         {
-            get { return null; }
+            get { return CurrentWorkflow == null ? null : CurrentWorkflow.ColorspaceOptions; }
         }
     }
 }

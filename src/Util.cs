@@ -303,7 +303,7 @@ namespace CalUI
         /// </summary>
         public static Brush GetBrush(CalMAN_Workflow.IBrushInfo brushInfo)
         {
-            if (brushInfo.BrushType == CalMAN_Workflow.BrushTypes.SolidBrush)
+            if (brushInfo.BrushType == CalMAN_Workflow.BrushTypes.Solid)
                 return new SolidColorBrush((brushInfo as CalMAN_Workflow.SolidBrushInfo).Color.GetWPF_Color());
             return null;
         }

@@ -72,7 +72,7 @@ namespace CalMAN_Workflow
             Workflow workflow;
             try
             {
-                workflow = ReadWorkflow(path, loadType);
+                workflow = ReadWithSplash(path, loadType);
             }
             catch (Exception ex)
             {
@@ -87,6 +87,44 @@ namespace CalMAN_Workflow
                 layout._Select();
             }
             return true;
+        }
+
+        /// <summary>
+        /// Reads the workflow on a worker thread while the user interface's status window shows
+        /// the file (directly when there is no user interface).
+        /// </summary>
+        private static Workflow ReadWithSplash(string path, WorkflowSaveRestoreTypes loadType)
+        {
+            IWorkflowStatusSplash splash = UI_Provider.Provider == null ? null : UI_Provider.Provider.NewWorkflowSplash();
+            if (splash == null)
+            {
+                return ReadWorkflow(path, loadType);
+            }
+            Workflow workflow = null;
+            Exception error = null;
+            using (splash)
+            {
+                splash.SetWork((sender, e) =>
+                {
+                    var work = (WorkflowStatusSplashArg)e.Argument;
+                    work.sender.Status = Path.GetFileName((string)work.arg);
+                    try
+                    {
+                        workflow = ReadWorkflow((string)work.arg, work.restoreType);
+                    }
+                    catch (Exception ex)
+                    {
+                        error = ex;
+                    }
+                    e.Result = error == null;
+                }, path, loadType);
+                splash.ShowDialog();
+            }
+            if (error != null)
+            {
+                throw error;
+            }
+            return workflow;
         }
 
         /// <summary>

@@ -1,5 +1,10 @@
 using System;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 
 namespace Cal.CalIO
 {
@@ -24,8 +29,11 @@ namespace Cal.CalIO
     /// <summary>
     /// A meter profile: the mode it was made in and the 3x3 matrix (row-major) it corrects readings with.
     /// </summary>
-    public class MeterProfile
+    public class MeterProfile : INotifyPropertyChanged
     {
+        private string name;
+        private MeterMode modeUsed;
+
         public MeterProfile(string name, MeterMode modeUsed, double[] matrix)
         {
             Name = name;
@@ -33,9 +41,33 @@ namespace Cal.CalIO
             Matrix = matrix;
         }
 
-        public string Name { get; set; }
-        public MeterMode ModeUsed { get; set; }
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public string Name
+        {
+            get { return name; }
+            set { name = value; Changed("Name"); }
+        }
+
+        public MeterMode ModeUsed
+        {
+            get { return modeUsed; }
+            set { modeUsed = value; Changed("ModeUsed"); }
+        }
+
         public double[] Matrix { get; set; }
+
+        public override string ToString()
+        {
+            return Name;
+        }
+
+        private void Changed(string propertyName)
+        {
+            PropertyChangedEventHandler handler = PropertyChanged;
+            if (handler != null)
+                handler(this, new PropertyChangedEventArgs(propertyName));
+        }
     }
 
     /// <summary>
@@ -55,6 +87,14 @@ namespace Cal.CalIO
             MeterDeviceInfo info = response.XMLInit.MeterDeviceInfo;
             defaultProfile = new MeterProfile("Default", info.Modes.FirstOrDefault(), new[] { 1.0, 0, 0, 0, 1, 0, 0, 0, 1 });
             CurrentProfile = defaultProfile;
+            Profiles = new ObservableCollection<MeterProfile> { defaultProfile };
+            string file = ProfileFile;
+            if (file != null && File.Exists(file))
+            {
+                foreach (XElement p in XElement.Load(file).Elements("Profile"))
+                    Profiles.Add(new MeterProfile((string)p.Attribute("Name"), Modes.FirstOrDefault(m => m.Name == (string)p.Attribute("Mode")) ?? defaultProfile.ModeUsed,
+                        ((string)p.Attribute("Matrix")).Split(' ').Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray()));
+            }
         }
 
         /// <summary>Raised after every reading of any meter.</summary>
@@ -69,6 +109,26 @@ namespace Cal.CalIO
 
         /// <summary>The profile readings are corrected with.</summary>
         public MeterProfile CurrentProfile { get; set; }
+
+        /// <summary>The default (uncorrected) profile first, then those of the meter's profile file.</summary>
+        public ObservableCollection<MeterProfile> Profiles { get; private set; }
+
+        public MeterMode[] Modes { get { return response.XMLInit.MeterDeviceInfo.Modes; } }
+
+        /// <summary>"&lt;serial&gt;f.xml" in the user's profiles folder; null without a loaded configuration.</summary>
+        private string ProfileFile
+        {
+            get { return Bootstrapper.Instance == null ? null : Path.Combine(Bootstrapper.Instance.ConfigManager.UsersFileInfo.ProfilesDirPath, MeterSerial + "f.xml"); }
+        }
+
+        /// <summary>Writes the profiles other than the default to the meter's profile file.</summary>
+        public void SaveProfiles()
+        {
+            string file = ProfileFile;
+            if (file != null)
+                new XElement("MeterProfiles", Profiles.Skip(1).Select(p => new XElement("Profile", new XAttribute("Name", p.Name ?? ""),
+                    new XAttribute("Mode", p.ModeUsed == null ? "" : p.ModeUsed.Name), new XAttribute("Matrix", string.Join(" ", p.Matrix.Select(v => v.ToString("R", CultureInfo.InvariantCulture))))))).Save(file);
+        }
 
         /// <summary>Optionally goes back to the default profile, and optionally runs the meter's dark calibration.</summary>
         public void Initialize(bool resetProfile, bool darkCalibrate)

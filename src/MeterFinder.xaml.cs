@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 
-using Cal.CalAppPlatform;
+using CalAppPlatform;
 using Cal.CalIO;
 using System.IO.Ports;
 using CalMAN_Workflow;

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Controls;
 using System.Windows;
 using System.ComponentModel;
-using Cal.CalAppPlatform;
+using Cal.CalIO;
 using CalMAN_Workflow;
 
 namespace CalUI

@@ -12,7 +12,6 @@ namespace CalUI
 {
     public class MeterSettingsVM : HardwareVMBase
     {
-        private IHardwareConsumer hardwareTarget;
         private bool _IsCheckingForProfile;
         private string meterMessage = "";
         private BackgroundWorker findEnhancedProfileWorker = new BackgroundWorker();
@@ -30,7 +29,6 @@ namespace CalUI
         public MeterSettingsVM(ChildWindowBaseVM childWindowContext) : base(childWindowContext)
         {
             this.contextscope = ContextScopes.Local;
-            this.hardwareTarget = childWindowContext.TheAppContext.GlobalHardware;
             findEnhancedProfileWorker.DoWork += DoSearchForCalTables;
             findEnhancedProfileWorker.RunWorkerCompleted += FindeEnhancedCompleted;
         }
@@ -72,8 +70,8 @@ namespace CalUI
 
         public void RemoverCurrentMeter()
         {
-            MeterHardwareResponse meterResponse = this.hardwareTarget.MeterResponse;
-            this.childWindowContext.TheContextManager.RemoveMeter(this.hardwareTarget.MeterResponse);
+            MeterHardwareResponse meterResponse = this.HardwareTarget.MeterResponse;
+            this.childWindowContext.TheContextManager.RemoveMeter(this.HardwareTarget.MeterResponse);
         }
 
         public void SearchForCalTable()
@@ -101,12 +99,12 @@ namespace CalUI
                 return;
             }
 
-            string url = con.URI + this.hardwareTarget.MeterResponse.Meter.MeterSerial + "f.xml";
+            string url = con.URI + this.HardwareTarget.MeterResponse.Meter.MeterSerial + "f.xml";
             //download file to CalMAN Data
             FileInfo tempFile = new FileInfo(Path.Combine(this.childWindowContext.TheConfigurationManager.UsersFileInfo.ProfilesDirPath,
-                "temp_" + this.hardwareTarget.MeterResponse.Meter.MeterSerial + "f.xml"));
+                "temp_" + this.HardwareTarget.MeterResponse.Meter.MeterSerial + "f.xml"));
             FileInfo newFile = new FileInfo(Path.Combine(this.childWindowContext.TheConfigurationManager.UsersFileInfo.ProfilesDirPath,
-                this.hardwareTarget.MeterResponse.Meter.MeterSerial + "f.xml"));
+                this.HardwareTarget.MeterResponse.Meter.MeterSerial + "f.xml"));
             bool downloaded = false;
             // Only WebException counts as a failed download; other errors propagate to the
             // worker's completion.
@@ -140,7 +138,7 @@ namespace CalUI
                 // The meter is removed and searched for again over USB so that the new profile is
                 // loaded. The serial is passed to the completion handler so it can re-bind to the
                 // new instance.
-                MeterHardwareResponse oldResponse = hardwareTarget.MeterResponse;
+                MeterHardwareResponse oldResponse = HardwareTarget.MeterResponse;
                 e.Result = oldResponse.Meter.MeterSerial;
                 this.childWindowContext.TheContextManager.RemoveMeter(oldResponse);
                 this.childWindowContext.TheContextManager.GetMetersUSB();
@@ -165,7 +163,7 @@ namespace CalUI
                     newResponse = this.childWindowContext.TheContextManager.ConnectedMeterResponses.FirstOrDefault(MeterHardwareResponse => MeterHardwareResponse.Meter.MeterSerial == meterSerial);
                     if (newResponse != null)
                     {
-                        this.hardwareTarget.MeterResponse = newResponse;
+                        this.HardwareTarget.MeterResponse = newResponse;
                     }
                 }
             }

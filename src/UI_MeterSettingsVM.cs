@@ -10,7 +10,6 @@ using System.IO;
 using CalMAN_Workflow;
 using Cal.CalIO;
 using CalAppPlatform;
-using ClientPlatform;
 using System.Net.NetworkInformation;
 
 

@@ -8,11 +8,9 @@ using System.Windows.Controls.DataVisualization.Charting;
 using System.Windows.Markup;
 using System.Windows.Threading;
 
-using CalPerfSDK;
 
 using CalMAN_Workflow;
 using CalAppPlatform;
-using CalibrationSettingsPlugin;
 
 using System.Xml.Serialization;
 
@@ -150,28 +148,4 @@ namespace CalUI
         }
       #endregion
     }
-
-  public class DarkCalVM: TempCompBaseVM
-  {
-    public DarkCalVM(ChildWindowBaseVM appContext)
-    {
-      this.ChildContext = appContext;
-
-      // The label key is passed as it stands, with a new actions object for this view model.
-      SetLabels("TempCompDark", new TempCompActions()
-        );
-      
-
-      
-    }
-
-    /// <summary>
-    /// Left empty, so retrieving licensed data triggers no work for dark calibration.
-    /// </summary>
-    public override void LicedDataRetrieved()
-    {
-    }
-    #region " * * * PUBLIC METHODS * * * "
-    #endregion
-  }
 }

@@ -82,8 +82,8 @@ namespace CalMAN_Workflow
         public string SpecificReportPath { get; set; }
         public string FirstRunWorkflowPath { get; set; }
 
-        public string LastMeterComPortSearch { get; set; }
-        public string LastMeterSearchMask { get; set; }
+        public int LastMeterComPortSearch { get; set; }
+        public int LastMeterSearchMask { get; set; }
         public string LastMeterIpAddress { get; set; }
     }
 }

@@ -1,6 +1,8 @@
 // Simulated stand-in for a USB colorimeter: it measures the simulated screen, with a small
-// zero offset until dark-calibrated and ±0.05 % reading noise.
+// zero offset until dark-calibrated and ±0.05 % reading noise. Its calibration certificate is an
+// RTF file it writes to the temp folder.
 using System;
+using System.IO;
 using System.Linq;
 using Cal.CalIO;
 
@@ -9,8 +11,10 @@ namespace Cal.SimulatedDevices
     public class SimulatedMeter : IMeterDriver
     {
         private const string UnitSerial = "12345678";
+        private const double ZeroOffset = 0.005;
+        private const double Noise = 0.0005;
         private static readonly Random noise = new Random();
-        private double darkOffset = 0.005;
+        private double darkOffset = ZeroOffset;
 
         public MeterDeviceInfo Definition
         {
@@ -24,7 +28,16 @@ namespace Cal.SimulatedDevices
             }
         }
 
-        public string CertificatePath { get { return null; } }
+        public string CertificatePath
+        {
+            get
+            {
+                string path = Path.Combine(Path.GetTempPath(), "SimulatedMeter_" + UnitSerial + ".rtf");
+                File.WriteAllText(path, @"{\rtf1\ansi{\b Calibration certificate}\par " + Definition.Manufacture + " " + Definition.Model + ", serial " + UnitSerial
+                    + @"\par Reading noise: \'b1" + Noise * 100 + @" %\par Zero offset before dark calibration: " + ZeroOffset + @" cd/m\'b2\par}");
+                return path;
+            }
+        }
 
         public string[] FindUSB()
         {
@@ -40,7 +53,7 @@ namespace Cal.SimulatedDevices
         {
             double[] xyz = SimulatedScreen.Measure();
             lock (noise)
-                return xyz.Select(v => v * (1 + 0.0005 * (2 * noise.NextDouble() - 1)) + darkOffset).ToArray();
+                return xyz.Select(v => v * (1 + Noise * (2 * noise.NextDouble() - 1)) + darkOffset).ToArray();
         }
 
         public void DarkCalibrate()

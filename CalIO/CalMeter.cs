@@ -115,10 +115,10 @@ namespace Cal.CalIO
 
         public MeterMode[] Modes { get { return response.XMLInit.MeterDeviceInfo.Modes; } }
 
-        /// <summary>"&lt;serial&gt;f.xml" in the user's profiles folder; null without a loaded configuration.</summary>
+        /// <summary>"&lt;serial&gt;f.xml" in the context manager's profiles folder; null without one.</summary>
         private string ProfileFile
         {
-            get { return Bootstrapper.Instance == null ? null : Path.Combine(Bootstrapper.Instance.ConfigManager.UsersFileInfo.ProfilesDirPath, MeterSerial + "f.xml"); }
+            get { return manager.ProfilesDirPath == null ? null : Path.Combine(manager.ProfilesDirPath, MeterSerial + "f.xml"); }
         }
 
         /// <summary>Writes the profiles other than the default to the meter's profile file.</summary>

@@ -54,6 +54,9 @@ namespace Cal.CalIO
         public SourceHardwareResponse[] ConnectedSourceResponses { get { lock (sources) return sources.ToArray(); } }
         public DisplayHardwareResponse[] ConnectedDisplayResponses { get { lock (displays) return displays.ToArray(); } }
 
+        /// <summary>The folder of the meters' profile files ("&lt;serial&gt;f.xml"); null for none.</summary>
+        public string ProfilesDirPath { get; set; }
+
         /// <summary>True while any device IO is running.</summary>
         public bool HardwareInIO { get { return ioInFlight > 0; } }
 

@@ -13,7 +13,7 @@ namespace CalMAN_Workflow
         /// </summary>
         public ContextManager TheContextManager
         {
-            get { return contextManager ?? (contextManager = new ContextManager()); }
+            get { return contextManager ?? (contextManager = new ContextManager { ProfilesDirPath = ConfigManager.UsersFileInfo.ProfilesDirPath }); }
         }
 
         /// <summary>

@@ -208,20 +208,18 @@ namespace CalMAN_Workflow
         /// </summary>
         private void Created(ProfileMeasurement measure, ContextIOCommand command)
         {
-            NotProfiling = true;
-            if (command.Error != null)
+            if (command.Error == null)
             {
-                if (!(command.Error is OperationCanceledException))
-                    UI_IUserInteraction.ShowUserMessage(command.Error.Message, Localizer.LOC("Meter Profiler"), MessageBoxIcon.Error);
-                return;
+                if (IsDefault(measure.Profile))
+                    AddProfile();
+                else
+                    CurrentProfile = measure.Profile;
+                CurrentProfile.Matrix = Multiply(measure.Correction, measure.Profile.Matrix);
+                TargetMeter.SaveProfiles();
             }
-            if (IsDefault(measure.Profile))
-                AddProfile();
-            else
-                CurrentProfile = measure.Profile;
-            MeterProfile profile = CurrentProfile;
-            profile.Matrix = Multiply(Multiply(measure.Reference, Inverse(measure.Target)), measure.Profile.Matrix);
-            TargetMeter.SaveProfiles();
+            else if (!(command.Error is OperationCanceledException))
+                UI_IUserInteraction.ShowUserMessage(command.Error.Message, Localizer.LOC("Meter Profiler"), MessageBoxIcon.Error);
+            NotProfiling = true;
         }
 
         private void ProfileChanged()
@@ -276,8 +274,8 @@ namespace CalMAN_Workflow
                 this.dualPass = dualPass;
             }
 
-            public double[] Reference { get; private set; }
-            public double[] Target { get; private set; }
+            /// <summary>R·T⁻¹: the reference's readings times the inverse of the target's.</summary>
+            public double[] Correction { get; private set; }
             /// <summary>The target's profile during the readings.</summary>
             public MeterProfile Profile { get; private set; }
 
@@ -288,26 +286,27 @@ namespace CalMAN_Workflow
                 if (source == null || target == null || referenceMeter == null)
                     throw new InvalidOperationException(Localizer.LOC("A source, a reference meter and a target meter are needed"));
                 Profile = target.Meter.CurrentProfile;
-                Reference = new double[9];
-                Target = new double[9];
-                Read(source, referenceMeter, Reference, !dualPass ? target : null);
+                var readings = new double[9];
+                var targetReadings = new double[9];
+                Read(source, referenceMeter, readings, !dualPass ? target : null, targetReadings);
                 if (dualPass)
                 {
                     if (UI_IUserInteraction.GetUserResponse(Localizer.LOC("Place the target meter where the reference meter was"), Localizer.LOC("Meter Profiler"),
                         MessageBoxButtons.OKCancel, MessageBoxIcon.Information) != DialogResult.OK)
                         throw new OperationCanceledException();
-                    Read(source, target, Target, null);
+                    Read(source, target, targetReadings, null, null);
                 }
+                Correction = Multiply(readings, Inverse(targetReadings));
             }
 
-            private void Read(SourceHardwareResponse source, MeterHardwareResponse meter, double[] into, MeterHardwareResponse second)
+            private static void Read(SourceHardwareResponse source, MeterHardwareResponse meter, double[] into, MeterHardwareResponse second, double[] secondInto)
             {
                 for (int c = 0; c < 3; c++)
                 {
                     source.Source.ShowPattern(new Primary(c));
                     Column(meter.Meter.Read(), into, c);
                     if (second != null)
-                        Column(second.Meter.Read(), Target, c);
+                        Column(second.Meter.Read(), secondInto, c);
                 }
             }
 

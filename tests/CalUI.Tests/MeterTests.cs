@@ -1,0 +1,191 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Cal.CalIO;
+using Cal.SimulatedDevices;
+using CalMAN_Workflow;
+using Xunit;
+
+namespace CalUI.Tests
+{
+    [Collection("Simulated screen")]
+    public class MeterTests
+    {
+        /// <summary>
+        /// A network meter that answers only at this machine's address and reads the simulated
+        /// screen through a colour error: a target for profiling.
+        /// </summary>
+        public class SkewedMeter : IMeterDriver
+        {
+            private readonly SimulatedMeter inner = new SimulatedMeter();
+
+            public MeterDeviceInfo Definition
+            {
+                get
+                {
+                    return new MeterDeviceInfo { Key = "TEST_SKEWED", Value = 90, Manufacture = "Test", Model = "Skewed", SerialMask = 4, UsesIPAddress = true,
+                        Modes = new[] { new MeterMode("Emissive"), new MeterMode("LED") } };
+                }
+            }
+
+            public string CertificatePath { get { return null; } }
+            public string[] FindUSB() { return new string[0]; }
+            public bool Open(MeterInitObject init) { return init.IpAddress == "127.0.0.1"; }
+            public void DarkCalibrate() { inner.DarkCalibrate(); }
+            public void Dispose() { }
+
+            public double[] ReadXYZ()
+            {
+                double[] v = inner.ReadXYZ();
+                return new[] { 1.05 * v[0] + 0.02 * v[1], 0.97 * v[1] + 0.01 * v[2], 0.01 * v[0] + 1.1 * v[2] };
+            }
+        }
+
+        private class Patch : ISourcePattern
+        {
+            public Patch(int level)
+            {
+                RedLevel = GreenLevel = BlueLevel = level;
+            }
+
+            public int RedLevel { get; private set; }
+            public int GreenLevel { get; private set; }
+            public int BlueLevel { get; private set; }
+            public bool Is8Bit { get { return true; } }
+            public bool IsVideoLevel { get { return false; } }
+            public double CommandWindowSize { get { return 10; } }
+        }
+
+        private readonly TestAppContext app = new TestAppContext();
+        private readonly ContextManager manager;
+        private readonly MeterHardwareResponse simulated;
+
+        public MeterTests()
+        {
+            manager = app.TheContextManager;
+            simulated = manager.GetMetersUSB().Single();
+            manager.MeterResponse = simulated;
+            SourceDeviceInfo sourceInfo = DeviceDrivers.SupportedSources.Values.Single(s => s.Value == CalAppContext.SimulatedDeviceID);
+            manager.SourceResponse = manager.AddSource(new SourceInitObject(sourceInfo.Key, 1, sourceInfo));
+            app.StartNewWorkFlow("Calibration");
+        }
+
+        private ChildWindowBaseVM NewChildContext()
+        {
+            var window = new LabelWindow();
+            app.CurrentWorkflow.LayoutCategories[0].Layouts[0].ChildWindows.Add(window);
+            return new ChildWindowBaseVM(window);
+        }
+
+        private MeterHardwareResponse ConnectSkewed()
+        {
+            manager.GetMetersIpAddress(4, "127.0.0.1");
+            return manager.ConnectedMeterResponses.Single(m => m.XMLInit.MeterTypeID == 90);
+        }
+
+        private double[] ReadWhite(MeterHardwareResponse meter)
+        {
+            manager.SourceResponse.Source.ShowPattern(new Patch(255));
+            MeasureDataPoint p = meter.Meter.Read();
+            return new[] { p.X, p.Y, p.Z };
+        }
+
+        [Fact]
+        public void MeterSettings_InLocalScopeRemovesTheLocalMeterNotTheGlobalOne()
+        {
+            ChildWindowBaseVM child = NewChildContext();
+            MeterHardwareResponse local = manager.AddMeter(new MeterInitObject(simulated.XMLInit.MeterTypeID, "87654321", simulated.XMLInit.MeterDeviceInfo));
+            ((CalContext)child.ChildCalContext).MeterResponse = local;
+            var vm = new MeterSettingsVM(child);
+
+            vm.RemoverCurrentMeter();
+
+            Assert.Equal(HardwareConnectionStatus.Disconnected, local.Status);
+            Assert.Same(simulated, manager.MeterResponse);
+            Assert.Equal(HardwareConnectionStatus.Connected, simulated.Status);
+        }
+
+        [Fact]
+        public void MeterSettings_DownloadedEnhancedProfileComesWithTheReconnectedMeter()
+        {
+            string server = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(server);
+            File.WriteAllText(Path.Combine(server, "12345678f.xml"), "<MeterProfiles><Profile Name=\"Enhanced\" Mode=\"Emissive\" Matrix=\"1 0 0 0 1 0 0 0 1.5\"/></MeterProfiles>");
+            app.CurrentAppSettings.Connections = new List<Connection> { new Connection { Type = ConnectionTypes.Argyll, URI = new Uri(server + "/").AbsoluteUri } };
+            var vm = new MeterSettingsVM(NewChildContext());
+
+            vm.SearchForCalTable();
+
+            Assert.True(SpinWait.SpinUntil(() => vm.HardwareTarget.MeterResponse != null && vm.HardwareTarget.MeterResponse != simulated, 5000));
+            MeterHardwareResponse reconnected = vm.HardwareTarget.MeterResponse;
+            Assert.NotSame(simulated, reconnected);
+            Assert.Equal(HardwareConnectionStatus.Connected, reconnected.Status);
+            Assert.Equal(1.5, reconnected.Meter.Profiles.Single(p => p.Name == "Enhanced").Matrix[8]);
+        }
+
+        [Fact]
+        public void DarkCal_RemovesTheMetersZeroOffset()
+        {
+            var vm = new DarkCalVM(NewChildContext());
+            manager.SourceResponse.Source.ShowPattern(new Patch(0));
+            Thread.Sleep(100);
+            double before = simulated.Meter.Read().X;
+
+            vm.Calibrate();
+
+            Assert.True(SpinWait.SpinUntil(() => vm.NotCalibrating, 5000));
+            Assert.Equal(0.005, before - simulated.Meter.Read().X, 3);
+        }
+
+        [Fact]
+        public void Profiler_SinglePassMakesTheTargetReadLikeTheReference()
+        {
+            MeterHardwareResponse skewed = ConnectSkewed();
+            var vm = new MeterProfilerVM(app);
+            vm.TargetContext.MeterResponse = skewed;
+            vm.ReferenceContext.MeterResponse = simulated;
+            double[] reference = ReadWhite(simulated);
+            Assert.True(Math.Abs(ReadWhite(skewed)[2] / reference[2] - 1) > 0.05);
+
+            vm.SinglePassCreation();
+
+            Assert.True(SpinWait.SpinUntil(() => vm.NotProfiling, 5000));
+            Assert.NotSame(skewed.Meter.Profiles[0], vm.CurrentProfile);
+            double[] corrected = ReadWhite(skewed);
+            for (int i = 0; i < 3; i++)
+                Assert.Equal(1, corrected[i] / reference[i], 2);
+        }
+
+        [Fact]
+        public void Profiler_KeepsTheDefaultProfileAndSavesTheOthers()
+        {
+            MeterHardwareResponse skewed = ConnectSkewed();
+            var vm = new MeterProfilerVM(app);
+            vm.TargetContext.MeterResponse = skewed;
+            var modes = new List<MeterMode>();
+            vm.ProfileModeChanged += (s, e) => modes.Add(e.NewMode);
+            MeterMode led = skewed.Meter.Modes[1];
+
+            Assert.False(vm.SetProfileMode(led));
+            vm.RemoveProfile();
+            vm.IsEditingName = true;
+            Assert.False(vm.IsEditingName);
+            Assert.Single(skewed.Meter.Profiles);
+
+            vm.AddProfile();
+            Assert.False(vm.SetProfileMode(new MeterMode("LED")));
+            Assert.True(vm.SetProfileMode(led));
+            vm.IsEditingName = true;
+            vm.CurrentProfile.Name = "Bench";
+            vm.IsEditingName = false;
+            Assert.Same(led, modes.Last());
+
+            manager.RemoveMeter(skewed);
+            MeterProfile restored = ConnectSkewed().Meter.Profiles.Last();
+            Assert.Equal("Bench", restored.Name);
+            Assert.Equal("LED", restored.ModeUsed.Name);
+        }
+    }
+}

@@ -31,10 +31,20 @@ namespace Cal.CalIO
         public void ShowPattern(ISourcePattern pattern)
         {
             Send(pattern.RedLevel, pattern.GreenLevel, pattern.BlueLevel, pattern.Is8Bit, pattern.IsVideoLevel, pattern.CommandWindowSize);
-            response.LastPattern = pattern;
-            EventHandler handler = PatternRedrawRequest;
-            if (handler != null)
-                handler(this, EventArgs.Empty);
+            // Pattern windows redraw on the UI thread before this returns, so a reading that
+            // follows sees the pattern drawn.
+            SynchronizationContext ui = Bootstrapper.Instance == null ? null : Bootstrapper.Instance.UIContext;
+            SendOrPostCallback show = state =>
+            {
+                response.LastPattern = pattern;
+                EventHandler handler = PatternRedrawRequest;
+                if (handler != null)
+                    handler(this, EventArgs.Empty);
+            };
+            if (ui == null)
+                show(null);
+            else
+                ui.Send(show, null);
         }
 
         /// <summary>Shows the last pattern again.</summary>

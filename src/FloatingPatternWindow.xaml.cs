@@ -73,7 +73,7 @@ namespace CalUI
                     if (!updatingSizing)
                     {
                         updatingSizing = true;
-                        if (this.WindowState == WindowState.Maximized)
+                        if (this.WindowState == System.Windows.WindowState.Maximized)
                         {
                             // Removing the border first and then leaving and re-entering Maximized
                             // lets the window fill the whole screen, taskbar included.

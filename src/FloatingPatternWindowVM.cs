@@ -76,6 +76,11 @@ namespace CalUI
         private void UpdateSeletedItem(DependencyPropertyChangedEventArgs e)
         {
             ISourcePattern val = (e.NewValue as ISourcePattern);
+            // With no pattern (no source, or none shown yet) the kind stays as it was.
+            if (val == null)
+            {
+                return;
+            }
             // A null MetaCommand leads to default, where the null checks mean it ends as
             // SingleColor unless the pattern is an ANSI_Pattern.
             switch (val.MetaCommand)
@@ -129,7 +134,7 @@ namespace CalUI
 
         /// <summary>
         /// These members read the live context each time, so they reflect the current IO context
-        /// and source settings.
+        /// and source settings; without a source there is no ICC and no HDR signalling.
         /// </summary>
         public IOptions GamutOptions
         {
@@ -138,12 +143,12 @@ namespace CalUI
 
         public bool UseICC
         {
-            get { return theAppContext.GlobalHardware.SourceResponse.ICC_PatternsEnabled; }
+            get { return theAppContext.GlobalHardware.SourceResponse != null && theAppContext.GlobalHardware.SourceResponse.ICC_PatternsEnabled; }
         }
 
         public HDRMetadataModes MetadataMode
         {
-            get { return theAppContext.GlobalHardware.SourceResponse.HDRMetaDataMode; }
+            get { return theAppContext.GlobalHardware.SourceResponse == null ? HDRMetadataModes.None : theAppContext.GlobalHardware.SourceResponse.HDRMetaDataMode; }
         }
 
         #endregion

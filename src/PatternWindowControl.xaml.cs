@@ -31,7 +31,7 @@ namespace CalUI
 
         private ImagePattern imagePattern = new ImagePattern();
 
-        private BrightnessContrastPatternControl brightnessRampPattern = new BrightnessContrastPatternControl();
+        private BrightnessRampsControl brightnessRampPattern;
 
         private CCRA_ContrastControl cornerContrastPattern = new CCRA_ContrastControl();
 
@@ -97,7 +97,7 @@ namespace CalUI
         {
             if (e.PropertyName == "CurrentPattern")
             {
-                UpdatePattern();
+                Dispatcher.Invoke(UpdatePattern);
             }
         }
 
@@ -241,7 +241,8 @@ namespace CalUI
                     break;
 
                 case PatternWindowTypes.BrightnessRamps:
-                    this.CurrentPatternControl = brightnessRampPattern;
+                    // Made on first use: it draws through the application's display LUT.
+                    this.CurrentPatternControl = brightnessRampPattern ?? (brightnessRampPattern = new BrightnessRampsControl(CheckBoxProperty.WorkflowContext));
                     break;
 
                 case PatternWindowTypes.CornerContrast:

@@ -41,7 +41,8 @@ namespace CalUI
 		private void resizeTimer_Elapsed(object sender, ElapsedEventArgs e)
 		{
 			resizeTimer.Stop();
-			DrawBackgroundAsync();
+			// The draw reads the control's size, which only the UI thread may do.
+			Dispatcher.BeginInvoke(new System.Action(DrawBackgroundAsync));
 		}
 
         private void controlTop_SizeChanged(object sender, System.Windows.SizeChangedEventArgs e)
@@ -154,9 +155,9 @@ namespace CalUI
 
                     // Colours pass through the display correction table only when it is not
                     // identity. The three values are replaced in place.
-                    if (!appContext.CurrentIOContext.DisplayResponse.Pattern3DLUT.IsUnity)
+                    if (!DisplayLUT.IsUnity)
                     {
-                        appContext.CurrentIOContext.DisplayResponse.Pattern3DLUT.Interpolate_RGB_8Bit(ref redValue, ref grnValue, ref bluValue, false);                        
+                        DisplayLUT.Interpolate_RGB_8Bit(ref redValue, ref grnValue, ref bluValue, false);                        
                     }
 					
 					//For position i, j, set the color values RGB8 
@@ -272,9 +273,9 @@ namespace CalUI
 					var grnValue = GetColorValue(g, fSeg, minLum, lumRange, currentLum);
                     var bluValue = GetColorValue(b, fSeg, minLum, lumRange, currentLum);	
 
-                    if (!appContext.CurrentIOContext.DisplayResponse.Pattern3DLUT.IsUnity)
+                    if (!DisplayLUT.IsUnity)
                     {						
-						appContext.CurrentIOContext.DisplayResponse.Pattern3DLUT.Interpolate_RGB_8Bit(ref redValue, ref grnValue, ref bluValue, false);
+						DisplayLUT.Interpolate_RGB_8Bit(ref redValue, ref grnValue, ref bluValue, false);
                     }
 					
 					//For position i, j, set the color values RGB8 
@@ -336,9 +337,9 @@ namespace CalUI
 						bluValue = 0;
 					}
 
-					if (!appContext.CurrentIOContext.DisplayResponse.Pattern3DLUT.IsUnity)
+					if (!DisplayLUT.IsUnity)
 					{
-						appContext.CurrentIOContext.DisplayResponse.Pattern3DLUT.Interpolate_RGB_8Bit(ref redValue, ref grnValue, ref bluValue, false);
+						DisplayLUT.Interpolate_RGB_8Bit(ref redValue, ref grnValue, ref bluValue, false);
 					}
 
 					//For position i, j, set the color values RGB8 

@@ -14,7 +14,8 @@ namespace Cal.CalIO
         LUT,
         LUT3D,
         CMS_Pro_HDMI_Log_Directory,
-        AutoCal_Logs_Directory
+        AutoCal_Logs_Directory,
+        Patterns
     }
 
     /// <summary>

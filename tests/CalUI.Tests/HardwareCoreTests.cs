@@ -8,21 +8,16 @@ namespace CalUI.Tests
 {
     public class HardwareCoreTests
     {
-        private class Pattern : ISourcePattern
+        private class Pattern : SourcePattern
         {
             public Pattern(int red, int green, int blue)
             {
                 RedLevel = red;
                 GreenLevel = green;
                 BlueLevel = blue;
+                Is8Bit = true;
+                CommandWindowSize = 10;
             }
-
-            public int RedLevel { get; private set; }
-            public int GreenLevel { get; private set; }
-            public int BlueLevel { get; private set; }
-            public bool Is8Bit { get { return true; } }
-            public bool IsVideoLevel { get { return false; } }
-            public double CommandWindowSize { get { return 10; } }
         }
 
         private readonly ContextManager manager = new ContextManager();

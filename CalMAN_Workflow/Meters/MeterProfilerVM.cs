@@ -303,7 +303,7 @@ namespace CalMAN_Workflow
             {
                 for (int c = 0; c < 3; c++)
                 {
-                    source.Source.ShowPattern(new Primary(c));
+                    source.Source.ShowPattern(new SourcePattern { RedLevel = c == 0 ? 255 : 0, GreenLevel = c == 1 ? 255 : 0, BlueLevel = c == 2 ? 255 : 0, Is8Bit = true, CommandWindowSize = 10 });
                     Column(meter.Meter.Read(), into, c);
                     if (second != null)
                         Column(second.Meter.Read(), secondInto, c);
@@ -316,24 +316,6 @@ namespace CalMAN_Workflow
                 into[3 + c] = reading.Y;
                 into[6 + c] = reading.Z;
             }
-        }
-
-        /// <summary>A full-level red, green or blue window covering a tenth of the screen.</summary>
-        private class Primary : ISourcePattern
-        {
-            private readonly int channel;
-
-            public Primary(int channel)
-            {
-                this.channel = channel;
-            }
-
-            public int RedLevel { get { return channel == 0 ? 255 : 0; } }
-            public int GreenLevel { get { return channel == 1 ? 255 : 0; } }
-            public int BlueLevel { get { return channel == 2 ? 255 : 0; } }
-            public bool Is8Bit { get { return true; } }
-            public bool IsVideoLevel { get { return false; } }
-            public double CommandWindowSize { get { return 10; } }
         }
     }
 }

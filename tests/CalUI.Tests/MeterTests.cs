@@ -43,21 +43,6 @@ namespace CalUI.Tests
             }
         }
 
-        private class Patch : ISourcePattern
-        {
-            public Patch(int level)
-            {
-                RedLevel = GreenLevel = BlueLevel = level;
-            }
-
-            public int RedLevel { get; private set; }
-            public int GreenLevel { get; private set; }
-            public int BlueLevel { get; private set; }
-            public bool Is8Bit { get { return true; } }
-            public bool IsVideoLevel { get { return false; } }
-            public double CommandWindowSize { get { return 10; } }
-        }
-
         private readonly TestAppContext app = new TestAppContext();
         private readonly ContextManager manager;
         private readonly MeterHardwareResponse simulated;
@@ -87,7 +72,7 @@ namespace CalUI.Tests
 
         private double[] ReadWhite(MeterHardwareResponse meter)
         {
-            manager.SourceResponse.Source.ShowPattern(new Patch(255));
+            manager.SourceResponse.Source.ShowPattern(new SourcePattern { RedLevel = 255, GreenLevel = 255, BlueLevel = 255, Is8Bit = true, CommandWindowSize = 10 });
             MeasureDataPoint p = meter.Meter.Read();
             return new[] { p.X, p.Y, p.Z };
         }
@@ -129,7 +114,7 @@ namespace CalUI.Tests
         public void DarkCal_RemovesTheMetersZeroOffset()
         {
             var vm = new DarkCalVM(NewChildContext());
-            manager.SourceResponse.Source.ShowPattern(new Patch(0));
+            manager.SourceResponse.Source.ShowPattern(new SourcePattern { Is8Bit = true, CommandWindowSize = 10 });
             Thread.Sleep(100);
             double before = simulated.Meter.Read().X;
 

@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Xml.Serialization;
+using CalAppPlatform;
 using CalBinding;
 
 namespace CalMAN_Workflow
@@ -10,8 +12,21 @@ namespace CalMAN_Workflow
     /// property persisted with its element needs a parameterless constructor and public
     /// read/write members (the workflow file is XML-serialized).
     /// </summary>
-    public class PropertiesControlVM : SimpleDependencyObject
+    public partial class PropertiesControlVM : SimpleDependencyObject
     {
+        /// <summary>
+        /// Stores value in field and raises PropertyChanged when it differs.
+        /// </summary>
+        protected bool Set<T>(ref T field, T value, string propertyName)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value))
+            {
+                return false;
+            }
+            field = value;
+            OnPropertyChanged(propertyName);
+            return true;
+        }
     }
 
     /// <summary>
@@ -20,6 +35,7 @@ namespace CalMAN_Workflow
     public class TitleProperty : PropertiesControlVM
     {
         private string title;
+        private string titleID;
 
         public TitleProperty()
         {
@@ -39,6 +55,21 @@ namespace CalMAN_Workflow
                 {
                     title = value;
                     OnPropertyChanged("Title");
+                }
+            }
+        }
+
+        /// <summary>
+        /// A language-table key for the title; setting one makes the title its text.
+        /// </summary>
+        public string TitleID
+        {
+            get { return titleID; }
+            set
+            {
+                if (Set(ref titleID, value, "TitleID") && !string.IsNullOrEmpty(value))
+                {
+                    Title = Localizer.LOC(value);
                 }
             }
         }

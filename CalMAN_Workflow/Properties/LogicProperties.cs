@@ -1,0 +1,59 @@
+namespace CalMAN_Workflow
+{
+    /// <summary>
+    /// An action run in three steps: the pre-action, the action the logic picks, then the
+    /// post-action (each an action string, see AppActions).
+    /// </summary>
+    public partial class ActionLogicBaseProperty : PropertiesControlVM
+    {
+        private string preLogicAction;
+        private string postLogicAction;
+
+        public string PreLogicAction
+        {
+            get { return preLogicAction; }
+            set { Set(ref preLogicAction, value, "PreLogicAction"); }
+        }
+
+        public string PostLogicAction
+        {
+            get { return postLogicAction; }
+            set { Set(ref postLogicAction, value, "PostLogicAction"); }
+        }
+    }
+
+    /// <summary>
+    /// The action run when a layout is entered.
+    /// </summary>
+    public partial class PreActionProperty : ActionLogicBaseProperty
+    {
+    }
+
+    /// <summary>
+    /// The action run when a layout is left.
+    /// </summary>
+    public partial class PostActionProperty : ActionLogicBaseProperty
+    {
+    }
+
+    /// <summary>
+    /// A logic statement of an element, edited in the statement editor.
+    /// </summary>
+    public partial class BoolLogicProperty : PropertiesControlVM
+    {
+    }
+
+    /// <summary>
+    /// The pass/fail statement of a window.
+    /// </summary>
+    public partial class GenericBoolLogicProperty : BoolLogicProperty
+    {
+    }
+
+    /// <summary>
+    /// The statement that decides whether an element (e.g. a report page) is shown.
+    /// </summary>
+    public partial class VisibilityBoolLogicProperty : BoolLogicProperty
+    {
+    }
+}

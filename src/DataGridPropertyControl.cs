@@ -34,9 +34,7 @@ namespace CalUI
 					// Is not the last, then we invoke the ReOrder method and set the new indices (Dat Table Position Tracking)
 					int currentRowIndex = ((e.Source as Button).DataContext as DataTableRowState).RowIndex;
 					
-					// The bound row index is checked only against the row count before reordering
-					// with the next index.
-					if( currentRowIndex < vm.CurrentRowsAndPositions.Count )
+					if( currentRowIndex < vm.CurrentRowsAndPositions.Count - 1 )
 					{
 						vm.ReOrder( currentRowIndex, currentRowIndex + 1 );
 						// The filter and order are reapplied after each reorder so the shown list

@@ -195,7 +195,23 @@ namespace CalMAN_Workflow
         public bool Filtered
         {
             get { return filtered; }
-            set { Set(ref filtered, value, "Filtered"); }
+            set
+            {
+                if (Set(ref filtered, value, "Filtered"))
+                {
+                    OnPropertyChanged("Selected");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Whether the row is shown: the opposite of Filtered.
+        /// </summary>
+        [XmlIgnore]
+        public bool Selected
+        {
+            get { return !filtered; }
+            set { Filtered = !value; }
         }
     }
 }

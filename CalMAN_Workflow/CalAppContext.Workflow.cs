@@ -83,6 +83,25 @@ namespace CalMAN_Workflow
         }
 
         /// <summary>
+        /// Adds a new window of the given kind to the selected layout, in design mode only: at
+        /// the layout's top left, above the other windows, and made the active element. Null
+        /// when none is added.
+        /// </summary>
+        public ChildWindow AddChildWindow(ChildWindowTypes itemType)
+        {
+            Workflow workflow = CurrentWorkflow;
+            Layout layout = workflow == null || !workflow.IsInDesignMode || workflow.SelectedCategory == null ? null : workflow.SelectedCategory.SelectedLayout;
+            ChildWindow window = layout == null ? null : ChildWindow.Create(itemType);
+            if (window != null)
+            {
+                layout.ChildWindows.Add(window);
+                window.BringToFront();
+                window.SelectThisWindow();
+            }
+            return window;
+        }
+
+        /// <summary>
         /// Replaces the current workflow by a new one with one category and layout, after
         /// offering to save changes.
         /// </summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
 using System.Windows;
+using CalAppPlatform;
 using CalMAN_Workflow;
 using System.Windows.Controls;
 

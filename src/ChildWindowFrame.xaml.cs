@@ -657,9 +657,9 @@ namespace CalUI
             {
                 // For the right edge, the width simply becomes the cursor's x plus 5, measured
                 // from the frame's left edge.
-                if (_X == this.MinWidth)
+                if (_X < this.MinWidth)
                     WindowLogic.BaseProps.ChildWidth = this.MinWidth;
-                else if (_X == this.MaxWidth)
+                else if (_X > this.MaxWidth)
                     WindowLogic.BaseProps.ChildWidth = this.MaxWidth;
                 else
                     WindowLogic.BaseProps.ChildWidth = _X;
@@ -691,9 +691,9 @@ namespace CalUI
             if (this.WindowLogic != null)
             {
                 // For the bottom edge, the height becomes the cursor's y plus 3.
-                if (_Y == this.MinHeight)
+                if (_Y < this.MinHeight)
                     WindowLogic.BaseProps.ChildHeight = this.MinHeight;
-                else if (_Y == this.MaxHeight)
+                else if (_Y > this.MaxHeight)
                     WindowLogic.BaseProps.ChildHeight = this.MaxHeight;
                 else
                     WindowLogic.BaseProps.ChildHeight = _Y;

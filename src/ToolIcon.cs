@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using CalMAN_Workflow;
 
@@ -8,19 +9,16 @@ namespace CalUI
     {
         /// <summary>
         /// Registered with type ChildWindowTypes and default EndOfList, so values stored here are
-        /// that enum, not strings.
+        /// that enum, not strings. A button given an Action adds a window of that kind to the
+        /// current layout of the context it is bound to when clicked (in design mode).
         /// </summary>
         public static readonly DependencyProperty ActionProperty = DependencyProperty.RegisterAttached("Action",
-            typeof(ChildWindowTypes), typeof(ToolIcon), new FrameworkPropertyMetadata(ChildWindowTypes.EndOfList));
+            typeof(ChildWindowTypes), typeof(ToolIcon), new FrameworkPropertyMetadata(ChildWindowTypes.EndOfList, ActionChanged));
 
 
-        /// <summary>
-        /// Casts to string although the property holds ChildWindowTypes, so reading a set or
-        /// default value throws InvalidCastException.
-        /// </summary>
-        public static string GetAction(DependencyObject obj)
+        public static ChildWindowTypes GetAction(DependencyObject obj)
         {
-            return (string)obj.GetValue(ActionProperty);
+            return (ChildWindowTypes)obj.GetValue(ActionProperty);
         }
 
         public static void SetAction(DependencyObject obj, ChildWindowTypes value)
@@ -70,13 +68,29 @@ namespace CalUI
             return (Stretch)obj.GetValue(ImageStretchProperty);
         }
 
-        /// <summary>
-        /// The value parameter is ImageSource, not Stretch; SetValue checks the type at runtime, so
-        /// passing an image here throws ArgumentException.
-        /// </summary>
-        public static void SetImageStretch(DependencyObject obj, ImageSource value)
+        public static void SetImageStretch(DependencyObject obj, Stretch value)
         {
             obj.SetValue(ImageStretchProperty, value);
+        }
+
+        private static void ActionChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
+        {
+            var button = obj as ButtonBase;
+            if (button != null)
+            {
+                button.Click -= ToolIcon_Click;
+                button.Click += ToolIcon_Click;
+            }
+        }
+
+        private static void ToolIcon_Click(object sender, RoutedEventArgs e)
+        {
+            var button = (ButtonBase)sender;
+            var context = button.DataContext as CalAppContext;
+            if (context != null)
+            {
+                context.AddChildWindow(GetAction(button));
+            }
         }
     }
 }

@@ -1,6 +1,5 @@
 namespace CalUI
 {
-    using CalUI.Util;
     using CalAppPlatform;
     using CalMAN_Workflow;
     using Microsoft.Win32;
@@ -54,7 +53,7 @@ namespace CalUI
             {
                 string fileName;
                 System.Drawing.Image img;
-                if (Util.Util.TryLoadImageFromPath(curMenu.FileName, out fileName, out img))
+                if (Util.TryLoadImageFromPath(curMenu.FileName, out fileName, out img))
                 {
                     // A row button yields an existing image to replace in place, keeping its id
                     // and name.
@@ -101,7 +100,7 @@ namespace CalUI
         /// </summary>
         public new Forms.DialogResult ShowDialog()
         {
-            return base.ShowDialog().Convert_WPF_ShowDiaglog();
+            return Util.Convert_WPF_ShowDiaglog(base.ShowDialog());
         }
 
         private void ExportFileBrowseButton_Click(object sender, RoutedEventArgs e)

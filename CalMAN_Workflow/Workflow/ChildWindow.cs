@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -26,6 +27,7 @@ namespace CalMAN_Workflow
 
         public static readonly ChildWindow PropertyPanel = new ChildWindow();
 
+        private static readonly Lazy<Dictionary<ChildWindowTypes, Type>> windowClasses = new Lazy<Dictionary<ChildWindowTypes, Type>>(FindWindowClasses);
         private TitleProperty titleProp;
         private BaseChildWindowProperties baseProps;
         private ReadOnlyObservableCollection<PropertiesControlVM> propertyList;
@@ -135,6 +137,38 @@ namespace CalMAN_Workflow
         private CalAppContext MainAppContext
         {
             get { return WorkflowParent == null ? null : WorkflowParent.MainAppContext; }
+        }
+
+        /// <summary>
+        /// The ID of the workflow image the window shows, if any.
+        /// </summary>
+        internal virtual string ImageInUse
+        {
+            get { return null; }
+        }
+
+        /// <summary>
+        /// A new window of the given kind: an instance of the window class (of this assembly)
+        /// whose parameterless constructor makes that kind; null when there is none.
+        /// </summary>
+        public static ChildWindow Create(ChildWindowTypes itemType)
+        {
+            Type windowClass;
+            return windowClasses.Value.TryGetValue(itemType, out windowClass) ? (ChildWindow)Activator.CreateInstance(windowClass) : null;
+        }
+
+        private static Dictionary<ChildWindowTypes, Type> FindWindowClasses()
+        {
+            var classes = new Dictionary<ChildWindowTypes, Type>();
+            foreach (Type type in typeof(ChildWindow).Assembly.GetTypes().Where(t => t != typeof(ChildWindow) && !t.IsAbstract && typeof(ChildWindow).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null))
+            {
+                ChildWindowTypes kind = ((ChildWindow)Activator.CreateInstance(type)).ItemType;
+                if (!classes.ContainsKey(kind))
+                {
+                    classes[kind] = type;
+                }
+            }
+            return classes;
         }
 
         /// <summary>

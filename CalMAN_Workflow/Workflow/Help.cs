@@ -1,6 +1,11 @@
+using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.Windows.Forms;
 using System.Xml.Serialization;
+using CalAppPlatform;
 using CalBinding;
 
 namespace CalMAN_Workflow
@@ -121,6 +126,53 @@ namespace CalMAN_Workflow
         public ObservableCollection<HelpTopic> HelpTopics
         {
             get { return content.HelpTopics; }
+        }
+    }
+
+    /// <summary>
+    /// The program's help system: a folder of topic pages, "TopicID.htm" each.
+    /// </summary>
+    public class HelpSystem
+    {
+        public HelpSystem()
+        {
+            HelpFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Help");
+        }
+
+        public string HelpFolder { get; set; }
+
+        /// <summary>
+        /// Opens the page of a topic in the system's browser; the user is told when it is missing.
+        /// </summary>
+        public void OpenHelpTopic(string topicID)
+        {
+            string page = Path.Combine(HelpFolder, topicID + ".htm");
+            if (File.Exists(page))
+            {
+                Process.Start(page);
+            }
+            else
+            {
+                UI_IUserInteraction.ShowUserMessage(Localizer.LOC("HELP_TOPIC_MISSING").Replace("{0}", topicID), string.Empty, MessageBoxIcon.Information);
+            }
+        }
+
+        public void OpenHelpTopic(HelpTopicType topic)
+        {
+            OpenHelpTopic(topic.ToString());
+        }
+    }
+
+    public partial class CalAppContext
+    {
+        private static readonly HelpSystem roboHelp = new HelpSystem();
+
+        /// <summary>
+        /// The help system the help panel and settings pages open topics in.
+        /// </summary>
+        public static HelpSystem RoboHelp
+        {
+            get { return roboHelp; }
         }
     }
 }

@@ -1,5 +1,9 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using NLog;
+using NLog.Targets;
 
 namespace CalMAN_Workflow
 {
@@ -8,14 +12,39 @@ namespace CalMAN_Workflow
     /// </summary>
     public partial class ActionButtonWindow : ChildWindow
     {
+        private readonly ButtonVisualsDescription buttonVisuals;
+
         public ActionButtonWindow() : base(ChildWindowTypes.Button)
         {
+            buttonVisuals = new ButtonVisualsDescription(this, WorkflowImageTypes.Button);
         }
 
         /// <summary>
         /// The ';'-separated "Agent.Action(args)" commands the button runs.
         /// </summary>
         public string ActionString { get; set; }
+
+        /// <summary>
+        /// The button's picture.
+        /// </summary>
+        public ButtonVisualsDescription ButtonVisuals
+        {
+            get { return buttonVisuals; }
+        }
+
+        /// <summary>
+        /// The ID of the button's picture among the workflow's images (none: the default picture).
+        /// </summary>
+        public string ImageID
+        {
+            get { return buttonVisuals.ImageID; }
+            set { buttonVisuals.ImageID = value; }
+        }
+
+        internal override string ImageInUse
+        {
+            get { return ImageID; }
+        }
 
         /// <summary>
         /// Runs the button's commands against the data of its layout. In design mode a click
@@ -76,13 +105,72 @@ namespace CalMAN_Workflow
     /// </summary>
     public partial class ImageWindow : ChildWindow
     {
+        private readonly ButtonVisualsDescription imageVisuals;
+
         public ImageWindow() : base(ChildWindowTypes.Image)
         {
+            imageVisuals = new ButtonVisualsDescription(this, null);
         }
 
         /// <summary>
         /// The ID of the shown image among the workflow's images.
         /// </summary>
-        public string ImageID { get; set; }
+        public string ImageID
+        {
+            get { return imageVisuals.ImageID; }
+            set { imageVisuals.ImageID = value; }
+        }
+
+        /// <summary>
+        /// The shown image.
+        /// </summary>
+        public ButtonVisualsDescription ImageVisuals
+        {
+            get { return imageVisuals; }
+        }
+
+        internal override string ImageInUse
+        {
+            get { return ImageID; }
+        }
+    }
+
+    /// <summary>
+    /// A window showing the program's log.
+    /// </summary>
+    public partial class LoggingWindow : ChildWindow
+    {
+        public LoggingWindow() : base(ChildWindowTypes.Logging)
+        {
+        }
+
+        /// <summary>
+        /// The log as written so far (the file of the log's "file" target); empty when there is
+        /// none.
+        /// </summary>
+        public string LogText
+        {
+            get
+            {
+                var target = LogManager.Configuration == null ? null : LogManager.Configuration.FindTargetByName<FileTarget>("file");
+                string path = target == null ? null : target.FileName.Render(new LogEventInfo { TimeStamp = DateTime.Now });
+                if (path == null || !File.Exists(path))
+                {
+                    return string.Empty;
+                }
+                using (var reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                {
+                    return reader.ReadToEnd();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reads the log again.
+        /// </summary>
+        public void Refresh()
+        {
+            OnPropertyChanged("LogText");
+        }
     }
 }

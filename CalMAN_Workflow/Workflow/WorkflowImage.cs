@@ -1,9 +1,12 @@
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using System.Xml.Serialization;
+using CalAppPlatform;
 using CalBinding;
 
 namespace CalMAN_Workflow
@@ -98,15 +101,90 @@ namespace CalMAN_Workflow
     public static class WorkflowImageHelper
     {
         /// <summary>
-        /// Removes the images no image window of the workflow shows, keeping those of a fixed
-        /// role.
+        /// Removes the images no window of the workflow shows, keeping those of a fixed role.
         /// </summary>
         public static void TrimUnusedImages(WorkflowBase workflow)
         {
-            var used = new HashSet<string>(workflow.GetAllChildWindows().OfType<ImageWindow>().Select(w => w.ImageID).Concat(WorkflowImages.NamedIDs));
+            var used = new HashSet<string>(workflow.GetAllChildWindows().Select(w => w.ImageInUse).Concat(WorkflowImages.NamedIDs));
             foreach (WorkflowImage image in workflow.WorkflowImages.Where(i => !used.Contains(i.ID)).ToList())
             {
                 workflow.WorkflowImages.Remove(image);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The picture of a button or image window: one of its workflow's images, or, while none
+    /// is chosen, the built-in default picture (if any).
+    /// </summary>
+    public class ButtonVisualsDescription : SimpleDependencyObject
+    {
+        private readonly ChildWindow owner;
+        private readonly WorkflowImageTypes? defaultImage;
+        private string imageID;
+
+        internal ButtonVisualsDescription(ChildWindow owner, WorkflowImageTypes? defaultImage)
+        {
+            this.owner = owner;
+            this.defaultImage = defaultImage;
+            owner.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == "WorkflowParent")
+                {
+                    OnPropertyChanged("ImageData");
+                }
+            };
+        }
+
+        public string ImageID
+        {
+            get { return imageID; }
+            set
+            {
+                imageID = value;
+                OnPropertyChanged("ImageID");
+                OnPropertyChanged("ImageData");
+            }
+        }
+
+        /// <summary>
+        /// The picture file's bytes, or null when there is none.
+        /// </summary>
+        public byte[] ImageData
+        {
+            get
+            {
+                WorkflowBase workflow = owner.ContainingWorkflow;
+                WorkflowImage image = workflow == null || imageID == null ? null : workflow.WorkflowImages.FirstOrDefault(i => i.ID == imageID);
+                byte[] data = image == null ? null : image.CurrentImageData;
+                string name;
+                if (data == null && defaultImage.HasValue && UI_Provider.Provider != null)
+                {
+                    UI_Provider.Provider.GetDefaultImage(defaultImage.Value, out data, out name);
+                }
+                return data == null || data.Length == 0 ? null : data;
+            }
+        }
+
+        /// <summary>
+        /// Asks the user for a picture file, which joins the workflow's images (named after the
+        /// file) and becomes this picture.
+        /// </summary>
+        public void PromptNewImage()
+        {
+            WorkflowBase workflow = owner.ContainingWorkflow;
+            if (workflow == null)
+            {
+                return;
+            }
+            using (var dialog = new OpenFileDialog { Filter = Localizer.LOC("IMAGE_FILES") + "|*.png;*.jpg;*.jpeg;*.bmp;*.gif;*.tif;*.tiff" })
+            {
+                if (dialog.ShowDialog() == DialogResult.OK)
+                {
+                    var image = new WorkflowImage(Guid.NewGuid().ToString()) { Name = Path.GetFileNameWithoutExtension(dialog.FileName), CurrentImageData = File.ReadAllBytes(dialog.FileName) };
+                    workflow.WorkflowImages.Add(image);
+                    ImageID = image.ID;
+                }
             }
         }
     }

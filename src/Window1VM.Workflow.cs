@@ -1,0 +1,17 @@
+using System.Windows;
+using CalAppPlatform;
+using CalMAN_Workflow;
+
+namespace CalUI
+{
+    public partial class Window1VM
+    {
+        /// <summary>
+        /// Shows the program's log in a window of its own.
+        /// </summary>
+        partial void OpenLogging()
+        {
+            new Window { Title = Localizer.LOC("LOGGING"), Width = 700, Height = 500, Owner = Application.Current.MainWindow, Content = new Logging { DataContext = new LoggingWindow() } }.Show();
+        }
+    }
+}

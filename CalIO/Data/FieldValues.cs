@@ -125,12 +125,62 @@ namespace Cal.CalIO
             {
                 handler(this, new PropertyChangedEventArgs("ValueAsString"));
                 handler(this, new PropertyChangedEventArgs("ValueAsBool"));
+                handler(this, new PropertyChangedEventArgs("ValueObj"));
             }
         }
 
         public override string ToString()
         {
             return ValueAsString;
+        }
+    }
+
+    /// <summary>
+    /// A value picked from a list of items: the items and the picked value each live in an
+    /// object of their own, read and written through the given accessors.
+    /// </summary>
+    public class BoundMultiObjFieldValue : StringFieldValue, IFieldValueFromList
+    {
+        private readonly Func<object> read;
+        private readonly Action<object> write;
+
+        public BoundMultiObjFieldValue(IEnumerable items, Type itemType, Func<object> read, Action<object> write, INotifyPropertyChanged source)
+            : base(() => Convert.ToString(read()), value => write(value), DataFieldTypes.SelectionList, source)
+        {
+            ValueItemsSource = items;
+            ListItemType = itemType;
+            this.read = read;
+            this.write = write;
+        }
+
+        public IEnumerable ValueItemsSource { get; private set; }
+
+        public Type ListItemType { get; private set; }
+
+        public object ValueObj
+        {
+            get { return read(); }
+            set
+            {
+                write(value);
+                Refresh();
+            }
+        }
+
+        /// <summary>Empty: the items are shown and picked as they are.</summary>
+        public string DisplayMemberPath
+        {
+            get { return string.Empty; }
+        }
+
+        public string ValueMemberPath
+        {
+            get { return string.Empty; }
+        }
+
+        public object SourceListFilter
+        {
+            get { return null; }
         }
     }
 }

@@ -1,0 +1,118 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Cal.CalIO;
+using CalMAN_Workflow;
+using Xunit;
+
+namespace CalUI.Tests
+{
+    public class DataTests
+    {
+        private class Pattern : ISourcePattern
+        {
+            public Pattern(int level)
+            {
+                RedLevel = GreenLevel = BlueLevel = level;
+            }
+
+            public int RedLevel { get; private set; }
+            public int GreenLevel { get; private set; }
+            public int BlueLevel { get; private set; }
+            public bool Is8Bit { get { return true; } }
+            public bool IsVideoLevel { get { return false; } }
+            public double CommandWindowSize { get { return 10; } }
+        }
+
+        private readonly TestAppContext app = new TestAppContext();
+        private readonly DataHistory history;
+        private readonly List<MeasureDataPoint> readings = new List<MeasureDataPoint>();
+
+        /// <summary>A workflow whose first history holds a white and a grey reading of the simulated meter.</summary>
+        public DataTests()
+        {
+            app.StartNewWorkFlow("Data");
+            history = (DataHistory)app.CurrentWorkflow.LayoutCategories[0].Layouts[0].History[0];
+            ContextManager manager = app.TheContextManager;
+            manager.MeterResponse = manager.GetMetersUSB().Single();
+            SourceDeviceInfo info = DeviceDrivers.SupportedSources.Values.Single(s => s.Value == CalAppContext.SimulatedDeviceID);
+            manager.SourceResponse = manager.AddSource(new SourceInitObject(info.Key, 1, info));
+            foreach (int level in new[] { 255, 128 })
+            {
+                manager.SourceResponse.Source.ShowPattern(new Pattern(level));
+                MeasureDataPoint point = manager.MeterResponse.Meter.Read();
+                point.Label = "Level " + level;
+                history.calContext.AddMeasurement(RunType.NONE, point);
+                readings.Add(point);
+            }
+        }
+
+        [Fact]
+        public void ExportWritesTheMeasuredNumbersWithUserFields()
+        {
+            app.CurrentWorkflow.UserFieldSource.UserFields.Add(new StringUserField("Operator") { Value = "Ann" });
+            string path = Path.GetTempFileName();
+            var export = new DataExportToolVM(app, history) { ExportFormat = DataExportFormat.CSV };
+
+            Assert.True(export.DataSave(history, true, "File=" + path + ";Delimiter=SemiColon", "NONE", "Y,x", null));
+
+            string[] lines = File.ReadAllLines(path);
+            Assert.Equal(new[] { "Operator;Ann", "", "RunType;Label;Y;x" }, lines.Take(3));
+            Assert.Equal(readings.Select(p => "NONE;" + p.Label + ";" + p.Y.ToString(CultureInfo.InvariantCulture) + ";" + p.x.ToString(CultureInfo.InvariantCulture)), lines.Skip(3));
+            Assert.True(readings[0].Y > readings[1].Y);
+        }
+
+        [Fact]
+        public void ExportInColumnsTurnsEachRunTypeBlock()
+        {
+            string path = Path.GetTempFileName();
+            var export = new DataExportToolVM(app, history) { ExportOrientation = DataOrientations.COLUMNS };
+
+            Assert.True(export.DataSave(history, true, "File=" + path, "NONE", "Y", null));
+
+            Assert.Equal(new[] { "NONE", "Label,Level 255,Level 128", "Y," + string.Join(",", readings.Select(p => p.Y.ToString(CultureInfo.InvariantCulture))), "" }, File.ReadAllLines(path));
+            Assert.False(export.DataSave(history, true, "", "NONE", "Y", null));
+        }
+
+        [Fact]
+        public void FieldValueFollowsTheLastMeasurement()
+        {
+            IFieldValue luminance = history.calContext.GetPropertyValue("Y");
+            int changes = 0;
+            luminance.PropertyChanged += (s, e) => changes++;
+            Assert.Equal(MeasureDataPoint.Format(readings[1].Y), luminance.ValueAsString);
+
+            history.calContext.AddMeasurement(RunType.NONE, readings[0]);
+
+            Assert.Equal(MeasureDataPoint.Format(readings[0].Y), luminance.ValueAsString);
+            Assert.True(changes > 0);
+            Assert.True(luminance.ReadOnly);
+        }
+
+        [Fact]
+        public void UserFieldsRefuseValuesOfAnotherKindAndSaveWithTheWorkflow()
+        {
+            UserFieldSource fields = app.CurrentWorkflow.UserFieldSource;
+            var count = new NumericUserField("Count");
+            var list = new MultiValueUserField("Mode");
+            list.ValueOptions.Add("Cinema");
+            fields.UserFields.Add(count);
+            fields.UserFields.Add(list);
+
+            IFieldValue countValue = fields.GetPropertyValue("Count");
+            countValue.ValueAsString = "12.5";
+            countValue.ValueAsString = "twelve";
+            ((IFieldValueFromList)fields.GetPropertyValue("Mode")).ValueObj = "Cinema";
+
+            Assert.Equal("12.5", count.Value);
+            Assert.Equal(new[] { "Count", "Mode" }, fields.PropertyNames);
+            string path = Path.GetTempFileName();
+            WorkflowLoadSave.WriteWorkflow(app.CurrentWorkflow, path, WorkflowSaveRestoreTypes.XML_Workflow, false);
+            UserFieldSource loaded = WorkflowLoadSave.ReadWorkflow(path, WorkflowSaveRestoreTypes.XML_Workflow).UserFieldSource;
+            Assert.Equal(new[] { "12.5", "Cinema" }, loaded.UserFields.Select(f => f.Value));
+            Assert.Equal(new[] { "Cinema" }, ((MultiValueUserField)loaded.UserFields[1]).ValueOptions);
+            Assert.Equal(DataFieldTypes.SelectionList, loaded.GetPropertyValue("Mode").ValueType);
+        }
+    }
+}

@@ -1,7 +1,6 @@
 using Cal.CalIO;
 using SharpGL;
 using SharpGL.SceneGraph;
-using SharpGL.SceneGraph.Primitives;
 
 namespace CalUI
 {

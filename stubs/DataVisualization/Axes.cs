@@ -1,4 +1,4 @@
-// Stand-in for the WPF Toolkit charting library: axes (linear, logarithmic, category) and their parts.
+// Stand-in for the WPF Toolkit charting library: axes (linear, category) and their parts.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -641,7 +641,7 @@ namespace System.Windows.Controls.DataVisualization.Charting
         /// <summary>
         /// Sets the range shown.
         /// </summary>
-        internal void SetRange(double minimum, double maximum)
+        protected void SetRange(double minimum, double maximum)
         {
             SetValue(ActualMinimumKey, minimum);
             SetValue(ActualMaximumKey, maximum);
@@ -651,12 +651,12 @@ namespace System.Windows.Controls.DataVisualization.Charting
         /// Sets the range from the data's smallest and largest values (NaN when there are none) and
         /// Minimum/Maximum, and returns the tick values.
         /// </summary>
-        internal abstract IEnumerable<double> Fit(double dataMinimum, double dataMaximum);
+        protected abstract IEnumerable<double> Fit(double dataMinimum, double dataMaximum);
 
         /// <summary>
         /// Maps a value onto the linear scale along the axis.
         /// </summary>
-        internal virtual double Scale(double value)
+        protected virtual double Scale(double value)
         {
             return value;
         }
@@ -664,7 +664,7 @@ namespace System.Windows.Controls.DataVisualization.Charting
         /// <summary>
         /// Maps a point of the linear scale back to a value.
         /// </summary>
-        internal virtual double Unscale(double value)
+        protected virtual double Unscale(double value)
         {
             return value;
         }
@@ -672,7 +672,7 @@ namespace System.Windows.Controls.DataVisualization.Charting
         /// <summary>
         /// Gets whether the axis can show a value.
         /// </summary>
-        internal virtual bool CanPlot(double value)
+        protected virtual bool CanPlot(double value)
         {
             return true;
         }
@@ -701,7 +701,7 @@ namespace System.Windows.Controls.DataVisualization.Charting
         /// Without Minimum/Maximum the range is widened to whole steps; about six steps are chosen
         /// when no interval is set.
         /// </summary>
-        internal override IEnumerable<double> Fit(double dataMinimum, double dataMaximum)
+        protected override IEnumerable<double> Fit(double dataMinimum, double dataMaximum)
         {
             if (double.IsNaN(dataMinimum))
             {
@@ -747,55 +747,6 @@ namespace System.Windows.Controls.DataVisualization.Charting
             double magnitude = Math.Pow(10, Math.Floor(Math.Log10(rough)));
             double fraction = rough / magnitude;
             return (fraction < 1.5 ? 1 : fraction < 3 ? 2 : fraction < 7 ? 5 : 10) * magnitude;
-        }
-    }
-
-    /// <summary>
-    /// A numeric axis on a base-10 logarithmic scale with ticks at powers of ten.
-    /// </summary>
-    public class LogarithmicAxis : NumericAxis
-    {
-        /// <summary>
-        /// Without Minimum/Maximum the range is widened to whole decades; only positive values are shown.
-        /// </summary>
-        internal override IEnumerable<double> Fit(double dataMinimum, double dataMaximum)
-        {
-            if (double.IsNaN(dataMinimum))
-            {
-                dataMinimum = 1;
-                dataMaximum = 10;
-            }
-
-            double low = Minimum > 0 ? Minimum.Value : Math.Pow(10, Math.Floor(Math.Log10(dataMinimum)));
-            double high = Maximum > 0 ? Maximum.Value : Math.Pow(10, Math.Ceiling(Math.Log10(dataMaximum)));
-            if (!(high > low))
-            {
-                high = low * 10;
-            }
-
-            SetRange(low, high);
-            var ticks = new List<double>();
-            for (double power = Math.Ceiling(Math.Log10(low) - 1e-9); power <= Math.Log10(high) + 1e-9; power++)
-            {
-                ticks.Add(Math.Pow(10, power));
-            }
-
-            return ticks.Count > 0 ? ticks : new List<double> { low, high };
-        }
-
-        internal override double Scale(double value)
-        {
-            return Math.Log10(value);
-        }
-
-        internal override double Unscale(double value)
-        {
-            return Math.Pow(10, value);
-        }
-
-        internal override bool CanPlot(double value)
-        {
-            return value > 0;
         }
     }
 

@@ -1,0 +1,115 @@
+using System;
+using System.Linq;
+using Cal.CalIO;
+using CalMAN_Workflow;
+using Xunit;
+
+namespace CalUI.Tests
+{
+    public class ChartTests
+    {
+        private static MeasureDataPoint Point(int index, double X, double Y, double Z)
+        {
+            var point = new MeasureDataPoint { PatternIndex = index, WhiteY = 100 };
+            point.SetMeasured(X, Y, Z);
+            return point;
+        }
+
+        /// <summary>
+        /// Absolute XYZ (white Y = 100, D65) of a CIE L*a*b* colour.
+        /// </summary>
+        private static double[] FromLab(double L, double a, double b)
+        {
+            Func<double, double> inverse = t => t > 6.0 / 29 ? t * t * t : 3 * Math.Pow(6.0 / 29, 2) * (t - 4.0 / 29);
+            double fy = (L + 16) / 116;
+            return new[] { 95.047 * inverse(fy + a / 500), 100 * inverse(fy), 108.883 * inverse(fy - b / 200) };
+        }
+
+        [Fact]
+        public void LogAxisWidensDataToWholeDecadesUnlessBoundsAreSet()
+        {
+            double low, high;
+            Assert.Equal(new[] { 1.0, 10, 100, 1000 }, LogScale.Fit(3, 250, null, null, out low, out high));
+            Assert.Equal(1, low);
+            Assert.Equal(1000, high);
+
+            Assert.Equal(new[] { 10.0, 100, 1000 }, LogScale.Fit(3, 250, 5, 0, out low, out high));
+            Assert.Equal(5, low);
+            Assert.Equal(1000, high);
+        }
+
+        [Fact]
+        public void CameraOrbitsTheCentreAndLooksDownFromAbove()
+        {
+            Vector3 up;
+            var side = CameraFromPoint.UpdateCameraFromScrollers(new Point3D(1, 2, 3), new CameraOrientation { Yaw = 0, Pitch = 90, Zoom = 10 }, out up);
+            Assert.Equal(1, side.X, 9);
+            Assert.Equal(12, side.Y, 9);
+            Assert.Equal(3, side.Z, 9);
+            Assert.Equal(1, up.Z);
+
+            var top = CameraFromPoint.UpdateCameraFromScrollers(new Point3D(1, 2, 3), new CameraOrientation { Yaw = 90, Pitch = 0, Zoom = 10 }, out up);
+            Assert.Equal(new Point3D(1, 2, 13), top);
+            Assert.Equal(-1, up.X, 9);
+            Assert.Equal(0, up.Y, 9);
+        }
+
+        [Fact]
+        public void DeltaEsFollowTheirFormulas()
+        {
+            var same = new DeltaEs(new[] { 30.0, 40, 20 }, new[] { 30.0, 40, 20 }, 100);
+            Assert.Equal(0, same.dE2000);
+            Assert.Equal(0, same.dE_ICtCp_720);
+
+            // The first pair of Sharma's CIEDE2000 test data.
+            var sharma = new DeltaEs(FromLab(50, 2.6772, -79.7751), FromLab(50, 0, -82.7485), 100);
+            Assert.Equal(2.0425, sharma.dE2000, 3);
+            Assert.Equal(Math.Sqrt(2.6772 * 2.6772 + 2.9734 * 2.9734), sharma.dE76_Lab, 6);
+
+            // A pure lightness change counts in dE94_L only.
+            var lighter = new DeltaEs(FromLab(60, 10, 10), FromLab(50, 10, 10), 100);
+            Assert.Equal(0, lighter.dE94, 6);
+            Assert.Equal(10, lighter.dE94_L, 6);
+            Assert.Equal(3 * lighter.dE_ICtCp_240, lighter.dE_ICtCp_720, 9);
+        }
+
+        [Fact]
+        public void GamutPrimariesAddUpToItsWhite()
+        {
+            CalGamut gamut = CalGamut.GetD65();
+            double[] white = gamut.ToXYZ(1, 1, 1);
+            Assert.Equal(0.3127 / 0.3290, white[0], 9);
+            Assert.Equal(1, white[1], 9);
+            Assert.Equal(0.2126, gamut.ToXYZ(1, 0, 0)[1], 3);
+
+            Point3D whiteInChart = new GamutFrame(gamut).ToChartPoint(new double[] { 1, 1, 1 });
+            Assert.Equal(100, whiteInChart.Z, 6);
+        }
+
+        [Fact]
+        public void UniformityCellsTakeReadingsByPatternIndexAndCompareWithTheCentre()
+        {
+            var grid = new UniformityDataSet(3, 3);
+            grid.Load(new[] { Point(4, 95, 100, 109), Point(0, 90, 90, 100), Point(0, 76, 80, 87), Point(9, 1, 1, 1) });
+
+            Assert.Same(grid.Collections[4], grid.Center);
+            Assert.Equal(80, grid.Collections[0].LuminancePercent, 9);
+            Assert.True(grid.Collections[0].CenterDeltaEs.dE2000 > 0);
+            Assert.Null(grid.Collections[1].CenterDeltaEs);
+
+            grid.CurrentRow = 2;
+            grid.CurrentCol = 1;
+            Assert.True(grid.Collections[7].IsSelected);
+            Assert.False(grid.Collections[4].IsSelected);
+        }
+
+        [Fact]
+        public void AnsiContrastIsMeanWhiteOverMeanBlack()
+        {
+            var grid = new UniformityDataSet(4, 4);
+            Assert.Equal(0, grid.AnsiContrast);
+            grid.Load(Enumerable.Range(0, 16).Select(i => Point(i, 0, grid.Collections[i].IsWhite ? 100 + i : 0.5, 0)));
+            Assert.Equal(Enumerable.Range(0, 16).Where(i => grid.Collections[i].IsWhite).Average(i => 100.0 + i) / 0.5, grid.AnsiContrast, 9);
+        }
+    }
+}

@@ -74,6 +74,8 @@ namespace Cal.CalIO
         public bool SupportsGetEdid { get; set; }
         /// <summary>Default wait, in seconds, after a pattern change before reading.</summary>
         public double Delay { get; set; }
+        /// <summary>The network settings file the device reads; null when it has none.</summary>
+        public CalAppPlatform.SourceNetConfig NetConfig { get; set; }
     }
 
     /// <summary>
@@ -216,26 +218,16 @@ namespace Cal.CalIO
             return (SerialMeterManufacturer)MemberwiseClone();
         }
     }
+}
 
+namespace CalAppPlatform
+{
     /// <summary>
-    /// The licence entry of one source type.
+    /// What a network source's settings file names: the device and its default host name.
     /// </summary>
-    public class SourceLicense
+    public class SourceNetConfig
     {
-        public string Key { get; set; }
-        public bool Enabled { get; set; }
-    }
-
-    /// <summary>
-    /// Source licences by source ID.
-    /// </summary>
-    public class SourceLicenses
-    {
-        public SourceLicenses()
-        {
-            LicensedSources = new Dictionary<int, SourceLicense>();
-        }
-
-        public Dictionary<int, SourceLicense> LicensedSources { get; private set; }
+        public string DeviceName { get; set; }
+        public string FQDN { get; set; }
     }
 }

@@ -21,6 +21,10 @@ namespace Cal.CalIO
         public string Name { get; private set; }
         /// <summary>Other controls' values that enable or disable this one.</summary>
         public DisplayControlDependency[] Dependencies { get; set; }
+        /// <summary>The adjustment panel the control is shown in.</summary>
+        public DisplayControlGroup Group { get; set; }
+        /// <summary>The factory value.</summary>
+        public double Default { get; set; }
 
         public double Value
         {

@@ -49,4 +49,28 @@ namespace Cal.CalIO
         Monitor,
         Text
     }
+
+    /// <summary>
+    /// How a source or display is driven. Sources name Exe and COM, displays EasyRGB and Comm.
+    /// </summary>
+    public enum ConnectionMethod
+    {
+        IR,
+        Exe,
+        COM,
+        Socket,
+        EasyRGB,
+        Comm
+    }
+
+    /// <summary>
+    /// Which adjustment panel a display control belongs to.
+    /// </summary>
+    public enum DisplayControlGroup
+    {
+        DDC,
+        RGB,
+        CMS,
+        Hue
+    }
 }

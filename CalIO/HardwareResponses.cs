@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.ComponentModel;
 
 namespace Cal.CalIO
@@ -145,7 +146,9 @@ namespace Cal.CalIO
             XMLInit = init;
             DisplayName = init.DisplayInfo.Manufacture + " " + init.DisplayInfo.Model;
             MemoriesAvailable = new ObservableRangeCollection<MemorySetting>(init.MemoriesAvailable);
-            WallSegments = new ObservableCollection<DisplayWallSegment>();
+            int monitors = init.DisplayInfo.Setup.GridX * init.DisplayInfo.Setup.GridY;
+            MonitorIDs = new[] { DisplayWallSegment.NotSet }.Concat(Enumerable.Range(1, monitors).Select(i => new DisplayControlValue(i.ToString(), i))).ToArray();
+            WallSegments = new ObservableCollection<DisplayWallSegment>(Enumerable.Range(0, monitors).Select(i => new DisplayWallSegment()));
             Selected1DFormat = LutFormat.Text1D;
             SelectedCubeFormat = LutFormat.Cube;
         }
@@ -157,6 +160,8 @@ namespace Cal.CalIO
         public ObservableRangeCollection<MemorySetting> MemoriesAvailable { get; private set; }
         /// <summary>The displays of a video wall, each with its monitor ID.</summary>
         public ObservableCollection<DisplayWallSegment> WallSegments { get; private set; }
+        /// <summary>The IDs a wall segment can be given: NotSet, then 1 to the number of segments.</summary>
+        public DisplayControlValue[] MonitorIDs { get; private set; }
         public LutFormat Selected1DFormat { get; set; }
         public LutFormat SelectedCubeFormat { get; set; }
         /// <summary>Where a 1D calibration is written, without extension.</summary>

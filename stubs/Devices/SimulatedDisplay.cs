@@ -1,6 +1,6 @@
 // Simulated stand-in for a display with DDC-style controls: picture mode, backlight, brightness,
-// contrast, gamma, RGB gains and offsets, CMS saturation, eco, blue-only, name and a 1D LUT,
-// all acting on the simulated panel.
+// contrast, gamma, RGB gains and offsets, CMS saturation and hue, eco, blue-only, name and a 1D
+// LUT, all acting on the simulated panel.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -16,11 +16,11 @@ namespace Cal.SimulatedDevices
         private static readonly Dictionary<string, double[]> ranges = new Dictionary<string, double[]>
         {
             { "Backlight", new double[] { 0, 100 } }, { "Brightness", new double[] { 0, 100 } }, { "Contrast", new double[] { 0, 100 } },
-            { "Gain", new double[] { 0, 100 } }, { "Offset", new double[] { -50, 50 } }, { "Saturation", new double[] { 0, 60 } }
+            { "Gain", new double[] { 0, 100 } }, { "Offset", new double[] { -50, 50 } }, { "Saturation", new double[] { 0, 60 } }, { "Hue", new double[] { -30, 30 } }
         };
         private static readonly double[] gammas = { 2.0, 2.2, 2.4 };
 
-        public DisplayDeviceInfo Definition
+        public virtual DisplayDeviceInfo Definition
         {
             get
             {
@@ -38,7 +38,7 @@ namespace Cal.SimulatedDevices
 
         public string SerialNumber { get { return UnitSerial; } }
 
-        public bool Open(DisplayInitObject init)
+        public virtual bool Open(DisplayInitObject init)
         {
             return true;
         }
@@ -51,11 +51,23 @@ namespace Cal.SimulatedDevices
                 Ranged("Backlight"), Ranged("Brightness"), Ranged("Contrast"),
                 new EnumDisplayControl("Gamma", "Gamma", gammas.Select(g => new DisplayControlValue(g.ToString("0.0", CultureInfo.InvariantCulture), g)).ToArray())
             };
-            foreach (string setting in new[] { "Gain", "Offset", "Saturation" })
-                controls.AddRange(SimulatedPanel.Channels.Select(channel => Ranged(channel + setting)));
+            controls[1].Dependencies = new[] { new DisplayControlDependency { Key = "Eco", Value = 1, Enables = false } };
+            foreach (string setting in new[] { "Gain", "Offset", "Saturation", "Hue" })
+            {
+                DisplayControlGroup group = setting == "Saturation" ? DisplayControlGroup.CMS : setting == "Hue" ? DisplayControlGroup.Hue : DisplayControlGroup.RGB;
+                foreach (string channel in SimulatedPanel.Channels)
+                {
+                    RangedDisplayControl control = Ranged(channel + setting);
+                    control.Group = group;
+                    controls.Add(control);
+                }
+            }
             controls.Add(new BoolDisplayControl("Eco", "Eco Mode"));
             controls.Add(new ButtonDisplayControl("BlueOnly", "Blue Only", "Blue Only"));
             controls.Add(new TextDisplayControl("Name", "Display Name"));
+            Dictionary<string, double> defaults = SimulatedPanel.Defaults(SimulatedPanel.Modes[0]);
+            foreach (DynamicControl control in controls.Where(c => defaults.ContainsKey(c.Key)))
+                control.Default = defaults[control.Key];
             return controls;
         }
 

@@ -53,7 +53,7 @@ namespace Cal.SimulatedDevices
     /// <summary>
     /// The panel: picture modes (memories) of settings, a 1D LUT, and the signal-to-light model:
     /// 1D LUT, contrast and brightness, RGB gain and offset, gamma, CMS saturation of the Rec.709
-    /// primaries, backlight, eco and blue-only, window-size limiting, 1000:1 native contrast.
+    /// primaries, CMS hue (each primary turned toward its neighbour), backlight, eco and blue-only, window-size limiting, 1000:1 native contrast.
     /// </summary>
     internal class SimulatedPanel
     {
@@ -132,8 +132,10 @@ namespace Cal.SimulatedDevices
                     s = s * m[Channels[c] + "Gain"] / 100 + m[Channels[c] + "Offset"] / 500;
                     double light = c < 2 && m["BlueOnly"] == 1 ? 0 : peak * Math.Pow(Clamp(s), m["Gamma"]);
                     double saturation = m[Channels[c] + "Saturation"] / 50;
+                    double hue = m[Channels[c] + "Hue"] / 100;
+                    double[] primary = primaries[c].Select((v, k) => v * (1 - Math.Abs(hue)) + primaries[(c + (hue > 0 ? 1 : 2)) % 3][k] * Math.Abs(hue)).ToArray();
                     for (int k = 0; k < 3; k++)
-                        xyz[k] += light * (saturation * primaries[c][k] + (1 - saturation) * primaries[c][1] * white[k]);
+                        xyz[k] += light * (saturation * primary[k] + (1 - saturation) * primary[1] * white[k]);
                 }
                 return xyz;
             }
@@ -171,7 +173,7 @@ namespace Cal.SimulatedDevices
             chars.CopyTo(edid, offset + 5);
         }
 
-        private static Dictionary<string, double> Defaults(string mode)
+        internal static Dictionary<string, double> Defaults(string mode)
         {
             var settings = new Dictionary<string, double>
             {
@@ -183,6 +185,7 @@ namespace Cal.SimulatedDevices
                 settings[channel + "Gain"] = 100;
                 settings[channel + "Offset"] = 0;
                 settings[channel + "Saturation"] = 50;
+                settings[channel + "Hue"] = 0;
             }
             return settings;
         }

@@ -7,7 +7,7 @@ namespace Cal.SimulatedDevices
 {
     public class SimulatedSource : ISourceDriver
     {
-        public SourceDeviceInfo Definition
+        public virtual SourceDeviceInfo Definition
         {
             get
             {
@@ -23,7 +23,7 @@ namespace Cal.SimulatedDevices
 
         public double UpdateAvailable { get { return 0; } }
 
-        public bool Open(SourceInitObject init)
+        public virtual bool Open(SourceInitObject init)
         {
             return true;
         }

@@ -37,7 +37,7 @@ namespace CalUI.Tests
             SourceDeviceInfo sourceInfo = DeviceDrivers.SupportedSources.Values.Single(s => s.Value == 61);
             source = manager.AddSource(new SourceInitObject(sourceInfo.Key, 1, sourceInfo));
             manager.SourceResponse = source;
-            DisplayDeviceInfo displayInfo = DeviceDrivers.SupportedDisplays.Values.Single();
+            DisplayDeviceInfo displayInfo = DeviceDrivers.SupportedDisplays.Values.Single(d => d.Value == 61);
             display = manager.AddDisplay(new DisplayInitObject(displayInfo.Key, 1, displayInfo));
             display.InitDisplay();
             meter.Meter.Initialize(true, true);

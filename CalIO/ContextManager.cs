@@ -23,6 +23,7 @@ namespace Cal.CalIO
         private int ioInFlight;
         private volatile bool meterConnectCancelled;
         private volatile bool sourceConnectCancelled;
+        private volatile bool displayConnectCancelled;
 
         public event PropertyChangedEventHandler PropertyChanged;
         public event EventHandler<MeterIOEventArgs> StartMeterIO;
@@ -156,11 +157,14 @@ namespace Cal.CalIO
             sourceConnectCancelled = true;
         }
 
-        /// <summary>Connects a display. The response is kept until RemoveDisplay.</summary>
+        /// <summary>Connects a display. The response is kept until RemoveDisplay; null when the connect was cancelled.</summary>
         public DisplayHardwareResponse AddDisplay(DisplayInitObject init)
         {
+            displayConnectCancelled = false;
             var response = new DisplayHardwareResponse(init);
-            IDisplayDriver driver = Open(DeviceDrivers.Create<IDisplayDriver>(init.DisplayInfo.Value), d => d.Open(init), response, () => false);
+            IDisplayDriver driver = Open(DeviceDrivers.Create<IDisplayDriver>(init.DisplayInfo.Value), d => d.Open(init), response, () => displayConnectCancelled);
+            if (displayConnectCancelled)
+                return null;
             if (driver != null)
                 response.Display = new CalDisplay(this, response, driver);
             Add(displays, response, "ConnectedDisplayResponses");
@@ -177,6 +181,12 @@ namespace Cal.CalIO
         {
             if (Remove(displays, response, "ConnectedDisplayResponses", response != null && response.Display != null ? response.Display.Driver : null) && DisplayResponse == response)
                 DisplayResponse = ConnectedDisplayResponses.LastOrDefault();
+        }
+
+        /// <summary>Stops the display connect in progress.</summary>
+        public void CancelDisplayConnect()
+        {
+            displayConnectCancelled = true;
         }
 
         internal void MeterIO(MeterHardwareResponse response, Action action)

@@ -168,7 +168,7 @@ namespace Cal.CalIO
     }
 
     /// <summary>
-    /// While control Key has Value, the dependent control is enabled when Enables is true, disabled otherwise.
+    /// While control Key has Value the dependent control is enabled if Enables is true; otherwise if it is false.
     /// </summary>
     public class DisplayControlDependency
     {
@@ -185,12 +185,14 @@ namespace Cal.CalIO
         /// <summary>The ID of a segment that has none assigned.</summary>
         public static readonly DisplayControlValue NotSet = new DisplayControlValue("-", -1);
 
-        public DisplayWallSegment()
-        {
-            MonitorID = NotSet;
-        }
+        private DisplayControlValue _MonitorID = NotSet;
 
-        public DisplayControlValue MonitorID { get; set; }
+        /// <summary>The segment's monitor ID; NotSet when cleared.</summary>
+        public DisplayControlValue MonitorID
+        {
+            get { return _MonitorID; }
+            set { _MonitorID = value ?? NotSet; }
+        }
     }
 
     /// <summary>

@@ -27,6 +27,9 @@ namespace CalUI
         {
             Surveyor oldvar = e.OldValue as Surveyor;
             Surveyor newvar = e.NewValue as Surveyor;
+            // The surveyor fills its list on its own thread, under a lock on the list.
+            if (newvar != null)
+                System.Windows.Data.BindingOperations.EnableCollectionSynchronization(newvar.ClientsFound, newvar.ClientsFound);
         }
 
         void SearchForClients(object sender, RoutedEventArgs e)

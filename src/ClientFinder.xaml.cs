@@ -140,7 +140,7 @@ namespace CalUI
                 // response only on success.
                 if (response != null)
                 {
-                    if (response.Status == Cal.CalIO.HardwareConnectionStatus.SUCCESFULCONNECTION)
+                    if (response.Status == Cal.CalIO.HardwareConnectionStatus.Connected)
                     {
                         findSourceVM.SelectedDeviceInfo.CurrentHardwareResponse = response;
                     }
@@ -155,7 +155,7 @@ namespace CalUI
                 var response = findDisplayVM.ContextManager.AddDisplay(displayInit);
                 if (response != null)
                 {
-                    if (response.Status == Cal.CalIO.HardwareConnectionStatus.SUCCESFULCONNECTION)
+                    if (response.Status == Cal.CalIO.HardwareConnectionStatus.Connected)
                     {
                         findDisplayVM.SelectedDeviceInfo.CurrentHardwareResponse = response;
                     }

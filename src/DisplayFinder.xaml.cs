@@ -99,7 +99,7 @@ namespace CalUI
             SearchResult = displayVM.ContextManager.AddDisplay(displayInit);
             if (SearchResult != null)
             {
-                if (SearchResult.Status == HardwareConnectionStatus.OK)
+                if (SearchResult.Status == HardwareConnectionStatus.Connected)
                 {
                     displayVM.SelectedDeviceInfo.CurrentHardwareResponse = SearchResult;
                     displayVM.ContextManager.DisplayResponse = SearchResult;
@@ -279,7 +279,7 @@ namespace CalUI
                 {
                     if (!cancled)
                     {
-                        displayVM.ContextManager.CancelSourceConnect();
+                        displayVM.ContextManager.CancelDisplayConnect();
                         SearchingText.Text = Localizer.LOC("CANCELING");
                         cancled = true;
                     }

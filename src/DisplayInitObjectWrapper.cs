@@ -164,8 +164,8 @@ namespace CalUI
                 if (CurrentHardwareResponse == null)
                     return false;
 
-                // Any status other than NoConnection counts as connected, Unlicensed included.
-                return CurrentHardwareResponse.Status != HardwareConnectionStatus.NoConnection;
+                // Any status other than Disconnected counts as connected, Unlicensed included.
+                return CurrentHardwareResponse.Status != HardwareConnectionStatus.Disconnected;
             }
         }
 

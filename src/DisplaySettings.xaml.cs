@@ -1,5 +1,4 @@
 using System;
-using Cal.CalAppPlatform;
 using System.Windows;
 using System.Windows.Controls;
 using CalMAN_Workflow;

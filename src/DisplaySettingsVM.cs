@@ -151,11 +151,11 @@ namespace CalUI
 
         /// <summary>
         /// Selects the supported display the current response is based on, or the first supported
-        /// display when none matches; the list must not be empty.
+        /// display when there is none or none matches; the list must not be empty.
         /// </summary>
         protected void SelectCurrentHardware()
         {
-            DisplayInitObjectWrapper current = SupportedDisplays.FirstOrDefault(DisplayInitObjectWrapper =>
+            DisplayInitObjectWrapper current = SupportedDisplays.FirstOrDefault(DisplayInitObjectWrapper => HardwareTarget.DisplayResponse != null &&
                 HardwareTarget.DisplayResponse.BasedOnDeviceInfo(DisplayInitObjectWrapper.DisplayInitObject.DisplayInfo));
             if (current != null)
                 SelectedDeviceInfo = current;

@@ -1,13 +1,5 @@
-using Cal.CalImage;
 using Cal.CalIO;
-using Cal.CalIO.Meter;
-using Cal.CalIO.Source;
 using CalMAN_Workflow;
-using CalProcessCore;
-using CalRGCore.Wrappers;
-using Cal_DB_Interface;
-using ClientPlatform.CCL;
-using ClientPlatform.RestAPIv1.CalRGFrameworkAPI.DTO;
 using NLog;
 using System;
 using System.Collections.Generic;

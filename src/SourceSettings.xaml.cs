@@ -2,7 +2,6 @@ using System;
 using System.Windows.Controls;
 using System.Windows;
 
-using Cal.CalAppPlatform;
 using Cal.CalIO;
 using CalMAN_Workflow;
 

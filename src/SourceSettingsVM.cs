@@ -1,4 +1,3 @@
-using Cal.AppCommon;
 using Cal.CalIO;
 using CalAppPlatform;
 using System.Collections.Generic;
@@ -8,7 +7,7 @@ using System.Runtime.Serialization.Json;
 
 namespace CalUI
 {
-    public class SourceSettingsVM: CalMAN_Workflow.HardwareVMBase
+    public class SourceSettingsVM: HardwareVMBase
     {
         private SourceInitObjectWrapper _selectedDeviceInfo;
 

@@ -1,6 +1,5 @@
 using Cal.CalIO;
 using CalMAN_Workflow;
-using ClientPlatform;
 using System;
 using System.IO;
 using System.Windows;

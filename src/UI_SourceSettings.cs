@@ -16,7 +16,6 @@ namespace CalUI
 	using Microsoft.Win32;
 
 	using CalMAN_Workflow;
-	using ClientPlatform;
 
 	using CalAppPlatform;
 

@@ -244,9 +244,7 @@ namespace CalUI
             curDevice.CurrentHardwareResponse = null;
 
             MainAppContext.TheContextManager.RemoveSource(toRemove);
-            // Requires at least one source to remain connected after removal, since Last throws on
-            // an empty sequence.
-            MainAppContext.GlobalHardware.SourceResponse = MainAppContext.TheContextManager.ConnectedSourceResponses.Last();
+            MainAppContext.GlobalHardware.SourceResponse = MainAppContext.TheContextManager.ConnectedSourceResponses.LastOrDefault();
 
         }
 

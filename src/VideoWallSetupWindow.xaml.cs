@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using CalAppPlatform;
-using CalMAN;
 using CalUI;
 using System.CodeDom.Compiler;
 

@@ -1,11 +1,9 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Cal.Collections.ObjectModel;
 using CalAppPlatform;
 using CalMAN_Workflow;
 using SharpGL.SceneGraph;
-using Cal.SettingsManagerIO;
 
 namespace CalUI
 {

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Cal.Collections.ObjectModel;
 using CalAppPlatform;
 using CalMAN_Workflow;
-using Cal.SettingsManagerIO;
 using Microsoft.Win32;
 
 namespace CalUI

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using Cal.CalIO;
 using CalMAN_Workflow;
+using Orientation = System.Windows.Controls.Orientation;
 
 namespace CalUI
 {

@@ -59,9 +59,9 @@ namespace CalUI.Tests
 
         private ChildWindowBaseVM NewChildContext()
         {
-            var window = new LabelWindow();
+            var window = new HardwareSettingsWindow();
             app.CurrentWorkflow.LayoutCategories[0].Layouts[0].ChildWindows.Add(window);
-            return new ChildWindowBaseVM(window);
+            return window.childContextForVMS;
         }
 
         private MeterHardwareResponse ConnectSkewed()
@@ -111,9 +111,24 @@ namespace CalUI.Tests
         }
 
         [Fact]
+        public void HardwareSettingsWindow_KeepsItsPanelKindAndGivesPanelsItsLayoutsData()
+        {
+            var window = new HardwareSettingsWindow();
+            Layout layout = app.CurrentWorkflow.LayoutCategories[0].Layouts[0];
+            layout.ChildWindows.Add(window);
+            window.SubTypeProps.SelectedSubType = ChartSubType.LightControl;
+
+            var restored = (HardwareSettingsWindow)window.GetXMLData().Restore();
+
+            Assert.Equal(ChartSubType.LightControl, restored.SubTypeProps.SelectedSubType);
+            Assert.Contains(window.SubTypeProps, window.PropertyList);
+            Assert.Same(((DataHistory)layout.SelectedHistory).calContext, window.childContextForVMS.ChildCalContext);
+        }
+
+        [Fact]
         public void DarkCal_RemovesTheMetersZeroOffset()
         {
-            var vm = new DarkCalVM(NewChildContext());
+            var vm = new DarkCalVM(NewChildContext()) { contextscope = ContextScopes.Source };
             manager.SourceResponse.Source.ShowPattern(new SourcePattern { Is8Bit = true, CommandWindowSize = 10 });
             Thread.Sleep(100);
             double before = simulated.Meter.Read().X;

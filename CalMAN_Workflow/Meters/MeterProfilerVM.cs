@@ -121,13 +121,13 @@ namespace CalMAN_Workflow
             get { return TargetContext.MeterResponse == null ? null : TargetContext.MeterResponse.Meter; }
         }
 
-        /// <summary>Adds an uncorrected profile in the current one's mode and makes it current.</summary>
+        /// <summary>Adds an uncorrected profile (a copy of the default's matrix) in the current one's mode and makes it current.</summary>
         public void AddProfile()
         {
             CalMeter meter = TargetMeter;
             if (meter != null)
             {
-                var profile = new MeterProfile(Localizer.LOC("Profile") + " " + meter.Profiles.Count, CurrentProfile.ModeUsed, new[] { 1.0, 0, 0, 0, 1, 0, 0, 0, 1 });
+                var profile = new MeterProfile(Localizer.LOC("Profile") + " " + meter.Profiles.Count, CurrentProfile.ModeUsed, meter.Profiles[0].Matrix.ToArray());
                 meter.Profiles.Add(profile);
                 meter.SaveProfiles();
                 CurrentProfile = profile;

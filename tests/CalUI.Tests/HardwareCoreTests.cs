@@ -6,23 +6,19 @@ using Xunit;
 
 namespace CalUI.Tests
 {
+    [Collection("Simulated screen")]
     public class HardwareCoreTests
     {
-        private class Pattern : ISourcePattern
+        private class Pattern : SourcePattern
         {
             public Pattern(int red, int green, int blue)
             {
                 RedLevel = red;
                 GreenLevel = green;
                 BlueLevel = blue;
+                Is8Bit = true;
+                CommandWindowSize = 10;
             }
-
-            public int RedLevel { get; private set; }
-            public int GreenLevel { get; private set; }
-            public int BlueLevel { get; private set; }
-            public bool Is8Bit { get { return true; } }
-            public bool IsVideoLevel { get { return false; } }
-            public double CommandWindowSize { get { return 10; } }
         }
 
         private readonly ContextManager manager = new ContextManager();
@@ -37,7 +33,7 @@ namespace CalUI.Tests
             SourceDeviceInfo sourceInfo = DeviceDrivers.SupportedSources.Values.Single(s => s.Value == 61);
             source = manager.AddSource(new SourceInitObject(sourceInfo.Key, 1, sourceInfo));
             manager.SourceResponse = source;
-            DisplayDeviceInfo displayInfo = DeviceDrivers.SupportedDisplays.Values.Single();
+            DisplayDeviceInfo displayInfo = DeviceDrivers.SupportedDisplays.Values.Single(d => d.Value == 61);
             display = manager.AddDisplay(new DisplayInitObject(displayInfo.Key, 1, displayInfo));
             display.InitDisplay();
             meter.Meter.Initialize(true, true);

@@ -31,8 +31,15 @@ namespace Cal.CalIO
         public void ShowPattern(ISourcePattern pattern)
         {
             Send(pattern.RedLevel, pattern.GreenLevel, pattern.BlueLevel, pattern.Is8Bit, pattern.IsVideoLevel, pattern.CommandWindowSize);
-            // Pattern windows redraw on the UI thread before this returns, so a reading that
-            // follows sees the pattern drawn.
+            Shown(pattern);
+        }
+
+        /// <summary>
+        /// Records the pattern shown. Pattern windows redraw on the UI thread before this returns,
+        /// so a reading that follows sees the pattern drawn.
+        /// </summary>
+        private void Shown(ISourcePattern pattern)
+        {
             SynchronizationContext ui = Bootstrapper.Instance == null ? null : Bootstrapper.Instance.UIContext;
             SendOrPostCallback show = state =>
             {
@@ -50,7 +57,11 @@ namespace Cal.CalIO
         /// <summary>Shows the last pattern again.</summary>
         internal void Resync()
         {
-            if (response.LastPattern != null)
+            if (response.LastPattern == null)
+                return;
+            if (response.LastPattern.Command != null)
+                ShowSpecialtyPattern(response.LastPattern.Command, response.LastPattern.MetaCommand);
+            else
                 ShowPattern(response.LastPattern);
         }
 
@@ -60,6 +71,7 @@ namespace Cal.CalIO
             manager.SourceIO(response, () => shown = Driver.ShowSpecialtyPattern(command, key));
             if (!shown)
                 throw new InvalidOperationException(response.DisplayName + " has no pattern " + key);
+            Shown(new SourcePattern { Command = command, MetaCommand = key });
         }
 
         internal string GetEdid()

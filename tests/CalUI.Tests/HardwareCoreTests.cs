@@ -6,6 +6,7 @@ using Xunit;
 
 namespace CalUI.Tests
 {
+    [Collection("Simulated devices")]
     public class HardwareCoreTests
     {
         private class Pattern : SourcePattern

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.IO;
 using System.Linq;
 using Cal.CalIO;
 using CalAppPlatform;
@@ -9,6 +10,7 @@ using Xunit;
 
 namespace CalUI.Tests
 {
+    [Collection("Simulated devices")]
     public class PatternTests
     {
         private static Bitmap Solid(int width, int height, Color color)
@@ -136,6 +138,26 @@ namespace CalUI.Tests
             Assert.Equal(PatternWindowTypes.FieldControl, vm.PatternWindowType);
             Assert.Same(rgb, vm.CurrentPattern);
             Assert.Equal(HDRMetadataModes.None, vm.MetadataMode);
+        }
+        [Fact]
+        public void LayoutPatternWindowFollowsTheSourceAndKeepsItsOptions()
+        {
+            var app = new TestAppContext();
+            app.StartNewWorkFlow("Calibration");
+            ContextManager manager = app.TheContextManager;
+            SourceDeviceInfo info = DeviceDrivers.SupportedSources.Values.Single(s => s.Value == 61);
+            manager.SourceResponse = manager.AddSource(new SourceInitObject(info.Key, 1, info));
+            var window = new PatternWindow();
+            window.ExpandLevelsProp.IsRequested = true;
+            app.CurrentWorkflow.LayoutCategories[0].Layouts[0].ChildWindows.Add(window);
+
+            manager.SourceResponse.Source.ShowPattern(new SourcePattern { MetaCommand = "GRADIENT" });
+            Assert.Equal(PatternWindowTypes.GrayscaleRamps, window.PatternWindowType);
+            string path = Path.GetTempFileName();
+            WorkflowLoadSave.WriteWorkflow(app.CurrentWorkflow, path, WorkflowSaveRestoreTypes.Full, true);
+            var loaded = (PatternWindow)WorkflowLoadSave.ReadWorkflow(path, WorkflowSaveRestoreTypes.Full).LayoutCategories[0].Layouts[0].ChildWindows.Single();
+            Assert.True(loaded.ExpandLevelsProp.EffectiveCheck);
+            Assert.True(loaded.IsForCalibration.EffectiveCheck);
         }
     }
 }

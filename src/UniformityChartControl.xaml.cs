@@ -24,13 +24,13 @@ namespace CalUI
         /// <summary>
         /// Method used to handle changes in the value of the cell-cube selection in a grid.
         /// </summary>
-        /// <param name="sender">The UniformityGridUnitControl which determines which row and column was changed.</param>
-        /// <param name="e">The routed event arguments are unused.</param>
+        /// <param name="sender">The element the handler is attached to.</param>
+        /// <param name="e">Its OriginalSource is the UniformityGridUnitControl clicked.</param>
         private void UniformityGridUnitControl_SelectSegment(object sender, RoutedEventArgs e)
         {
-            // The sender's data context supplies the column and row of the clicked cell, and a
-            // sender without a collection is ignored.
-            UniformityCollection ucCaller = (sender as UserControl)?.DataContext as UniformityCollection;
+            // The clicked cell's data context supplies its column and row, and a cell without a
+            // collection is ignored.
+            UniformityCollection ucCaller = (e.OriginalSource as UserControl)?.DataContext as UniformityCollection;
             UniformityWindow uwSelf = this.DataContext as UniformityWindow;
 
             if (ucCaller != null && uwSelf != null)

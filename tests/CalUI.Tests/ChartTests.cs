@@ -104,6 +104,22 @@ namespace CalUI.Tests
         }
 
         [Fact]
+        public void UniformityWindowFollowsTheDataOfItsLayout()
+        {
+            var app = new TestAppContext();
+            app.StartNewWorkFlow("Calibration");
+            Layout layout = app.CurrentWorkflow.LayoutCategories[0].Layouts[0];
+            var window = new UniformityWindow();
+            layout.ChildWindows.Add(window);
+            ((DataHistory)layout.SelectedHistory).calContext.AddMeasurement(RunType.NONE, Point(4, 95, 100, 109));
+            Assert.Equal(100, window.DataSet.Center.Luminance);
+
+            window.TotalCols = 5;
+            Assert.Equal(0, window.DataSet.Center.Luminance);
+            Assert.Equal(100, window.DataSet.Collections[4].Luminance);
+        }
+
+        [Fact]
         public void AnsiContrastIsMeanWhiteOverMeanBlack()
         {
             var grid = new UniformityDataSet(4, 4);

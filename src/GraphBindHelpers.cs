@@ -12,7 +12,6 @@ using System.Globalization;
 
 using CalMAN_Workflow;
 using Cal.CalIO;
-using CalUtility;
 
 namespace CalUI
 {

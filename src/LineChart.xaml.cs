@@ -11,7 +11,6 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using Cal.CalIO;
 using CalAppPlatform;
-using CalIO;
 using CalMAN_Workflow;
 using LineSeries = System.Windows.Controls.DataVisualization.Charting.Compatible.LineSeries;
 using ScatterSeries = System.Windows.Controls.DataVisualization.Charting.Compatible.ScatterSeries;
@@ -1154,7 +1153,7 @@ namespace CalUI
             // A point that is not under MainChart is taken to belong to SecondChart.
             Chart chart = root.IsDescendantOf(this.MainChart) ? this.MainChart : this.SecondChart;
 
-            for (int i = 0; i < this.MainChart.Series.Count; i++)
+            for (int i = 0; i < chart.Series.Count; i++)
             {
 
                 // Only the first series that contains this point and carries a SeriesBindingInfo
@@ -1264,14 +1263,15 @@ namespace CalUI
                 throw new ArgumentNullException("e can not be null");
             }
 
+            // SetAxes adds the x axis first and the y axis second.
             var yHit = e.GetPosition(parent).Y;
-            var yAxis = (IRangeAxis)this.MainChart.ActualAxes[0];
+            var yAxis = (IRangeAxis)this.MainChart.ActualAxes[1];
             // The axis value is read from the bottom, so the pixel offset is the height of the
             // parent minus the mouse Y.
             yAxisHit = yAxis.GetValueAtPosition(new UnitValue(parent.ActualHeight - yHit, Unit.Pixels));
 
             var xHit = e.GetPosition(parent).X;
-            var xAxis = (IRangeAxis)this.MainChart.ActualAxes[1];
+            var xAxis = (IRangeAxis)this.MainChart.ActualAxes[0];
             // The X pixel is used as it is, since this axis measures from the left edge.
             xAxisHit = xAxis.GetValueAtPosition(new UnitValue(xHit, Unit.Pixels));
         }

@@ -15,12 +15,12 @@ namespace CalUI
         #region converters
 
         /// <summary>
-        /// Returns gray unless the value is an ISeriesColorBindInfo whose line brush is solid.
+        /// Returns gray unless the value is an ISeriesColorInfo whose line brush is solid.
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             Brush brush = new SolidColorBrush(Colors.Gray);
-            ISeriesColorBindInfo sbinfo = value as ISeriesColorBindInfo;
+            ISeriesColorInfo sbinfo = value as ISeriesColorInfo;
 
             if (sbinfo != null)
             {

@@ -12,6 +12,7 @@ using System.Windows.Shapes;
 using System.Windows.Media;
 using Cal.CalIO;
 using System.Xml.Serialization;
+using LineSeries = System.Windows.Controls.DataVisualization.Charting.LineSeries;
 
 namespace CalUI
 {

@@ -15,11 +15,29 @@ namespace CalMAN_Workflow
     {
         private readonly ChildWindowBaseVM childContext;
         private readonly List<INotifyPropertyChanged> followed = new List<INotifyPropertyChanged>();
+        private DataSourceProperty dataSourceProp = new DataSourceProperty();
 
         protected ChartWindowBase(ChildWindowTypes itemType) : base(itemType)
         {
             childContext = new ChildWindowBaseVM(this);
             childContext.PropertyChanged += (sender, e) => UpdateContexts();
+            dataSourceProp.Locations.CollectionChanged += Locations_CollectionChanged;
+        }
+
+        /// <summary>
+        /// The histories whose data the window shows; with none chosen, the window shows the data
+        /// of the selected history of its layout.
+        /// </summary>
+        public DataSourceProperty DataSourceProp
+        {
+            get { return dataSourceProp; }
+            set
+            {
+                dataSourceProp.Locations.CollectionChanged -= Locations_CollectionChanged;
+                dataSourceProp = value ?? new DataSourceProperty();
+                dataSourceProp.Locations.CollectionChanged += Locations_CollectionChanged;
+                UpdateContexts();
+            }
         }
 
         /// <summary>
@@ -67,9 +85,20 @@ namespace CalMAN_Workflow
             OnDatasetChanged();
         }
 
+        protected override IEnumerable<PropertiesControlVM> GetProperties()
+        {
+            return base.GetProperties().Concat(new[] { DataSourceProp });
+        }
+
         private IEnumerable<IContextInfo> SelectContexts()
         {
-            return new[] { childContext.ChildCalContext };
+            var workflow = ContainingWorkflow as Workflow;
+            return DataSourceProp.Locations.Count > 0 && workflow != null ? DataSourceProp.GetContexts(workflow) : new[] { childContext.ChildCalContext };
+        }
+
+        private void Locations_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        {
+            UpdateContexts();
         }
 
         private void Context_PropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -1,4 +1,6 @@
 using System;
+using System.Drawing;
+using System.IO;
 using System.Linq;
 using Cal.CalIO;
 using CalMAN_Workflow;
@@ -117,6 +119,83 @@ namespace CalUI.Tests
             window.TotalCols = 5;
             Assert.Equal(0, window.DataSet.Center.Luminance);
             Assert.Equal(100, window.DataSet.Collections[4].Luminance);
+        }
+
+        [Fact]
+        public void LineChartSeriesFollowTheDataAndStyleOfTheirWindow()
+        {
+            var app = new TestAppContext();
+            app.StartNewWorkFlow("Calibration");
+            Layout layout = app.CurrentWorkflow.LayoutCategories[0].Layouts[0];
+            var scatter = new ScatterChartWindow();
+            var line = new LineChartWindow();
+            layout.ChildWindows.Add(scatter);
+            layout.ChildWindows.Add(line);
+            IBarLineColumnVM vm = scatter.LineChartVM;
+            SeriesBindingInfo target = vm.TargetBindings.Single(), measured = vm.MeasuredBindings.Single();
+            Assert.Same(((DataHistory)layout.SelectedHistory).calContext, measured.DataBinding.Source);
+            Assert.Equal("CurrentDataset.Measurements", measured.DataBinding.Path);
+            Assert.Equal(new[] { "x", "y", "Target_x", "Target_y" }, new[] { measured.IndependentPath, measured.DependentPath, target.IndependentPath, target.DependentPath });
+            Assert.Equal(ChartStyle.PointPlot, measured.SeriesDisplayType);
+            Assert.Equal(new[] { "PatternIndex", "Target_Y" }, new[] { line.LineChartVM.TargetBindings[0].IndependentPath, line.LineChartVM.TargetBindings[0].DependentPath });
+
+            MeasureDataPoint point = Point(0, 40, 20, 5);
+            Assert.Equal(point.PC_Color, ((SolidBrushInfo)measured.SeriesColorInfo.GetBrush(point, ChartStyle.PointPlot)).Color);
+            Assert.Equal(Color.Gray.ToArgb(), ((SolidBrushInfo)target.SeriesColorInfo.GetBrush(null, ChartStyle.Lines)).Color.ToArgb());
+
+            scatter.ChartStyleProp.SelectedStyle = ChartStyle.Line;
+            Assert.Equal(ChartStyle.Line, vm.MeasuredBindings.Single().SeriesDisplayType);
+            bool cleared = false;
+            vm.ClearAllOldSeriesRequest += (sender, e) => cleared = true;
+            scatter.OrientationProp.SelectedOrientation = Orientation.Horizontal;
+            Assert.True(cleared);
+            Assert.True(vm.IsHorizontal);
+        }
+
+        [Fact]
+        public void ChartWindowsKeepTheirSettingsWhenSavedAndRestored()
+        {
+            var uniformity = (UniformityWindow)new UniformityWindow { TotalRows = 5, TotalCols = 4 }.GetXMLData().Restore();
+            Assert.Equal(20, uniformity.DataSet.Collections.Count);
+            Assert.Equal(16, ((ANSIWindow)new ANSIWindow().GetXMLData().Restore()).DataSet.Collections.Count);
+
+            var cie3D = new CIE_3D_Window { OutlineType = GamutOutlineTypes.TriangleMesh };
+            cie3D.Camera.Yaw = 10;
+            cie3D = (CIE_3D_Window)cie3D.GetXMLData().Restore();
+            Assert.Equal(10, cie3D.Camera.Yaw);
+            Assert.Equal(GamutOutlineTypes.TriangleMesh, cie3D.OutlineType);
+
+            var bar = new BarChartWindow();
+            bar.ChartStyleProp.SelectedStyle = ChartStyle.BarPlot;
+            bar.AxisProp.Y.Max = 120;
+            bar.TrendLines.Add(new TrendLineInfo { TrendValue = 100, TrendArgb = Color.Red.ToArgb() });
+            bar = (BarChartWindow)bar.GetXMLData().Restore();
+            Assert.Equal(ChartStyle.BarPlot, bar.ChartStyleProp.SelectedStyle);
+            Assert.Equal(120, bar.AxisProp.Y.Max);
+            Assert.Equal(Color.Red.ToArgb(), bar.TrendLines.Single().TrendColor.ToArgb());
+            Assert.Equal(0.9, ((CIE_ChartWindow)new CIE_ChartWindow().GetXMLData().Restore()).AxisProp.Y.Max);
+            Assert.Equal("nm", ((SpectrumWindow)new SpectrumWindow().GetXMLData().Restore()).AxisProp.X.AxisTitle);
+        }
+
+        [Fact]
+        public void SpectrumTargetIsTheReferenceWhiteSpectrum()
+        {
+            var spd = (System.Collections.Generic.IEnumerable<SpectralPoint>)new SpectrumWindow().CurrentChartVM.TargetBindings.Single().DataBinding.Source;
+            Assert.Equal(100, spd.Single(p => p.Wavelength == 560).Power);
+            Assert.Equal(780, spd.Last().Wavelength);
+        }
+
+        [Fact]
+        public void ChartDefinitionsReadFromTheirFileAndAFaultyFileIsNamed()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "<ArrayOfChartPropertiesDefinition><ChartPropertiesDefinition IconImage=\"line.png\" EngUS=\"Line\" HelpDoc=\"line.htm\" /></ArrayOfChartPropertiesDefinition>");
+            ChartPropertiesDefinition definition = ChartPropertiesDefinition.ReadInXML(file).Single();
+            Assert.Equal(new[] { "line.png", "Line", "line.htm" }, new[] { definition.iconimage, definition.engus, definition.helpdoc });
+
+            File.WriteAllText(file, "<ArrayOfChartPropertiesDefinition>");
+            Assert.Equal(file, Assert.Throws<Exception>(() => ChartPropertiesDefinition.ReadInXML(file)).Message);
+            File.Delete(file);
         }
 
         [Fact]

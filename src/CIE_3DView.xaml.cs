@@ -20,8 +20,9 @@ namespace CalUI
     public partial class CIE_3D : UserControl, INotifyPropertyChanged
     {
         /// <summary>
-        /// Both series bind their ItemsSource to TargetData, then the zoom range, bindings and
-        /// gamut are set up for the default Lab configuration.
+        /// The target series binds its ItemsSource to TargetData and the measured series to
+        /// MeasuredData, then the zoom range, bindings and gamut are set up for the default Lab
+        /// configuration.
         /// </summary>
         public CIE_3D()
         {
@@ -29,7 +30,7 @@ namespace CalUI
             //bind up to the target data
             System.Windows.Data.BindingOperations.SetBinding(TargetSeries, _3D_Series.ItemsSourceProperty, new Binding("TargetData") { Source = this });
             //bind up to the Measured data
-            System.Windows.Data.BindingOperations.SetBinding(MeasuredSeries, _3D_Series.ItemsSourceProperty, new Binding("TargetData") { Source = this });
+            System.Windows.Data.BindingOperations.SetBinding(MeasuredSeries, _3D_Series.ItemsSourceProperty, new Binding("MeasuredData") { Source = this });
             //setup the initial gamut
             ResetCIE_Type();
         }
@@ -147,6 +148,13 @@ namespace CalUI
             SetupGamut();
         }
 
+        public static DependencyProperty MeasuredDataProperty = Register("MeasuredData", typeof(IEnumerable<MeasureDataPoint>), typeof(CIE_3D));
+        public IEnumerable<MeasureDataPoint> MeasuredData
+        {
+            get { return (IEnumerable<MeasureDataPoint>)GetValue(MeasuredDataProperty); }
+            set { SetValue(MeasuredDataProperty, value); }
+        }
+
         public static DependencyProperty GamutOutlineTypeProperty = Register("GamutOutlineType", typeof(GamutOutlineTypes), typeof(CIE_3D), new PropertyMetadata(new PropertyChangedCallback(UpdateGamut)));
         public GamutOutlineTypes GamutOutlineType
         {
@@ -161,7 +169,7 @@ namespace CalUI
             set { SetValue(GamutOutlineComplexityProperty, value); }
         }
 
-        public static readonly DependencyProperty ThreeD_AxisPropInfoProperty = Register(nameof(ThreeD_AxisPropInfo), typeof(I3D_PropProvider), typeof(CIE_3D));
+        public static readonly DependencyProperty ThreeD_AxisPropInfoProperty = Register(nameof(ThreeD_AxisPropInfo), typeof(I3D_PropProvider), typeof(CIE_3D), new PropertyMetadata((d, e) => ((CIE_3D)d).Reset_XYZ_Bindings()));
         public I3D_PropProvider ThreeD_AxisPropInfo
         {
             get { return (I3D_PropProvider)GetValue(ThreeD_AxisPropInfoProperty); }

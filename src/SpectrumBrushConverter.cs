@@ -78,7 +78,7 @@ namespace CalUI
             double minimum = 360.0;
             double maximum = 830.0;
 
-            if ((values == null) && (values.Length == 2))
+            if ((values != null) && (values.Length >= 2))
             {
                 try
                 {
@@ -224,7 +224,7 @@ namespace CalUI
             double minimum = 360.0;
             double maximum = 830.0;
 
-            if ((values == null) && (values.Length == 2))
+            if ((values != null) && (values.Length >= 2))
             {
                 try
                 {

@@ -302,6 +302,17 @@ namespace CalMAN_Workflow
     }
 
     /// <summary>
+    /// A correlation chart: each point's measured luminance against its target, over the line
+    /// the targets make against themselves.
+    /// </summary>
+    public partial class CorrelationChartWindow : BaseLineChartWindow
+    {
+        public CorrelationChartWindow() : base(ChildWindowTypes.CorrelationChart, "Target_Y", "Y", AxisType.Linear, ChartStyle.PointPlot, ChartStyle.Line)
+        {
+        }
+    }
+
+    /// <summary>
     /// A CIE 1931 xy chart: the points' chromaticity over the diagram's range.
     /// </summary>
     public partial class CIE_ChartWindow : ScatterChartWindow

@@ -138,6 +138,9 @@ namespace CalUI.Tests
             Assert.Equal(new[] { "x", "y", "Target_x", "Target_y" }, new[] { measured.IndependentPath, measured.DependentPath, target.IndependentPath, target.DependentPath });
             Assert.Equal(ChartStyle.PointPlot, measured.SeriesDisplayType);
             Assert.Equal(new[] { "PatternIndex", "Target_Y" }, new[] { line.LineChartVM.TargetBindings[0].IndependentPath, line.LineChartVM.TargetBindings[0].DependentPath });
+            var correlation = new CorrelationChartWindow();
+            layout.ChildWindows.Add(correlation);
+            Assert.Equal(new[] { "Target_Y", "Target_Y", "Target_Y", "Y" }, new[] { correlation.LineChartVM.TargetBindings[0], correlation.LineChartVM.MeasuredBindings[0] }.SelectMany(b => new[] { b.IndependentPath, b.DependentPath }));
 
             MeasureDataPoint point = Point(0, 40, 20, 5);
             Assert.Equal(point.PC_Color, ((SolidBrushInfo)measured.SeriesColorInfo.GetBrush(point, ChartStyle.PointPlot)).Color);

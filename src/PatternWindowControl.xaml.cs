@@ -97,7 +97,7 @@ namespace CalUI
         {
             if (e.PropertyName == "CurrentPattern")
             {
-                Dispatcher.Invoke(UpdatePattern);
+                UpdatePattern();
             }
         }
 

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace CalUI.Tests
 {
-    [Collection("Simulated screen")]
+    [Collection("Simulated devices")]
     public class DataTests
     {
         private class Pattern : SourcePattern

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace CalUI.Tests
 {
-    [Collection("Simulated screen")]
+    [Collection("Simulated devices")]
     public class HardwareCoreTests
     {
         private class Pattern : SourcePattern

@@ -10,6 +10,7 @@ using Xunit;
 
 namespace CalUI.Tests
 {
+    [Collection("Simulated devices")]
     public class StartTests
     {
         private class RecordingInteraction : IUserInteraction

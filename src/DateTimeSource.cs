@@ -50,7 +50,13 @@ namespace CalUI
         /// <summary>
         /// The property names
         /// </summary>
-        static String[] _PropertyNames = new String[] { "Short Date", "Long Date", "Short Date and Time", "Long Date and Time", "Time Only" };
+        static String[] _PropertyNames = new String[] { "Short Date", "Long Date", "Short Date and Time", "Long Date and Time", "Time Only", "Custom Date" };
+
+        /// <summary>
+        /// Set while the property panel selects "Custom Date" again after a click on the field
+        /// list; that selection asks the user for the date to show.
+        /// </summary>
+        public static bool _CboCustomDateClicked;
         /// <summary>
         /// Gets the property names.
         /// </summary>
@@ -80,10 +86,30 @@ namespace CalUI
 				return new StringFieldValue(StoredTime.ToString("f"));
 			case "Time Only":
 				return new StringFieldValue(StoredTime.ToString("t"));
+			case "Custom Date":
+				if (_CboCustomDateClicked)
+				{
+					PromptCustomDate();
+				}
+				return new StringFieldValue(StoredTime.ToString("d"));
 			}
 			// Any other name, null included, yields an empty string value rather than null or an
 			// exception.
 			return new StringFieldValue("");
+		}
+
+		/// <summary>
+		/// Asks the user for a date; one that reads as a date becomes the stored time.
+		/// </summary>
+		void PromptCustomDate()
+		{
+			PromptDialog dialog = new PromptDialog(CalAppPlatform.Localizer.LOC("CUSTOM_DATE"), CalAppPlatform.Localizer.LOC("ENTER_DATE"));
+			dialog.TextBox1.Text = StoredTime.ToString("d");
+			DateTime date;
+			if (dialog.ShowDialog() == true && DateTime.TryParse(dialog.TextBox1.Text, out date))
+			{
+				StoredTime = date;
+			}
 		}
 
 		void OnPropertyChanged(String propertyName)

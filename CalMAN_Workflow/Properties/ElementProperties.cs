@@ -139,6 +139,14 @@ namespace CalMAN_Workflow
         {
             this.window = window;
         }
+
+        /// <summary>
+        /// Lets the user build the button's action string.
+        /// </summary>
+        public void PromptNewLogicAction()
+        {
+            window.ActionString = ActionLogicBaseProperty.PromptAction(window.WorkflowParent == null ? null : window.WorkflowParent.MainAppContext, window.ActionString);
+        }
     }
 
     /// <summary>

@@ -1,3 +1,6 @@
+using System.Windows.Forms;
+using CalAppPlatform;
+
 namespace CalMAN_Workflow
 {
     /// <summary>
@@ -19,6 +22,25 @@ namespace CalMAN_Workflow
         {
             get { return postLogicAction; }
             set { Set(ref postLogicAction, value, "PostLogicAction"); }
+        }
+
+        public void PromptEditPreAction()
+        {
+            PreLogicAction = PromptAction(CheckBoxProperty.WorkflowContext, PreLogicAction);
+        }
+
+        public void PromptEditPostAction()
+        {
+            PostLogicAction = PromptAction(CheckBoxProperty.WorkflowContext, PostLogicAction);
+        }
+
+        /// <summary>
+        /// Lets the user build an action string from current; a cancel keeps current.
+        /// </summary>
+        internal static string PromptAction(CalAppContext context, string current)
+        {
+            IActionCreator creator = UI_Provider.Provider.NewActionCreator(context, current);
+            return creator.ShowDialog() == DialogResult.OK ? creator.ActionStringText : current;
         }
     }
 

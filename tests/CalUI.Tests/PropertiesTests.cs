@@ -1,5 +1,7 @@
 using System.IO;
 using System.Linq;
+using System.Xml.Serialization;
+using Cal.CalIO;
 using CalMAN_Workflow;
 using Xunit;
 
@@ -76,6 +78,60 @@ namespace CalUI.Tests
             grid.ReOrder(0, 1);
             Assert.Equal(new[] { "G", "R", "B" }, grid.CurrentRowsAndPositions.Select(r => r.RowName));
             Assert.Equal(new[] { 0, 1, 2 }, grid.CurrentRowsAndPositions.Select(r => r.RowIndex));
+        }
+
+        [Fact]
+        public void DataProvider_ChosenFieldSurvivesSavingAndReadsItsValue()
+        {
+            var context = new TestAppContext();
+            Workflow workflow = NewWorkflow(context);
+            workflow.UserFieldSource.UserFields.Add(new StringUserField("Operator") { Value = "Ann" });
+            var field = new DataProviderProperty { PropSource = new BasicDataFieldProviderSource(context, null) };
+            field.MyDataSource = field.Providers.Single(p => p.ProviderName == "USER_FIELDS");
+            field.MyDataSource.CurrentPropertyName = field.MyDataSource.PropertyNames.Single();
+
+            var serializer = new XmlSerializer(typeof(DataProviderProperty));
+            var text = new StringWriter();
+            serializer.Serialize(text, field);
+            var loaded = (DataProviderProperty)serializer.Deserialize(new StringReader(text.ToString()));
+            loaded.PropSource = new BasicDataFieldProviderSource(context, null);
+
+            Assert.Equal("USER_FIELDS", loaded.MyDataSource.ProviderName);
+            Assert.Equal("Ann", loaded.MyDataSource.PropertyValue.ValueAsString);
+        }
+
+        [Fact]
+        public void DataSource_LocationsFollowTheWorkflowAndSkipWhatIsGone()
+        {
+            var context = new TestAppContext();
+            Workflow workflow = NewWorkflow(context);
+            Layout layout = workflow.LayoutCategories[0].Layouts[0];
+            DataHistory second = layout.AddNewDataHistory();
+            var source = new DataSourceProperty();
+            source.Locations.Add(new DataSourceLocation { Category = 0, Layout = 0, History = 0 });
+            source.Locations.Add(new DataSourceLocation { Category = 0, Layout = 0, History = -1 });
+            source.Locations.Add(new DataSourceLocation { Category = 0, Layout = 5, History = 0 });
+            layout.SelectedHistory = second;
+
+            IContextInfo[] contexts = source.GetContexts(workflow);
+
+            Assert.Equal(new IContextInfo[] { ((DataHistory)layout.History[0]).calContext, second.calContext }, contexts);
+        }
+
+        [Fact]
+        public void PageCount_AddsNumberedPagesAndKeepsTheLast()
+        {
+            var report = new Report();
+            var pages = new PageCountProperty(report);
+            pages.AddReportPage();
+            pages.AddReportPage();
+            Assert.Same(report.History[1], report.SelectedHistory);
+
+            pages.RemoveReportPage();
+            pages.RemoveReportPage();
+
+            Assert.Single(report.History);
+            Assert.Same(report.History[0], report.SelectedHistory);
         }
     }
 }

@@ -379,7 +379,7 @@ namespace CalUI
                         {
                             throw new ArgumentNullException("window", "IList newWindows includes a null entry");
                         }
-                        if (IsSupportedWindowType(currWin.ItemType))
+                        if (IsSupportedWindowType(currWin.ItemType) && WorkflowVisualsFactory.GetVisualType(currWin.ItemType) != null)
                         {
                             if (!this.WindowsInUse.ContainsKey(currWin))
                             {

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using CalMAN_Workflow;
 using Xunit;
@@ -68,6 +69,14 @@ namespace CalUI.Tests
             Assert.Equal(new byte[] { 2 }, image.ImageVisuals.ImageData);
             WorkflowImageHelper.TrimUnusedImages(workflow);
             Assert.Equal(new[] { "pic", "photo" }, workflow.WorkflowImages.Select(i => i.ID));
+        }
+    
+        [Fact]
+        public void LogWindow_ShowsWhatTheLogWrote()
+        {
+            string mark = Guid.NewGuid().ToString();
+            AppLogger.LogMessage(LoggingCategory.Error, mark);
+            Assert.Contains(mark, new LoggingWindow().LogText);
         }
     }
 }

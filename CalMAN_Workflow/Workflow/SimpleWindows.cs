@@ -13,10 +13,13 @@ namespace CalMAN_Workflow
     public partial class ActionButtonWindow : ChildWindow
     {
         private readonly ButtonVisualsDescription buttonVisuals;
+        private readonly ButtonProperty buttonProp;
+        private ToolTipProperty toolTipProp = new ToolTipProperty();
 
         public ActionButtonWindow() : base(ChildWindowTypes.Button)
         {
             buttonVisuals = new ButtonVisualsDescription(this, WorkflowImageTypes.Button);
+            buttonProp = new ButtonProperty(this);
         }
 
         /// <summary>
@@ -41,9 +44,20 @@ namespace CalMAN_Workflow
             set { buttonVisuals.ImageID = value; }
         }
 
+        public ToolTipProperty ToolTipProp
+        {
+            get { return toolTipProp; }
+            set { toolTipProp = value ?? new ToolTipProperty(); }
+        }
+
         internal override string ImageInUse
         {
             get { return ImageID; }
+        }
+
+        protected override IEnumerable<PropertiesControlVM> GetProperties()
+        {
+            return base.GetProperties().Concat(new PropertiesControlVM[] { buttonProp, toolTipProp });
         }
 
         /// <summary>
@@ -95,8 +109,21 @@ namespace CalMAN_Workflow
     /// </summary>
     public partial class LabelWindow : ChildWindow
     {
+        private TextAlignmentProperty textAlignmentProp = new TextAlignmentProperty();
+
         public LabelWindow() : base(ChildWindowTypes.Label)
         {
+        }
+
+        public TextAlignmentProperty TextAlignmentProp
+        {
+            get { return textAlignmentProp; }
+            set { textAlignmentProp = value ?? new TextAlignmentProperty(); }
+        }
+
+        protected override IEnumerable<PropertiesControlVM> GetProperties()
+        {
+            return base.GetProperties().Concat(new[] { textAlignmentProp });
         }
     }
 
@@ -106,10 +133,12 @@ namespace CalMAN_Workflow
     public partial class ImageWindow : ChildWindow
     {
         private readonly ButtonVisualsDescription imageVisuals;
+        private readonly ImageProperty imageProp;
 
         public ImageWindow() : base(ChildWindowTypes.Image)
         {
             imageVisuals = new ButtonVisualsDescription(this, null);
+            imageProp = new ImageProperty(this);
         }
 
         /// <summary>
@@ -132,6 +161,11 @@ namespace CalMAN_Workflow
         internal override string ImageInUse
         {
             get { return ImageID; }
+        }
+
+        protected override IEnumerable<PropertiesControlVM> GetProperties()
+        {
+            return base.GetProperties().Concat(new[] { imageProp });
         }
     }
 

@@ -8,9 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Globalization;
 using System.Windows.Media.Converters;
-using Cal.CalRecord;
-using Cal.CalRecord.CustomReportITems;
-using Cal.UI;
 
 namespace CalUI
 {

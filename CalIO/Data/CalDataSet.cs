@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Globalization;
+using System.Linq;
 
 namespace Cal.CalIO
 {
@@ -17,6 +18,25 @@ namespace Cal.CalIO
         public RunType RunType { get; private set; }
 
         public ObservableCollection<MeasureDataPoint> Measurements { get; private set; }
+
+        /// <summary>
+        /// The luminance of the reference white ΔE is taken against: that the points carry, else
+        /// the brightest measured one.
+        /// </summary>
+        public double WhiteY
+        {
+            get
+            {
+                double white = Measurements.Select(p => p.WhiteY).FirstOrDefault(w => w > 0);
+                return white > 0 ? white : Measurements.Select(p => p.Y).DefaultIfEmpty(0).Max();
+            }
+        }
+
+        /// <summary>The differences of a point's measured colour from a reference XYZ.</summary>
+        public DeltaEs DeltaE(MeasureDataPoint point, double[] referenceXyz)
+        {
+            return new DeltaEs(new[] { point.X, point.Y, point.Z }, referenceXyz, WhiteY);
+        }
 
         public override string ToString()
         {

@@ -114,5 +114,23 @@ namespace CalUI.Tests
             Assert.Equal(new[] { "Cinema" }, ((MultiValueUserField)loaded.UserFields[1]).ValueOptions);
             Assert.Equal(DataFieldTypes.SelectionList, loaded.GetPropertyValue("Mode").ValueType);
         }
+    
+        [Fact]
+        public void EcdisCheckPassesOnlyColoursWithinToleranceOfTheirTargets()
+        {
+            readings[0].SetTarget(readings[0].X, readings[0].Y, readings[0].Z);
+            readings[1].SetTarget(readings[0].X, readings[0].Y, readings[0].Z);
+            var check = new ECDIS_CheckWindow();
+            Layout layout = app.CurrentWorkflow.LayoutCategories[0].Layouts[0];
+            Assert.False(check.AllPass);
+
+            layout.ChildWindows.Add(check);
+
+            Assert.Equal(new[] { true, false }, check.Results.Select(r => r.Pass));
+            Assert.Equal(0, check.Results[0].dE_Target.dE76_LUV, 6);
+            Assert.False(check.AllPass);
+            history.calContext.CurrentDataset.Measurements.RemoveAt(1);
+            Assert.True(check.AllPass);
+        }
     }
 }

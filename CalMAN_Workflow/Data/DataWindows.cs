@@ -1,0 +1,147 @@
+using System.ComponentModel;
+using System.Linq;
+using System.Xml.Serialization;
+using Cal.CalIO;
+
+namespace CalMAN_Workflow
+{
+    /// <summary>
+    /// A child window showing the current data set of its layout's selected history, following
+    /// the selection and new measurements.
+    /// </summary>
+    public abstract partial class DataChildWindow : ChildWindow
+    {
+        private readonly ChildWindowBaseVM childContext;
+        private INotifyPropertyChanged followed;
+
+        protected DataChildWindow(ChildWindowTypes itemType) : base(itemType)
+        {
+            childContext = new ChildWindowBaseVM(this);
+            childContext.PropertyChanged += (sender, e) => Follow(childContext.ChildCalContext as INotifyPropertyChanged);
+        }
+
+        /// <summary>The data the window shows; null while it is on no layout.</summary>
+        [XmlIgnore]
+        public CalDataSet CurrentDataset
+        {
+            get { return childContext.ChildCalContext == null ? null : childContext.ChildCalContext.CurrentDataset; }
+        }
+
+        /// <summary>The context of the window's workflow and page.</summary>
+        [XmlIgnore]
+        public ChildWindowBaseVM ChildContext
+        {
+            get { return childContext; }
+        }
+
+        /// <summary>Works the shown values out again; windows add theirs.</summary>
+        protected virtual void OnDataChanged()
+        {
+            OnPropertyChanged("CurrentDataset");
+        }
+
+        private void Follow(INotifyPropertyChanged context)
+        {
+            if (followed != null)
+                followed.PropertyChanged -= Data_PropertyChanged;
+            followed = context;
+            if (followed != null)
+                followed.PropertyChanged += Data_PropertyChanged;
+            OnDataChanged();
+        }
+
+        private void Data_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "CurrentDataset")
+                OnDataChanged();
+        }
+    }
+
+    /// <summary>
+    /// A measured point and how far it is from its target.
+    /// </summary>
+    public class ColorComparison
+    {
+        public ColorComparison(MeasureDataPoint point, DeltaEs dE, bool pass)
+        {
+            Point = point;
+            dE_Target = dE;
+            Pass = pass;
+        }
+
+        public MeasureDataPoint Point { get; private set; }
+        public DeltaEs dE_Target { get; private set; }
+
+        /// <summary>ΔE 2000 from the target.</summary>
+        public double DeltaE
+        {
+            get { return dE_Target.dE2000; }
+        }
+
+        /// <summary>Whether the point is within the window's tolerance.</summary>
+        public bool Pass { get; private set; }
+    }
+
+    /// <summary>
+    /// Swatches of each measured colour beside its target, with their ΔE.
+    /// </summary>
+    public partial class ColorComparatorWindow : DataChildWindow
+    {
+        public ColorComparatorWindow() : base(ChildWindowTypes.ColorComparatorWindow)
+        {
+        }
+
+        [XmlIgnore]
+        public ColorComparison[] Comparisons { get; private set; } = new ColorComparison[0];
+
+        protected override void OnDataChanged()
+        {
+            Comparisons = Compare(CurrentDataset, d => d.dE2000, double.MaxValue);
+            OnPropertyChanged("Comparisons");
+            base.OnDataChanged();
+        }
+
+        /// <summary>Each point of the data set against its target, passing when within tolerance.</summary>
+        internal static ColorComparison[] Compare(CalDataSet data, System.Func<DeltaEs, double> formula, double tolerance)
+        {
+            return data == null ? new ColorComparison[0] : data.Measurements.Select(p =>
+            {
+                DeltaEs dE = data.DeltaE(p, new[] { p.Target_X, p.Target_Y, p.Target_Z });
+                return new ColorComparison(p, dE, formula(dE) <= tolerance);
+            }).ToArray();
+        }
+    }
+
+    /// <summary>
+    /// The colour check of a marine chart display (ECDIS): each measured colour must lie within
+    /// Tolerance (ΔE*uv) of its target.
+    /// </summary>
+    public partial class ECDIS_CheckWindow : DataChildWindow
+    {
+        public ECDIS_CheckWindow() : base(ChildWindowTypes.ECDISWindow)
+        {
+            Tolerance = 10;
+        }
+
+        /// <summary>The largest ΔE*uv (CIE 1976 L*u*v*) that passes.</summary>
+        public double Tolerance { get; set; }
+
+        [XmlIgnore]
+        public ColorComparison[] Results { get; private set; } = new ColorComparison[0];
+
+        /// <summary>Whether there are results and every one passes.</summary>
+        [XmlIgnore]
+        public bool AllPass
+        {
+            get { return Results.Length > 0 && Results.All(r => r.Pass); }
+        }
+
+        protected override void OnDataChanged()
+        {
+            Results = ColorComparatorWindow.Compare(CurrentDataset, d => d.dE76_LUV, Tolerance);
+            OnPropertyChanged("Results");
+            OnPropertyChanged("AllPass");
+            base.OnDataChanged();
+        }
+    }
+}

@@ -63,11 +63,13 @@ namespace CalMAN_Workflow
     }
 
     /// <summary>
-    /// A page of a report, holding its own child windows.
+    /// A page of a report, holding its own child windows. They are made from their saved
+    /// form when first asked for, or earlier by its report's RestoreQueue.
     /// </summary>
     public partial class ReportPage : DataHistoryReportPageBase
     {
         private readonly ObservableCollection<ChildWindow> childWindows;
+        private ChildWindowSaved[] pendingWindows;
 
         public ReportPage()
         {
@@ -77,7 +79,11 @@ namespace CalMAN_Workflow
         [XmlIgnore]
         public override ObservableCollection<ChildWindow> ChildWindows
         {
-            get { return childWindows; }
+            get
+            {
+                RestoreWindows();
+                return childWindows;
+            }
         }
 
         /// <summary>
@@ -86,8 +92,18 @@ namespace CalMAN_Workflow
         [XmlArray("ChildWindows"), XmlArrayItem("ChildWindow")]
         public ChildWindowSaved[] SavedChildWindows
         {
-            get { return ChildWindowSaved.Save(childWindows); }
-            set { ChildWindowSaved.Restore(childWindows, value); }
+            get { return pendingWindows ?? ChildWindowSaved.Save(childWindows); }
+            set { pendingWindows = value; }
+        }
+
+        internal void RestoreWindows()
+        {
+            ChildWindowSaved[] saved = pendingWindows;
+            if (saved != null)
+            {
+                pendingWindows = null;
+                ChildWindowSaved.Restore(childWindows, saved);
+            }
         }
     }
 }

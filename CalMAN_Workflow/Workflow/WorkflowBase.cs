@@ -69,7 +69,8 @@ namespace CalMAN_Workflow
     public partial class ReportWorkflow : WorkflowBase
     {
         /// <summary>
-        /// The file of the workflow the report was made from.
+        /// The file the report came from: the report file, or the workflow (template) it was
+        /// made from.
         /// </summary>
         public string OriginalWorkflowBaseFullPath { get; set; }
     }

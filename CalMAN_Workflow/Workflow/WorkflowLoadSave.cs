@@ -52,14 +52,19 @@ namespace CalMAN_Workflow
         {
             get
             {
-                if (availableWorkflows == null)
-                {
-                    string root = WorkflowPath.TrimEnd(Path.DirectorySeparatorChar);
-                    IEnumerable<string> files = Directory.Exists(root) ? Directory.GetFiles(root, "*" + WorkflowExtension, SearchOption.AllDirectories).OrderBy(f => f) : Enumerable.Empty<string>();
-                    availableWorkflows = new ReadOnlyCollection<WorkflowInfo>(files.Select(f => new WorkflowInfo(f, Path.GetDirectoryName(f).Substring(root.Length).Trim(Path.DirectorySeparatorChar))).ToList());
-                }
-                return availableWorkflows;
+                return availableWorkflows ?? (availableWorkflows = ListFiles(WorkflowPath, WorkflowExtension));
             }
+        }
+
+        /// <summary>
+        /// The files of an extension in folder and its sub-folders, each with its sub-folder as
+        /// category.
+        /// </summary>
+        internal static ReadOnlyCollection<WorkflowInfo> ListFiles(string folder, string extension)
+        {
+            string root = folder.TrimEnd(Path.DirectorySeparatorChar);
+            IEnumerable<string> files = Directory.Exists(root) ? Directory.GetFiles(root, "*" + extension, SearchOption.AllDirectories).OrderBy(f => f) : Enumerable.Empty<string>();
+            return new ReadOnlyCollection<WorkflowInfo>(files.Select(f => new WorkflowInfo(f, Path.GetDirectoryName(f).Substring(root.Length).Trim(Path.DirectorySeparatorChar))).ToList());
         }
 
         /// <summary>
@@ -152,6 +157,23 @@ namespace CalMAN_Workflow
         /// </summary>
         public static Workflow ReadWorkflow(string path, WorkflowSaveRestoreTypes loadType)
         {
+            XElement data = ReadFile(path);
+            if (loadType != WorkflowSaveRestoreTypes.Full)
+            {
+                data.Descendants("DataHistory").Remove();
+            }
+            var workflow = WorkflowComponent.FromSaveData<Workflow>(data);
+            workflow.WorkflowFileName = path;
+            workflow.MarkSaved();
+            workflow.IsDataDirty = false;
+            return workflow;
+        }
+
+        /// <summary>
+        /// The XML of a plain or encrypted file.
+        /// </summary>
+        internal static XElement ReadFile(string path)
+        {
             byte[] bytes = File.ReadAllBytes(path);
             string xml;
             if (bytes.Take(magic.Length).SequenceEqual(magic))
@@ -171,16 +193,7 @@ namespace CalMAN_Workflow
             {
                 xml = Encoding.UTF8.GetString(bytes);
             }
-            XElement data = XDocument.Parse(xml.TrimStart('\uFEFF')).Root;
-            if (loadType != WorkflowSaveRestoreTypes.Full)
-            {
-                data.Descendants("DataHistory").Remove();
-            }
-            var workflow = WorkflowComponent.FromSaveData<Workflow>(data);
-            workflow.WorkflowFileName = path;
-            workflow.MarkSaved();
-            workflow.IsDataDirty = false;
-            return workflow;
+            return XDocument.Parse(xml.TrimStart('\uFEFF')).Root;
         }
 
         /// <summary>
@@ -188,7 +201,21 @@ namespace CalMAN_Workflow
         /// </summary>
         public static void WriteWorkflow(Workflow workflow, string path, WorkflowSaveRestoreTypes saveType, bool encrypted)
         {
-            byte[] xml = Encoding.UTF8.GetBytes(workflow.GetSaveData(saveType).ToString());
+            WriteFile(workflow.GetSaveData(saveType), path, encrypted);
+            workflow.WorkflowFileName = path;
+            workflow.MarkSaved();
+            if (saveType == WorkflowSaveRestoreTypes.Full)
+            {
+                workflow.IsDataDirty = false;
+            }
+        }
+
+        /// <summary>
+        /// Writes XML to a file, encrypted or plain.
+        /// </summary>
+        internal static void WriteFile(XElement data, string path, bool encrypted)
+        {
+            byte[] xml = Encoding.UTF8.GetBytes(data.ToString());
             using (FileStream file = File.Create(path))
             {
                 if (encrypted)
@@ -209,12 +236,6 @@ namespace CalMAN_Workflow
                 {
                     file.Write(xml, 0, xml.Length);
                 }
-            }
-            workflow.WorkflowFileName = path;
-            workflow.MarkSaved();
-            if (saveType == WorkflowSaveRestoreTypes.Full)
-            {
-                workflow.IsDataDirty = false;
             }
         }
 

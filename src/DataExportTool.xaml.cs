@@ -92,7 +92,7 @@ namespace CalUI
         public string ExportOrientation_XML { get { return this.ExportOrientation.ToString(); } set { DataOrientations orientation; if (AppUtility.EnumTryParse<DataOrientations>(value, out orientation)) this.ExportOrientation = orientation; } }
   
         [XmlIgnore]
-        public CSV_DelimeterOptions Delimeter = CSV_DelimeterOptions.COMMA;
+        public CSV_DelimeterOptions Delimeter = CSV_DelimeterOptions.Comma;
         [XmlAttribute("Delimeter")]
         public string Delimeter_XML { get { return this.Delimeter.ToString(); } set { CSV_DelimeterOptions delimiter; if (AppUtility.EnumTryParse<CSV_DelimeterOptions>(value, out delimiter)) this.Delimeter = delimiter; } }
 

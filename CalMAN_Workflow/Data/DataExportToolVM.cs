@@ -60,6 +60,8 @@ namespace CalMAN_Workflow
             IEnumerable<RunType> measured = Data == null ? Enumerable.Empty<RunType>() : Data.DataSets.Select(d => d.RunType);
             RunTypes = measured.Union(new[] { RunType.NONE, RunType.BASE }).Distinct()
                 .Select(r => new ExportChoice { Name = r.ToString(), IsSelected = r == RunType.NONE || r == RunType.BASE }).ToList();
+            FieldsProp = new DataGridProperty();
+            FieldsProp.SetData(Data == null ? null : Data.CurrentDataset);
         }
 
         public DataExportFormat ExportFormat { get; set; }
@@ -73,6 +75,9 @@ namespace CalMAN_Workflow
         public bool ShowRunTypeHeaders { get; set; }
 
         public List<ExportChoice> RunTypes { get; private set; }
+
+        /// <summary>The quantities to export, in their order (a row each).</summary>
+        public DataGridProperty FieldsProp { get; private set; }
 
         private CalContext Data
         {
@@ -104,7 +109,7 @@ namespace CalMAN_Workflow
                     Delimiter = value;
             }
             List<string> runTypes = Names(listRunTypes) ?? RunTypes.Where(r => r.IsSelected).Select(r => r.Name).ToList();
-            List<string> fields = Names(listFields) ?? SelectedFields();
+            List<string> fields = Names(listFields) ?? FieldsProp.SelectedRowNames;
             CalContext data = exportHistory == null ? null : exportHistory.calContext;
             if (data == null || (path == null && (unattended || !PromptFileName(out path))))
                 return false;
@@ -169,12 +174,6 @@ namespace CalMAN_Workflow
             if (ExportOrientation == DataOrientations.COLUMNS && table.Count > 0)
                 table = Enumerable.Range(0, table[0].Length).Select(c => table.Select(row => row[c]).ToArray()).ToList();
             return table.Select(row => string.Join(delimiter, row));
-        }
-
-        /// <summary>The quantities picked for export.</summary>
-        private List<string> SelectedFields()
-        {
-            return MeasureDataPoint.FieldNames.ToList();
         }
 
         private static List<string> Names(string list)

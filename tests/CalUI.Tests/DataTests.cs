@@ -132,5 +132,29 @@ namespace CalUI.Tests
             history.calContext.CurrentDataset.Measurements.RemoveAt(1);
             Assert.True(check.AllPass);
         }
+    
+        [Fact]
+        public void GridPivotsTheDataAndKeepsItsRowOrderAndFilterInTheWorkflowFile()
+        {
+            Layout layout = app.CurrentWorkflow.LayoutCategories[0].Layouts[0];
+            var grid = new DatagridWindow();
+            layout.ChildWindows.Add(grid);
+            DataGridProperty rows = grid.DataGridProp;
+            System.Data.DataTable table = rows.TableManager.PivotTable;
+            Assert.Equal(new[] { "Key", "Name", "Level 255", "Level 128" }, table.Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName));
+            Assert.Equal(System.Math.Round(readings[1].Y, 4), table.Rows[1]["Level 128"]);
+
+            rows.MoveRow(table.DefaultView[1], true);
+            rows.DeleteRow(rows.TableManager.PivotTable.DefaultView[2], true);
+            history.calContext.AddMeasurement(RunType.NONE, readings[0]);
+
+            table = rows.TableManager.PivotTable;
+            Assert.Equal(new[] { "Y", "X", "x" }, table.Rows.Cast<System.Data.DataRow>().Take(3).Select(r => r["Key"]));
+            Assert.Equal(5, table.Columns.Count);
+            string path = Path.GetTempFileName();
+            WorkflowLoadSave.WriteWorkflow(app.CurrentWorkflow, path, WorkflowSaveRestoreTypes.XML_Workflow, false);
+            var loaded = (DatagridWindow)WorkflowLoadSave.ReadWorkflow(path, WorkflowSaveRestoreTypes.XML_Workflow).LayoutCategories[0].Layouts[0].ChildWindows[0];
+            Assert.Equal(rows.SelectedRowNames, loaded.DataGridProp.SelectedRowNames);
+        }
     }
 }

@@ -145,3 +145,66 @@ namespace CalMAN_Workflow
         }
     }
 }
+
+namespace CalMAN_Workflow
+{
+    /// <summary>
+    /// One cell of a ΔE cross check: the differences between two measured points.
+    /// </summary>
+    public class DeltaE_CrossCheckItem
+    {
+        public DeltaE_CrossCheckItem(DeltaEs dE)
+        {
+            this.dE = dE;
+        }
+
+        public DeltaEs dE { get; private set; }
+    }
+
+    /// <summary>
+    /// The ΔE between every two points of the data set (row point against column point), in
+    /// the formula SubTypeProps selects.
+    /// </summary>
+    public partial class DeltaE_CrossCheckWindow : DataChildWindow
+    {
+        private SubTypeChartProperty subTypeProps = NewSubTypes();
+
+        public DeltaE_CrossCheckWindow() : base(ChildWindowTypes.dECrossCheckWindow)
+        {
+        }
+
+        public SubTypeChartProperty SubTypeProps
+        {
+            get { return subTypeProps; }
+            set { subTypeProps = value ?? NewSubTypes(); }
+        }
+
+        [XmlIgnore]
+        public DeltaE_CrossCheckItem[,] ComparisionArray { get; private set; } = new DeltaE_CrossCheckItem[0, 0];
+
+        protected override System.Collections.Generic.IEnumerable<PropertiesControlVM> GetProperties()
+        {
+            return base.GetProperties().Concat(new[] { subTypeProps });
+        }
+
+        protected override void OnDataChanged()
+        {
+            CalDataSet data = CurrentDataset;
+            MeasureDataPoint[] points = data == null ? new MeasureDataPoint[0] : data.Measurements.ToArray();
+            var cells = new DeltaE_CrossCheckItem[points.Length, points.Length];
+            for (int r = 0; r < points.Length; r++)
+            {
+                for (int c = 0; c < points.Length; c++)
+                    cells[r, c] = new DeltaE_CrossCheckItem(data.DeltaE(points[r], new[] { points[c].X, points[c].Y, points[c].Z }));
+            }
+            ComparisionArray = cells;
+            OnPropertyChanged("ComparisionArray");
+            base.OnDataChanged();
+        }
+
+        private static SubTypeChartProperty NewSubTypes()
+        {
+            return new SubTypeChartProperty(ChartSubType.dE_2000, ChartSubType.dE_94, ChartSubType.dE_94_L, ChartSubType.dE_76_LAB, ChartSubType.dE_76_LUV, ChartSubType.dE_ICTCP_240, ChartSubType.dE_ICTCP_720);
+        }
+    }
+}

@@ -156,5 +156,20 @@ namespace CalUI.Tests
             var loaded = (DatagridWindow)WorkflowLoadSave.ReadWorkflow(path, WorkflowSaveRestoreTypes.XML_Workflow).LayoutCategories[0].Layouts[0].ChildWindows[0];
             Assert.Equal(rows.SelectedRowNames, loaded.DataGridProp.SelectedRowNames);
         }
+    
+        [Fact]
+        public void CrossCheckComparesEveryTwoPointsAndFollowsNewOnes()
+        {
+            var check = new DeltaE_CrossCheckWindow();
+            app.CurrentWorkflow.LayoutCategories[0].Layouts[0].ChildWindows.Add(check);
+            Assert.Equal(0, check.ComparisionArray[1, 1].dE.dE2000, 9);
+            Assert.True(check.ComparisionArray[0, 1].dE.dE2000 > 1);
+
+            history.calContext.AddMeasurement(RunType.NONE, readings[0]);
+
+            Assert.Equal(3, check.ComparisionArray.GetLength(1));
+            Assert.Equal(0, check.ComparisionArray[0, 2].dE.dE2000, 9);
+            Assert.Equal(ChartSubType.dE_2000, check.SubTypeProps.SelectedSubType);
+        }
     }
 }

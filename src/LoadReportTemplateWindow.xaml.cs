@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.CodeDom.Compiler;
 using CalUI;
 using CalMAN_Workflow;
-using CalMAN;
 using CalAppPlatform;
 using System.Windows.Forms;
 

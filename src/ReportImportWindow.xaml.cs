@@ -92,7 +92,7 @@ namespace CalUI
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            this.Close();
+            this.DialogResult = true;
         }
 
         /// <summary>

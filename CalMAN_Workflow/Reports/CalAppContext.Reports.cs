@@ -86,17 +86,20 @@ namespace CalMAN_Workflow
         }
 
         /// <summary>
-        /// Asks for a report file or template and loads it; false when none was chosen.
+        /// Lets the user choose a report to load; false when none was loaded.
         /// </summary>
         public bool LoadReport()
         {
-            string path;
-            if (!WFLoadSave.PromptLoadReportFileName(out path))
-            {
-                return false;
-            }
-            LoadReportFromFile(path);
-            return true;
+            ReportWorkflow before = CurrentReport;
+            ChooseReport();
+            return CurrentReport != before;
+        }
+
+        /// <summary>
+        /// Shows the reports to load from; the main window's view model does.
+        /// </summary>
+        protected virtual void ChooseReport()
+        {
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 namespace CalUI
 {
-    using CalUI.Util;
     using CalAppPlatform;
     using CalMAN_Workflow;
     using System.Collections.ObjectModel;
@@ -136,7 +135,7 @@ namespace CalUI
             {
                 // Every page's toggle is unhooked before StartNewReport so the old pages stop
                 // reacting while the report is swapped.
-                var window = Util.Util.FindParent<Window1>(this);
+                var window = Util.FindParent<Window1>(this);
                 foreach (object obj in window.ReportPagesItemsControl.Items)
                 {
                     ReportPage reportPage = obj as ReportPage;

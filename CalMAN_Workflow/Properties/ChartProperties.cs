@@ -170,9 +170,24 @@ namespace CalMAN_Workflow
     }
 
     /// <summary>
-    /// The gamut outline of the 3-D colour space viewer, with the fields it shows.
+    /// The gamut outline of the 3-D colour space viewer (its kind and fineness), with the
+    /// fields it shows.
     /// </summary>
     public partial class Gamut_3D_OutlineProperty : DataProviderProperty
     {
+        private GamutOutlineTypes outlineType;
+        private GamutOutlineComplexities outlineComplexity = GamutOutlineComplexities.Medium;
+
+        public GamutOutlineTypes OutlineType
+        {
+            get { return outlineType; }
+            set { Set(ref outlineType, value, "OutlineType"); }
+        }
+
+        public GamutOutlineComplexities OutlineComplexity
+        {
+            get { return outlineComplexity; }
+            set { Set(ref outlineComplexity, value, "OutlineComplexity"); }
+        }
     }
 }

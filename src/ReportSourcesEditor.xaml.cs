@@ -1,6 +1,5 @@
 namespace CalUI
 {
-    using CalUI.Util;
     using CalAppPlatform;
     using CalMAN_Workflow;
     using System.Windows;
@@ -109,7 +108,7 @@ namespace CalUI
         /// </summary>
         public new Forms.DialogResult ShowDialog()
         {
-            return base.ShowDialog().Convert_WPF_ShowDiaglog();
+            return Util.Convert_WPF_ShowDiaglog(base.ShowDialog());
         }
     }
 }

@@ -354,7 +354,7 @@ namespace CalUI
         /// canvas &gt; PrintableWorkflowCanvas; UpdateDocForMargin and
         /// RemoveChildWindowsFromDocument both rely on this nesting.
         /// </summary>
-        private static FixedDocument BuildReportDoc(List<DataHistoryReportPageBase> pageList, CalAppContext mainAppContext, Size pageSize, Size ContentSize, bool isLandscape)
+        internal static FixedDocument BuildReportDoc(List<DataHistoryReportPageBase> pageList, CalAppContext mainAppContext, Size pageSize, Size ContentSize, bool isLandscape)
         {
             FixedDocument newDoc = new FixedDocument();
             newDoc.DocumentPaginator.PageSize = pageSize;
@@ -474,10 +474,9 @@ namespace CalUI
                     Canvas marginCanvas = (Canvas)(pageContent.Child.Children[0]);
                     Canvas reportCanvas = (Canvas)(marginCanvas.Children[0]);
 
-                    // One uniform factor for both axes keeps the aspect ratio; the larger ratio is
-                    // taken, so the content fills the imageable area on the tighter axis and may
-                    // overrun the other.
-                    double yscaleDiff = Math.Max(xRatio, yRatio);
+                    // One uniform factor for both axes keeps the aspect ratio; the smaller ratio is
+                    // taken, so the content fits the imageable area on both axes.
+                    double yscaleDiff = Math.Min(xRatio, yRatio);
                     TransformGroup group = new TransformGroup();
                     ScaleTransform xform = new ScaleTransform(yscaleDiff, yscaleDiff);
                     group.Children.Add(xform);

@@ -10,6 +10,11 @@ namespace CalUI
     /// </summary>
     public partial class Prefrences : UserControl
     {
+        public Prefrences()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// Get DataContext for easier handling (no cast required)
         /// </summary>

@@ -10,7 +10,6 @@ using System.Windows.Input;
 
 
 using CalMAN_Workflow;
-using CalIOPlugin;
 using CalAppPlatform;
 using Microsoft.Win32;
 using System.IO;

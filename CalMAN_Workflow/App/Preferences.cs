@@ -36,6 +36,8 @@ namespace CalMAN_Workflow
         }
 
         private bool expandPatterns;
+        private string specificWorkflowPath;
+        private string specificReportPath;
 
         public Preferences()
         {
@@ -78,8 +80,30 @@ namespace CalMAN_Workflow
         public string LastWorkflowPath { get; set; }
         public string LastReportPath { get; set; }
         public string LastPdfReportSavedPath { get; set; }
-        public string SpecificWorkflowPath { get; set; }
-        public string SpecificReportPath { get; set; }
+
+        /// <summary>
+        /// The workflow and report the user picked in the preferences.
+        /// </summary>
+        public string SpecificWorkflowPath
+        {
+            get { return specificWorkflowPath; }
+            set
+            {
+                specificWorkflowPath = value;
+                OnPropertyChanged("SpecificWorkflowPath");
+            }
+        }
+
+        public string SpecificReportPath
+        {
+            get { return specificReportPath; }
+            set
+            {
+                specificReportPath = value;
+                OnPropertyChanged("SpecificReportPath");
+            }
+        }
+
         public string FirstRunWorkflowPath { get; set; }
 
         public int LastMeterComPortSearch { get; set; }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Net;
+using Cal.CalIO;
 using CalAppPlatform;
 
 namespace CalMAN_Workflow
@@ -216,12 +217,12 @@ namespace CalMAN_Workflow
         public int AvailableLics { get; private set; }
 
         /// <summary>
-        /// Asks the server to license a client by its serial number. False when it refuses.
+        /// Asks the server to license a client display by its serial number. False when it refuses.
         /// </summary>
-        public bool DoClientLicensing(string clientSerialNumber)
+        public bool DoClientLicensing(CalDisplay display)
         {
             var fields = licensing.RequestFields();
-            fields["serial"] = clientSerialNumber;
+            fields["serial"] = display.ClientSerialNumber;
             return licensing.Request("authorize", fields);
         }
     }

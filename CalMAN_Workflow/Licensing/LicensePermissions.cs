@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Cal.CalIO;
 
 namespace CalMAN_Workflow
 {
@@ -17,6 +18,7 @@ namespace CalMAN_Workflow
             Gamuts = new GamutLicenses();
             Features = new FeatureLicenses();
             DB_Features = new DB_FeatureLicenses();
+            RunTypes = new RunTypeLicenses();
         }
 
         /// <summary>
@@ -44,6 +46,7 @@ namespace CalMAN_Workflow
         public GamutLicenses Gamuts { get; private set; }
         public FeatureLicenses Features { get; private set; }
         public DB_FeatureLicenses DB_Features { get; private set; }
+        public RunTypeLicenses RunTypes { get; private set; }
     }
 
     /// <summary>
@@ -134,6 +137,19 @@ namespace CalMAN_Workflow
         }
 
         public Dictionary<string, ItemLicense> LicensedGamuts { get; private set; }
+    }
+
+    /// <summary>
+    /// Licensed run types; a run type not listed is open to all.
+    /// </summary>
+    public class RunTypeLicenses
+    {
+        public RunTypeLicenses()
+        {
+            LicensedRunTypes = new Dictionary<RunType, ItemLicense>();
+        }
+
+        public Dictionary<RunType, ItemLicense> LicensedRunTypes { get; private set; }
     }
 
     /// <summary>

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using Cal.CalIO;
 using CalAppPlatform;
 using CalMAN_Workflow;
 using LocalServers;
@@ -13,6 +15,7 @@ namespace CalUI.Tests
     /// Every licence path against the refusing licence-server stand-in, the evaluation
     /// permissions, and preferences kept through the settings file.
     /// </summary>
+    [Collection("Simulated devices")]
     public class LicensingTests : IDisposable
     {
         private readonly Host server;
@@ -63,12 +66,23 @@ namespace CalUI.Tests
         }
 
         [Fact]
-        public void ClientAuthorizationIsRefused()
+        public void ClientDisplayConnectsUnlicensedAndItsAuthorizationIsRefused()
         {
-            Assert.False(licensing.AddClientLicense("pool@example"));
-            Assert.False(licensing.ClientLicenses.DoClientLicensing("SN-0042"));
-            Assert.Equal(0, licensing.ClientLicenses.AvailableLics);
-            Assert.Empty(licensing.ClientLicenses.IssuedLicenses);
+            var context = new TestAppContext();
+            DisplayDeviceInfo info = DeviceDrivers.SupportedDisplays.Values.Single(d => d.SupportsCalmanDiscovery);
+            DisplayHardwareResponse client = context.TheContextManager.AddDisplay(new DisplayInitObject(info.Key, 1, info) { IP = "127.0.0.1" });
+            try
+            {
+                Assert.Equal(HardwareConnectionStatus.Unlicensed, client.Status);
+                Assert.False(licensing.AddClientLicense("pool@example"));
+                Assert.False(licensing.ClientLicenses.DoClientLicensing(client.Display));
+                Assert.Equal(0, licensing.ClientLicenses.AvailableLics);
+                Assert.Empty(licensing.ClientLicenses.IssuedLicenses);
+            }
+            finally
+            {
+                context.TheContextManager.RemoveDisplay(client);
+            }
         }
 
         [Fact]

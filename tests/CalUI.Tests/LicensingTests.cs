@@ -3,9 +3,12 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.ServiceModel;
+using System.Xml.XPath;
 using Cal.CalIO;
 using CalAppPlatform;
 using CalMAN_Workflow;
+using CalUI.CalBugs;
 using LocalServers;
 using Xunit;
 
@@ -13,12 +16,15 @@ namespace CalUI.Tests
 {
     /// <summary>
     /// Every licence path against the refusing licence-server stand-in, the evaluation
-    /// permissions, and preferences kept through the settings file.
+    /// permissions, preferences kept through the settings file, the online version check and
+    /// error reports against their stand-ins.
     /// </summary>
     [Collection("Simulated devices")]
     public class LicensingTests : IDisposable
     {
         private readonly Host server;
+        private readonly string prefix;
+        private readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         private readonly string serverAddress;
         private readonly ApplicationLicensing licensing;
 
@@ -26,9 +32,10 @@ namespace CalUI.Tests
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
-            string prefix = "http://localhost:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            prefix = "http://localhost:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
             probe.Stop();
-            server = new Host(prefix, Path.GetTempPath());
+            Directory.CreateDirectory(folder);
+            server = new Host(prefix, folder);
             serverAddress = prefix + "license/";
             licensing = NewLicensing(serverAddress);
         }
@@ -36,6 +43,7 @@ namespace CalUI.Tests
         public void Dispose()
         {
             server.Dispose();
+            Directory.Delete(folder, true);
         }
 
         private static ApplicationLicensing NewLicensing(string address)
@@ -148,6 +156,68 @@ namespace CalUI.Tests
             {
                 File.Delete(file);
             }
+        }
+
+        [Fact]
+        public void VersionCheckComparesWithTheOnlineVersion()
+        {
+            File.WriteAllText(Path.Combine(folder, "version.xml"), "<VersionRoot><Items><Item Key=\"calui\" Version=\"2.1.0.0\" VersionInformation=\"http://localhost/news\"/></Items></VersionRoot>");
+            XPathNavigator previous = Util.navBrandInfo;
+            Util.navBrandInfo = new XPathDocument(new StringReader("<BrandInfo ProductKey=\"CalUI\" VersionURL=\"" + prefix + "version.xml\"/>")).CreateNavigator();
+            try
+            {
+                bool parsed;
+                Version latest;
+                string infoURL;
+
+                Assert.True(VersionCheck.IsVersionOutdated(new Version(2, 0, 9, 9), out parsed, out latest, out infoURL));
+                Assert.True(parsed);
+                Assert.Equal(new Version(2, 1, 0, 0), latest);
+                Assert.Equal("http://localhost/news", infoURL);
+                Assert.False(VersionCheck.IsVersionOutdated(new Version(2, 1, 0, 0), out parsed, out latest, out infoURL));
+                Assert.True(parsed);
+            }
+            finally
+            {
+                Util.navBrandInfo = previous;
+            }
+        }
+
+        [Fact]
+        public void VersionFileWithoutTheProductIsReported()
+        {
+            File.WriteAllText(Path.Combine(folder, "version.xml"), "<VersionRoot><Items><Item Key=\"Other\" Version=\"9.0.0.0\" VersionInformation=\"x\"/></Items></VersionRoot>");
+            XPathNavigator previous = Util.navBrandInfo;
+            IUserInteraction previousInteraction = UI_IUserInteraction.Interaction;
+            var interaction = new StartTests.RecordingInteraction();
+            Util.navBrandInfo = new XPathDocument(new StringReader("<BrandInfo ProductKey=\"CalUI\" VersionURL=\"" + prefix + "version.xml\"/>")).CreateNavigator();
+            UI_IUserInteraction.Interaction = interaction;
+            try
+            {
+                bool parsed;
+                Version latest;
+                string infoURL;
+
+                Assert.False(VersionCheck.IsVersionOutdated(new Version(1, 0), out parsed, out latest, out infoURL));
+                Assert.False(parsed);
+                Assert.Contains("NO_PRODUCT_UPGRADE_AVAILABLE", interaction.Messages.Single());
+            }
+            finally
+            {
+                Util.navBrandInfo = previous;
+                UI_IUserInteraction.Interaction = previousInteraction;
+            }
+        }
+
+        [Fact]
+        public void ErrorReportReachesTheService()
+        {
+            var client = new ErrorReportingSoapClient(new BasicHttpBinding(), new EndpointAddress(prefix + "ErrorReporting"));
+            client.TakeErrorReport("System.Exception: broken", "CalUI 1.0: broken");
+            client.Close();
+
+            string report = File.ReadAllText(Directory.GetFiles(Path.Combine(folder, "ErrorReports")).Single());
+            Assert.Equal("CalUI 1.0: broken" + Environment.NewLine + "System.Exception: broken", report);
         }
     }
 }

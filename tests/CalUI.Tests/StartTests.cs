@@ -13,7 +13,7 @@ namespace CalUI.Tests
     [Collection("Simulated devices")]
     public class StartTests
     {
-        private class RecordingInteraction : IUserInteraction
+        internal class RecordingInteraction : IUserInteraction
         {
             public readonly List<string> Messages = new List<string>();
 

@@ -134,8 +134,8 @@ namespace CalUI
         }
 
         /// <summary>
-        /// Only ConfigManager is re-announced, because that property reads through MainAppContext
-        /// and has no storage of its own.
+        /// ConfigManager is re-announced, because that property reads through MainAppContext and
+        /// has no storage of its own; the illuminant follows the context's observer.
         /// </summary>
         static void MainAppContextChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
@@ -143,6 +143,7 @@ namespace CalUI
             if (PrefControl != null)
             {
                 PrefControl.OnPropertyChanged("ConfigManager");
+                PrefControl.UpdateIlluminate();
             }
         }
 

@@ -219,5 +219,27 @@ namespace CalUI.Tests
             string report = File.ReadAllText(Directory.GetFiles(Path.Combine(folder, "ErrorReports")).Single());
             Assert.Equal("CalUI 1.0: broken" + Environment.NewLine + "System.Exception: broken", report);
         }
+
+        [Fact]
+        public void PreferencesShowTheIlluminantAsTheObserverSeesIt()
+        {
+            double x, y;
+            Formulas.Illuminant_To_xy(Formulas.GetColorMatchingFunction(ColorMatchingFunction.CIE1931StdObserver), Illuminants.GetIlluminant(IlluminatTypes.D65), out x, out y);
+
+            Assert.Equal(0.3127, x, 4);
+            Assert.Equal(0.3290, y, 4);
+        }
+
+        [Fact]
+        public void ChildOptionsAreACopyTheJobMayChange()
+        {
+            var options = new ColorspaceOptions { LumaUnits = LumaUnits.ftL };
+
+            ColorspaceOptions child = options.GetChildOptions("test", new BaseOptions[0], new BaseOptions[0]);
+            child.StimulusUnits = StimulusUnits.N_A_IRE;
+
+            Assert.Equal(LumaUnits.ftL, child.LumaUnits);
+            Assert.Equal(StimulusUnits.PercentDevice, options.StimulusUnits);
+        }
     }
 }

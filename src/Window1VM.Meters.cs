@@ -5,11 +5,6 @@ namespace CalUI
 {
     public partial class Window1VM
     {
-        partial void OpenFindMeter()
-        {
-            base.ShowFindMeter();
-        }
-
         /// <summary>
         /// Shows the meter profiler in a window of its own; closing it disposes the profiler.
         /// </summary>

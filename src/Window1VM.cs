@@ -73,11 +73,6 @@ namespace CalUI
         protected override void ShowSaveCalibration() { OpenSaveCalibration(); }
 
         /// <summary>
-        /// Opens the meter finder.
-        /// </summary>
-        public void ShowFindMeter() { OpenFindMeter(); }
-
-        /// <summary>
         /// Saves the workflow with its data as the calibration session's file.
         /// </summary>
         protected override void SaveCalibrationFile(string path)
@@ -96,7 +91,6 @@ namespace CalUI
         partial void OpenMeterProfiler();
         partial void OpenFindSource();
         partial void OpenFindDisplay();
-        partial void OpenFindMeter();
         partial void OpenStartCalibration();
         partial void OpenFindCalibration();
         partial void OpenEditCalibration();

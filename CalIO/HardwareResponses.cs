@@ -141,6 +141,9 @@ namespace Cal.CalIO
     /// </summary>
     public partial class DisplayHardwareResponse : ContextHardwareResponse
     {
+        private string outputPath1D;
+        private string outputPath3D;
+
         internal DisplayHardwareResponse(DisplayInitObject init)
         {
             XMLInit = init;
@@ -165,9 +168,18 @@ namespace Cal.CalIO
         public LutFormat Selected1DFormat { get; set; }
         public LutFormat SelectedCubeFormat { get; set; }
         /// <summary>Where a 1D calibration is written, without extension.</summary>
-        public string OutputPath1D { get; set; }
+        public string OutputPath1D
+        {
+            get { return outputPath1D; }
+            set { outputPath1D = value; OnPropertyChanged("OutputPath1D"); }
+        }
+
         /// <summary>Where a 3D LUT is written, without extension.</summary>
-        public string OutputPath3D { get; set; }
+        public string OutputPath3D
+        {
+            get { return outputPath3D; }
+            set { outputPath3D = value; OnPropertyChanged("OutputPath3D"); }
+        }
 
         /// <summary>True when this display was connected from the given definition.</summary>
         public bool BasedOnDeviceInfo(DisplayDeviceInfo info)

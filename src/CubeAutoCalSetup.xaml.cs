@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.IO;
 using System.Collections.Generic;
 
-using Cal.WinCOM;
 using Microsoft.Win32;
 using Cal.CalIO;
 using CalAppPlatform;

@@ -14,8 +14,7 @@ namespace CalUI
     public class CubeCalTypeConverter : IValueConverter
     {
         /// <summary>
-        /// Localized names are read once, when the type is first used. Full_Global is looked up
-        /// with the RGB_Global key, so both show the same text.
+        /// Localized names are read once, when the type is first used.
         /// </summary>
         static Dictionary<CubeCalibrationTypes, String> D = new Dictionary<CubeCalibrationTypes, String>
         {
@@ -26,7 +25,7 @@ namespace CalUI
             {CubeCalibrationTypes.RGB_Average, Localizer.LOC(CubeCalibrationTypes.RGB_Average.ToString()) },
             {CubeCalibrationTypes.Full_Average, Localizer.LOC(CubeCalibrationTypes.Full_Average.ToString()) },
             {CubeCalibrationTypes.RGB_Global, Localizer.LOC(CubeCalibrationTypes.RGB_Global.ToString())},
-            {CubeCalibrationTypes.Full_Global, Localizer.LOC(CubeCalibrationTypes.RGB_Global.ToString())},
+            {CubeCalibrationTypes.Full_Global, Localizer.LOC(CubeCalibrationTypes.Full_Global.ToString())},
             {CubeCalibrationTypes.Full_GlobalIterative, Localizer.LOC(CubeCalibrationTypes.Full_GlobalIterative.ToString())},
             {CubeCalibrationTypes.Full_LocalIterative, Localizer.LOC(CubeCalibrationTypes.Full_LocalIterative.ToString())},
             {CubeCalibrationTypes.Full_Median, Localizer.LOC(CubeCalibrationTypes.Full_Median.ToString())},
@@ -40,8 +39,8 @@ namespace CalUI
 
         /// <summary>
         /// A string that parses (case-insensitively) to a known type is replaced by its localized
-        /// name. Any other string, or a parse to None, is returned unchanged, and a value that is
-        /// not a string gives null. A type that parses but is not in D throws KeyNotFoundException.
+        /// name. Any other string, a parse to None or a type not in D is returned unchanged, and a
+        /// value that is not a string gives null.
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
@@ -53,7 +52,7 @@ namespace CalUI
                 CubeCalibrationTypes type = CubeCalibrationTypes.None;
                 CubeCalibrationTypes.TryParse(result, true, out type);
 
-                if (type != CubeCalibrationTypes.None)
+                if (type != CubeCalibrationTypes.None && D.ContainsKey(type))
                 {
                     returnString = D[type];
                 }

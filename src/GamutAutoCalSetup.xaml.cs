@@ -1,6 +1,5 @@
 using System.Windows;
 using CalMAN_Workflow;
-using Cal.WinCOM;
 using System.Windows.Controls;
 
 namespace CalUI

@@ -3,13 +3,11 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Forms;
 
-using Cal.WinCOM;
 using Microsoft.Win32;
 
 using Cal.CalIO;
 
 using CalMAN_Workflow;
-using Cal.DB;
 using Cal;
 using System.IO;
 using System.Windows.Controls;

@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using DataModel = Cal.Core;
 using CalMAN_Workflow;
-using Cal.LegacyHardwareSettings;
 using Cal.CalIO;
 using CalAppPlatform;
 

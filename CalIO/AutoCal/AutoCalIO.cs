@@ -1,0 +1,33 @@
+using System;
+
+namespace Cal.CalIO
+{
+    public partial class CalContext
+    {
+        /// <summary>
+        /// Shows a window of the stimuli (0..1 per channel, at the given encoding) on the
+        /// context's source and reads it on its meter; stops once the IO is cancelled.
+        /// </summary>
+        public MeasureDataPoint ShowAndRead(double red, double green, double blue, bool is8Bit, bool isVideo)
+        {
+            if (!Proceed())
+                throw new OperationCanceledException();
+            SourceHardwareResponse source = SourceResponse;
+            MeterHardwareResponse meter = MeterResponse;
+            if (source == null || source.Source == null || meter == null || meter.Meter == null)
+                throw new InvalidOperationException("No meter or pattern source is connected");
+            Func<double, int> code = s => Utility.GetBitFromPercent(Math.Max(0, Math.Min(1, s)) * 100, is8Bit, isVideo);
+            source.Source.ShowPattern(new SourcePattern { RedLevel = code(red), GreenLevel = code(green), BlueLevel = code(blue), Is8Bit = is8Bit, IsVideoLevel = isVideo, CommandWindowSize = 10 });
+            return meter.Meter.Read();
+        }
+    }
+
+    public partial class CalDisplay
+    {
+        /// <summary>Loads per-channel curves (output 0..1 at evenly spaced inputs) into the display.</summary>
+        public void Load1DLut(double[][] lut)
+        {
+            manager.DisplayIO(() => Driver.Load1DLut(lut));
+        }
+    }
+}

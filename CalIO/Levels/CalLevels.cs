@@ -67,10 +67,10 @@ namespace Cal.CalIO
             }
         }
 
-        /// <summary>A read-only family of the percentages, with 8/10-bit PC and video masks.</summary>
+        /// <summary>A read-only family of the percentages, with 10/8-bit PC and video masks (10-bit PC, shown by the levels editor, first).</summary>
         internal static CalLevelsFamily FromPercentages(string name, IEnumerable<double> percentages)
         {
-            var encodings = new[] { new { Bits = 8, Video = false }, new { Bits = 10, Video = false }, new { Bits = 8, Video = true }, new { Bits = 10, Video = true } };
+            var encodings = new[] { new { Bits = 10, Video = false }, new { Bits = 8, Video = false }, new { Bits = 10, Video = true }, new { Bits = 8, Video = true } };
             return new CalLevelsFamily
             {
                 Name = name,

@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 
 namespace Cal.CalIO
@@ -196,11 +197,54 @@ namespace Cal.CalIO
     }
 
     /// <summary>
-    /// A row of display matching: one display of the workstation or wall, or the total row.
+    /// A row of display matching: one display of the workstation or wall, or the total row, which
+    /// holds the targets. Readings are white, then red, green and blue when the gamut is matched.
     /// </summary>
-    public class WorkstationDisplayInfo
+    public class WorkstationDisplayInfo : INotifyPropertyChanged
     {
+        private MeasureDataPoint[] readings;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
         public DisplayWallSegment SegmentInfo { get; set; }
         public bool IsTotalRow { get; set; }
+
+        public MeasureDataPoint[] Readings
+        {
+            get { return readings; }
+            set
+            {
+                readings = value;
+                Changed();
+            }
+        }
+
+        /// <summary>White's luminance, in percent above the target white's.</summary>
+        public double? LuminanceError { get; private set; }
+
+        /// <summary>The distance of white's chromaticity from the target white's, in u'v'.</summary>
+        public double? ChromaError { get; private set; }
+
+        /// <summary>Compares white with the target white; no errors without both.</summary>
+        public void Compare(MeasureDataPoint target)
+        {
+            MeasureDataPoint white = readings == null ? null : readings[0];
+            bool both = white != null && target != null;
+            LuminanceError = both ? 100 * (white.Y / target.Y - 1) : (double?)null;
+            ChromaError = both ? Math.Sqrt(Math.Pow(UV(white, 4, white.X) - UV(target, 4, target.X), 2) + Math.Pow(UV(white, 9, white.Y) - UV(target, 9, target.Y), 2)) : (double?)null;
+            Changed();
+        }
+
+        private static double UV(MeasureDataPoint point, double factor, double value)
+        {
+            return factor * value / (point.X + 15 * point.Y + 3 * point.Z);
+        }
+
+        private void Changed()
+        {
+            PropertyChangedEventHandler handler = PropertyChanged;
+            if (handler != null)
+                handler(this, new PropertyChangedEventArgs(string.Empty));
+        }
     }
 }

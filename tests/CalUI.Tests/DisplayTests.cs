@@ -1,6 +1,8 @@
-using System.ComponentModel;
 using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
 using Cal.CalIO;
+using CalAppPlatform;
 using CalMAN_Workflow;
 using Xunit;
 
@@ -8,6 +10,18 @@ namespace CalUI.Tests
 {
     public class DisplayTests
     {
+        private class Yes : IUserInteraction
+        {
+            public void ShowUserMessage(string message, string caption, MessageBoxIcon boxIcon)
+            {
+            }
+
+            public DialogResult GetUserResponse(string message, string caption, MessageBoxButtons buttonOptions, MessageBoxIcon boxIcon)
+            {
+                return DialogResult.OK;
+            }
+        }
+
         private readonly ContextManager manager = new ContextManager();
         private readonly DisplayHardwareResponse display;
 
@@ -85,6 +99,53 @@ namespace CalUI.Tests
             vm.DisconnectCurrent();
             Assert.False(simulated.IsHardwareConnected);
             Assert.Null(app.TheContextManager.DisplayResponse);
+        }
+    
+
+        [Fact]
+        public void MatchingTargetsTheDimmestWhiteAndComparesEachDisplay()
+        {
+            var app = new TestAppContext();
+            app.StartNewWorkFlow("Calibration");
+            ContextManager devices = app.TheContextManager;
+            devices.MeterResponse = devices.GetMetersUSB().Single();
+            devices.MeterResponse.Meter.Initialize(true, true);
+            SourceDeviceInfo source = DeviceDrivers.SupportedSources.Values.Single(s => s.Value == 61);
+            devices.SourceResponse = devices.AddSource(new SourceInitObject(source.Key, 1, source));
+            devices.DisplayResponse = devices.AddDisplay(display.XMLInit);
+            var window = new DisplayMatchingWindow();
+            app.CurrentWorkflow.LayoutCategories[0].Layouts[0].ChildWindows.Add(window);
+            DisplayMatchingVM vm = window.MatchingVM;
+            UI_IUserInteraction.Interaction = new Yes();
+            try
+            {
+                Assert.Equal(10, vm.DisplaysInfo.Count);
+                Measure(vm, vm.DisplaysInfo[0]);
+                devices.DisplayResponse.Display.Controls["Backlight"].Value = 25;
+                Measure(vm, vm.DisplaysInfo[1]);
+                vm.CalcTargets(false);
+                vm.SaveTargets();
+            }
+            finally
+            {
+                UI_IUserInteraction.Interaction = null;
+                display.InitDisplay();
+            }
+
+            WorkstationDisplayInfo total = vm.DisplaysInfo.Last();
+            Assert.True(total.IsTotalRow);
+            Assert.Equal(vm.DisplaysInfo[1].Readings[0].Y, total.Readings[0].Y, 6);
+            Assert.Equal(100, vm.DisplaysInfo[0].LuminanceError.Value, 0);
+            Assert.True(vm.DisplaysInfo[0].ChromaError < 0.001);
+            Assert.Null(vm.DisplaysInfo[2].LuminanceError);
+            Assert.Equal(new[] { total.Readings[0].X, total.Readings[0].Y, total.Readings[0].Z }, window.Targets);
+        }
+
+        private static void Measure(DisplayMatchingVM vm, WorkstationDisplayInfo row)
+        {
+            var done = new ManualResetEvent(false);
+            vm.MeasureDisplay(row, () => done.Set());
+            Assert.True(done.WaitOne(5000));
         }
     }
 }

@@ -17,7 +17,7 @@ namespace CalUI.Popup_Windows
     {
         /// <summary>
         /// Template for net_config.ini. The literals "ssid=PelmeZa", "secret=abc",
-        /// "[wifi]\r\nstate=on" and "[wired]\r\nstate=on" are matched by the Save handlers, so
+        /// "[wifi]\nstate=on" and "[wired]\nstate=on" are matched by the Save handlers, so
         /// editing them here breaks those substitutions.
         /// </summary>
         private string content =
@@ -200,10 +200,10 @@ ipv4_address=dhcp
                 return;
             }
 
-            // The state replacements match only if the template has CRLF right after the section
-            // headers. The state is written exactly as the combo text shows it, "on" or "off".
-            string temp = content.Replace("ssid=PelmeZa", "ssid=" + txtWifis.Text).Replace("secret=abc", "secret=" + txtPwd2.Text)
-                .Replace("[wifi]\r\nstate=on", "[wifi]\r\nstate=" + cboWiFi.Text).Replace("[wired]\r\nstate=on", "[wired]\r\nstate=" + cboWired.Text);
+            // Line ends are made LF first, so the state replacements match whatever the template's
+            // line ends are. The state is written exactly as the combo text shows it, "on" or "off".
+            string temp = content.Replace("\r\n", "\n").Replace("ssid=PelmeZa", "ssid=" + txtWifis.Text).Replace("secret=abc", "secret=" + txtPwd2.Text)
+                .Replace("[wifi]\nstate=on", "[wifi]\nstate=" + cboWiFi.Text).Replace("[wired]\nstate=on", "[wired]\nstate=" + cboWired.Text);
 
             var saveFileDialog = new SaveFileDialog();
             saveFileDialog.FileName = "net_config.ini";

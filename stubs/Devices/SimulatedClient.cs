@@ -30,10 +30,11 @@ namespace Cal.SimulatedDevices
             return udp;
         }
 
+        /// <summary>The client is reached at a loopback address.</summary>
         internal static bool Answers(string ip)
         {
             IPAddress address;
-            return defaultListener != null && IPAddress.TryParse(ip, out address) && IPAddress.IsLoopback(address);
+            return IPAddress.TryParse(ip, out address) && IPAddress.IsLoopback(address);
         }
 
         private static IDisposable StartDefault()

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Windows.Data;
+using Cal.CalIO;
 
 namespace CalUI
 {
@@ -9,6 +10,25 @@ namespace CalUI
     /// </summary>
     public class CIE_Chart : LineChart
     {
+    }
+
+    /// <summary>
+    /// The 3-D CIE chart of a CIE_3D_Window: its data, gamut, camera and outline, looking at the
+    /// middle of the chart's lightness axis.
+    /// </summary>
+    public class CIE_3D_Chart : CIE_3D
+    {
+        public CIE_3D_Chart()
+        {
+            CameraCenter = new Point3D(0, 0, CIE_Type.Z_Axis_Range / 2);
+            SetBinding(ThreeD_AxisPropInfoProperty, new Binding());
+            SetBinding(TargetDataProperty, new Binding("Measurements"));
+            SetBinding(MeasuredDataProperty, new Binding("Measurements"));
+            SetBinding(OrientationProperty, new Binding("Camera"));
+            SetBinding(GamutOutlineDataProperty, new Binding("Gamut"));
+            SetBinding(GamutOutlineTypeProperty, new Binding("OutlineType"));
+            SetBinding(GamutOutlineComplexityProperty, new Binding("OutlineComplexity"));
+        }
     }
 
     /// <summary>

@@ -57,6 +57,21 @@ namespace CalUI.Tests
         }
 
         [Fact]
+        public void Series3DPlotsThePropertiesItIsGiven()
+        {
+            var window = new CIE_3D_Window();
+            var series = new _3D_Series(_3D_Series_Plot_Glyphs.TargetGlyph) { ItemsSource = new[] { Point(0, 40, 20, 5), Point(1, 30, 30, 30) } };
+            Assert.Empty(series.DataPoints);
+
+            series.SetNewBindingVals(window.Target_X_Prop, window.Target_Y_Prop, window.Target_Z_Prop, MeasureDataPoint.PC_Color_Prop, 1.5);
+            Assert.Equal(2, series.DataPoints.Count);
+            series.DataPoints.ForEach(p => p.DrawModel(new SharpGL.OpenGL()));
+
+            series.ClearSeriesBindings();
+            Assert.Empty(series.DataPoints);
+        }
+
+        [Fact]
         public void DeltaEsFollowTheirFormulas()
         {
             var same = new DeltaEs(new[] { 30.0, 40, 20 }, new[] { 30.0, 40, 20 }, 100);

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace CalUI.Tests
 {
-    [Collection("Simulated devices")]
+    [Collection("Simulated screen")]
     public class HardwareCoreTests
     {
         private class Pattern : SourcePattern
@@ -33,7 +33,7 @@ namespace CalUI.Tests
             SourceDeviceInfo sourceInfo = DeviceDrivers.SupportedSources.Values.Single(s => s.Value == 61);
             source = manager.AddSource(new SourceInitObject(sourceInfo.Key, 1, sourceInfo));
             manager.SourceResponse = source;
-            DisplayDeviceInfo displayInfo = DeviceDrivers.SupportedDisplays.Values.Single();
+            DisplayDeviceInfo displayInfo = DeviceDrivers.SupportedDisplays.Values.Single(d => d.Value == 61);
             display = manager.AddDisplay(new DisplayInitObject(displayInfo.Key, 1, displayInfo));
             display.InitDisplay();
             meter.Meter.Initialize(true, true);

@@ -8,6 +8,7 @@ using Xunit;
 
 namespace CalUI.Tests
 {
+    [Collection("Simulated screen")]
     public class DataTests
     {
         private class Pattern : ISourcePattern

@@ -6,6 +6,7 @@ using Xunit;
 
 namespace CalUI.Tests
 {
+    [Collection("Simulated screen")]
     public class HardwareCoreTests
     {
         private class Pattern : ISourcePattern

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using CalMAN_Workflow.ViewModels;
 using System.CodeDom.Compiler;
 using CalMAN_Workflow;
 

@@ -26,7 +26,7 @@ namespace CalUI
         {
             get 
             {
-                return typeof(ActionPropControl);
+                return typeof(CalMAN_Workflow.ActionLogicBaseProperty);
             }
         }
     }

@@ -24,6 +24,20 @@ namespace CalMAN_Workflow
             set { Set(ref postLogicAction, value, "PostLogicAction"); }
         }
 
+        /// <summary>
+        /// Opens the editor of the logic: the pre-action, the if / else-if / else actions and
+        /// the post-action.
+        /// </summary>
+        public void PromptNewLogicAction()
+        {
+            EditLogic();
+        }
+
+        /// <summary>
+        /// Implemented with the logic model (its statements and clauses) and its editor.
+        /// </summary>
+        partial void EditLogic();
+
         public void PromptEditPreAction()
         {
             PreLogicAction = PromptAction(CheckBoxProperty.WorkflowContext, PreLogicAction);
@@ -63,6 +77,18 @@ namespace CalMAN_Workflow
     /// </summary>
     public partial class BoolLogicProperty : PropertiesControlVM
     {
+        /// <summary>
+        /// Opens the statement editor on the element's statement.
+        /// </summary>
+        public void OpenStatementEditor()
+        {
+            EditStatement();
+        }
+
+        /// <summary>
+        /// Implemented with the statement model and its editor.
+        /// </summary>
+        partial void EditStatement();
     }
 
     /// <summary>

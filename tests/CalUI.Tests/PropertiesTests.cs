@@ -30,7 +30,7 @@ namespace CalUI.Tests
         }
 
         [Fact]
-        public void LayoutProperties_EditsSurviveSaveAndReload()
+        public void LayoutAndWindowProperties_EditsSurviveSaveAndReload()
         {
             Workflow workflow = NewWorkflow(new TestAppContext());
             Layout layout = workflow.LayoutCategories[0].Layouts[0];
@@ -38,6 +38,10 @@ namespace CalUI.Tests
             list.OfType<PreActionProperty>().Single().PreLogicAction = "Workflow.Next()";
             list.OfType<PostActionProperty>().Single().PostLogicAction = "Meter.Stop()";
             list.OfType<TitleProperty>().Single().Title = "Grayscale";
+            var label = new LabelWindow();
+            layout.ChildWindows.Add(label);
+            label.PropertyList.OfType<TextAlignmentProperty>().Single().TextAlignment = TextAlignment.Center;
+            label.PropertyList.OfType<BaseChildWindowProperties>().Single().IsLocked = true;
 
             Layout loaded = SaveAndReload(workflow).LayoutCategories[0].Layouts[0];
 
@@ -45,6 +49,9 @@ namespace CalUI.Tests
             Assert.Equal("Meter.Stop()", loaded.PostActionProp.PostLogicAction);
             Assert.Equal("Grayscale", loaded.TitleProp.Title);
             Assert.Same(loaded.PreActionProp, loaded.PropertyList.OfType<PreActionProperty>().Single());
+            var loadedLabel = (LabelWindow)loaded.ChildWindows.Single();
+            Assert.Equal(TextAlignment.Center, loadedLabel.TextAlignmentProp.TextAlignment);
+            Assert.True(loadedLabel.BaseProps.IsLocked);
         }
 
         [Fact]

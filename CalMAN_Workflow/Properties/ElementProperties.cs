@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
 using CalAppPlatform;
 using Cal.CalIO;
@@ -42,7 +43,6 @@ namespace CalMAN_Workflow
     /// </summary>
     public partial class LayoutHelpSelectorProperty : PropertiesControlVM
     {
-        private static readonly ObservableCollection<HelpTopic> availableHelpTopics = new ObservableCollection<HelpTopic>();
         private readonly IHelpContent help;
 
         public LayoutHelpSelectorProperty(IHelpContent help)
@@ -51,11 +51,15 @@ namespace CalMAN_Workflow
         }
 
         /// <summary>
-        /// The topics of the help system; it adds them as it learns them.
+        /// The topics of the help system: the pages of its folder.
         /// </summary>
-        public static ObservableCollection<HelpTopic> AvailableHelpTopics
+        public HelpTopic[] AvailableHelpTopics
         {
-            get { return availableHelpTopics; }
+            get
+            {
+                string folder = CalAppContext.RoboHelp.HelpFolder;
+                return Directory.Exists(folder) ? Directory.GetFiles(folder, "*.htm").Select(f => new HelpTopic(Path.GetFileNameWithoutExtension(f))).OrderBy(t => t.TopicID).ToArray() : new HelpTopic[0];
+            }
         }
 
         public ObservableCollection<HelpTopic> SelectedHelpTopics

@@ -1,3 +1,6 @@
+using System.Windows.Forms;
+using CalAppPlatform;
+
 namespace CalMAN_Workflow
 {
     /// <summary>
@@ -20,6 +23,39 @@ namespace CalMAN_Workflow
             get { return postLogicAction; }
             set { Set(ref postLogicAction, value, "PostLogicAction"); }
         }
+
+        /// <summary>
+        /// Opens the editor of the logic: the pre-action, the if / else-if / else actions and
+        /// the post-action.
+        /// </summary>
+        public void PromptNewLogicAction()
+        {
+            EditLogic();
+        }
+
+        /// <summary>
+        /// Implemented with the logic model (its statements and clauses) and its editor.
+        /// </summary>
+        partial void EditLogic();
+
+        public void PromptEditPreAction()
+        {
+            PreLogicAction = PromptAction(CheckBoxProperty.WorkflowContext, PreLogicAction);
+        }
+
+        public void PromptEditPostAction()
+        {
+            PostLogicAction = PromptAction(CheckBoxProperty.WorkflowContext, PostLogicAction);
+        }
+
+        /// <summary>
+        /// Lets the user build an action string from current; a cancel keeps current.
+        /// </summary>
+        internal static string PromptAction(CalAppContext context, string current)
+        {
+            IActionCreator creator = UI_Provider.Provider.NewActionCreator(context, current);
+            return creator.ShowDialog() == DialogResult.OK ? creator.ActionStringText : current;
+        }
     }
 
     /// <summary>
@@ -41,6 +77,18 @@ namespace CalMAN_Workflow
     /// </summary>
     public partial class BoolLogicProperty : PropertiesControlVM
     {
+        /// <summary>
+        /// Opens the statement editor on the element's statement.
+        /// </summary>
+        public void OpenStatementEditor()
+        {
+            EditStatement();
+        }
+
+        /// <summary>
+        /// Implemented with the statement model and its editor.
+        /// </summary>
+        partial void EditStatement();
     }
 
     /// <summary>

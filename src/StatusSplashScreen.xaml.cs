@@ -8,7 +8,6 @@ using CalMAN_Workflow;
 using CalAppPlatform;
 using CalBinding;
 using System.ComponentModel;
-using Cal_DB_Interface;
 using CalWinCOM;
 using System.Windows.Threading;
 using System.Xml;
@@ -414,7 +413,7 @@ namespace CalUI
                                 LastMeterWasSimulated = true;
                             }
 
-                            if (response.Status == HardwareConnectionStatus.CONNECTED) // meter is actually connected, set it if needed
+                            if (response.Status == HardwareConnectionStatus.Connected) // meter is actually connected, set it if needed
                             {
                                 meterConnected = true;
                                 MainWindowVM.TheContextManager.MeterResponse = response;
@@ -442,7 +441,7 @@ namespace CalUI
                         // wins.
                         for (int i = msrResponses.Length - 1; i >= 0; i--)
                         {
-                            if (msrResponses[i].Status == HardwareConnectionStatus.CONNECTED)
+                            if (msrResponses[i].Status == HardwareConnectionStatus.Connected)
                             {
                                 MainWindowVM.TheContextManager.MeterResponse = msrResponses[i];
                                 break;
@@ -512,7 +511,7 @@ namespace CalUI
                         
                         if (displayResponse != null)
                         {
-                            if (displayResponse.Status == HardwareConnectionStatus.CONNECTED) // device is actually connected, set it if needed
+                            if (displayResponse.Status == HardwareConnectionStatus.Connected) // device is actually connected, set it if needed
                             {
                                 MainWindowVM.TheContextManager.DisplayResponse = displayResponse;
                             }

@@ -8,6 +8,7 @@ using Xunit;
 
 namespace CalUI.Tests
 {
+    [Collection("Simulated devices")]
     public class DisplayTests
     {
         private class Yes : IUserInteraction

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CalUI.Tests
 {
-    [Collection("Simulated screen")]
+    [Collection("Simulated devices")]
     public class MeterTests
     {
         /// <summary>

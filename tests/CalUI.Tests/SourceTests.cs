@@ -7,11 +7,9 @@ using CalMAN_Workflow;
 using UDP_Discovery;
 using Xunit;
 
-// The simulated devices share one screen, so tests that drive them must not run side by side.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace CalUI.Tests
 {
+    [Collection("Simulated devices")]
     public class SourceTests
     {
         private static int FreeUdpPort()

@@ -110,5 +110,62 @@ namespace CalUI.Tests
             Assert.Equal(new[] { "Cinema" }, ((MultiValueUserField)loaded.UserFields[1]).ValueOptions);
             Assert.Equal(DataFieldTypes.SelectionList, loaded.GetPropertyValue("Mode").ValueType);
         }
+    
+        [Fact]
+        public void EcdisCheckPassesOnlyColoursWithinToleranceOfTheirTargets()
+        {
+            readings[0].SetTarget(readings[0].X, readings[0].Y, readings[0].Z);
+            readings[1].SetTarget(readings[0].X, readings[0].Y, readings[0].Z);
+            var check = new ECDIS_CheckWindow();
+            Layout layout = app.CurrentWorkflow.LayoutCategories[0].Layouts[0];
+            Assert.False(check.AllPass);
+
+            layout.ChildWindows.Add(check);
+
+            Assert.Equal(new[] { true, false }, check.Results.Select(r => r.Pass));
+            Assert.Equal(0, check.Results[0].dE_Target.dE76_LUV, 6);
+            Assert.False(check.AllPass);
+            history.calContext.CurrentDataset.Measurements.RemoveAt(1);
+            Assert.True(check.AllPass);
+        }
+    
+        [Fact]
+        public void GridPivotsTheDataAndKeepsItsRowOrderAndFilterInTheWorkflowFile()
+        {
+            Layout layout = app.CurrentWorkflow.LayoutCategories[0].Layouts[0];
+            var grid = new DatagridWindow();
+            layout.ChildWindows.Add(grid);
+            DataGridProperty rows = grid.DataGridProp;
+            System.Data.DataTable table = rows.TableManager.PivotTable;
+            Assert.Equal(new[] { "Key", "Name", "Level 255", "Level 128" }, table.Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName));
+            Assert.Equal(System.Math.Round(readings[1].Y, 4), table.Rows[1]["Level 128"]);
+
+            rows.MoveRow(table.DefaultView[1], true);
+            rows.DeleteRow(rows.TableManager.PivotTable.DefaultView[2], true);
+            history.calContext.AddMeasurement(RunType.NONE, readings[0]);
+
+            table = rows.TableManager.PivotTable;
+            Assert.Equal(new[] { "Y", "X", "x" }, table.Rows.Cast<System.Data.DataRow>().Take(3).Select(r => r["Key"]));
+            Assert.Equal(5, table.Columns.Count);
+            string path = Path.GetTempFileName();
+            WorkflowLoadSave.WriteWorkflow(app.CurrentWorkflow, path, WorkflowSaveRestoreTypes.XML_Workflow, false);
+            var loaded = (DatagridWindow)WorkflowLoadSave.ReadWorkflow(path, WorkflowSaveRestoreTypes.XML_Workflow).LayoutCategories[0].Layouts[0].ChildWindows[0];
+            Assert.Equal(rows.SelectedRowNames, loaded.DataGridProp.SelectedRowNames);
+        }
+    
+        [Fact]
+        public void CrossCheckComparesEveryTwoPointsAndFollowsNewOnes()
+        {
+            var check = new DeltaE_CrossCheckWindow();
+            app.CurrentWorkflow.LayoutCategories[0].Layouts[0].ChildWindows.Add(check);
+            Assert.Equal(0, check.ComparisionArray[1, 1].dE.dE2000, 9);
+            Assert.True(check.ComparisionArray[0, 1].dE.dE2000 > 1);
+
+            history.calContext.AddMeasurement(RunType.NONE, readings[0]);
+
+            Assert.Equal(3, check.ComparisionArray.GetLength(1));
+            Assert.Equal(0, check.ComparisionArray[0, 2].dE.dE2000, 9);
+            Assert.Equal(ChartSubType.dE_2000, check.SubTypeProps.SelectedSubType);
+        }
     }
 }

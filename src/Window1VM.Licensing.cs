@@ -25,8 +25,7 @@ namespace CalUI
         /// </summary>
         partial void OpenPreferences()
         {
-            var preferences = new Prefrences { ChildContext = ChildWindowBaseVM.ForCurrentWorkflow(this, ChildWindowTypes.Preferences) };
-            new Window { Title = Localizer.LOC("Preferences"), Content = preferences, Width = 600, SizeToContent = SizeToContent.Height, Owner = Application.Current.MainWindow }.ShowDialog();
+            new Window { Title = Localizer.LOC("Preferences"), Content = new UI_Prefrences { MainAppContext = this }, Width = 600, Height = 400, Owner = Application.Current.MainWindow }.ShowDialog();
             CurrentAppSettings.Save();
         }
 

@@ -233,13 +233,20 @@ namespace CalUI.Tests
         [Fact]
         public void ChildOptionsAreACopyTheJobMayChange()
         {
+            new TestAppContext();
             var options = new ColorspaceOptions { LumaUnits = LumaUnits.ftL };
+            CalLevels[] levels = options.AvailableGrayscaleLevels.ToArray();
+            options.SelectedGrayscaleLevels = levels[1];
+            BaseOptions[] grayscale = { BaseOptions.SelectedGrayscaleLevelsProp };
 
-            ColorspaceOptions child = options.GetChildOptions("test", new BaseOptions[0], new BaseOptions[0]);
-            child.StimulusUnits = StimulusUnits.N_A_IRE;
+            ColorspaceOptions copy = options.GetChildOptions("test", grayscale, grayscale);
+            ColorspaceOptions own = options.GetChildOptions("test", grayscale, new BaseOptions[0]);
 
-            Assert.Equal(LumaUnits.ftL, child.LumaUnits);
-            Assert.Equal(StimulusUnits.PercentDevice, options.StimulusUnits);
+            Assert.Same(levels[1].LevelFamily, copy.SelectedGrayscaleLevels.LevelFamily);
+            Assert.Same(levels[0].LevelFamily, own.SelectedGrayscaleLevels.LevelFamily);
+            Assert.Equal(LumaUnits.ftL, own.LumaUnits);
+            copy.SelectedGrayscaleLevels = levels[0];
+            Assert.Same(levels[1].LevelFamily, options.SelectedGrayscaleLevels.LevelFamily);
         }
     }
 }

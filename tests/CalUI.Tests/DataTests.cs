@@ -8,21 +8,17 @@ using Xunit;
 
 namespace CalUI.Tests
 {
+    [Collection("Simulated devices")]
     public class DataTests
     {
-        private class Pattern : ISourcePattern
+        private class Pattern : SourcePattern
         {
             public Pattern(int level)
             {
                 RedLevel = GreenLevel = BlueLevel = level;
+                Is8Bit = true;
+                CommandWindowSize = 10;
             }
-
-            public int RedLevel { get; private set; }
-            public int GreenLevel { get; private set; }
-            public int BlueLevel { get; private set; }
-            public bool Is8Bit { get { return true; } }
-            public bool IsVideoLevel { get { return false; } }
-            public double CommandWindowSize { get { return 10; } }
         }
 
         private readonly TestAppContext app = new TestAppContext();

@@ -12,7 +12,6 @@ using System.Windows.Media.Imaging;
 using System.IO;
 using Microsoft.Win32;
 using System.Windows.Documents;
-using CalUI.PrintHelpers;
 
 namespace CalUI
 {

@@ -47,6 +47,23 @@ namespace CalMAN_Workflow
             }
         }
 
+        /// <summary>
+        /// Writes a fixed document (e.g. a child window's picture) as a PDF file.
+        /// </summary>
+        public static void SaveFixedDocumentAsPDF(FixedDocument document, string title, string outputFileName)
+        {
+            using (var pdf = new PdfDocument())
+            {
+                pdf.Info.Title = title;
+                DocumentPaginator paginator = document.DocumentPaginator;
+                for (int i = 0; i < paginator.PageCount; i++)
+                {
+                    AddPage(pdf, paginator.GetPage(i));
+                }
+                pdf.Save(outputFileName);
+            }
+        }
+
         private static void AddPage(PdfDocument pdf, DocumentPage page)
         {
             Size size = page.Size;

@@ -8,7 +8,6 @@ using CalMAN_Workflow;
 using CalAppPlatform;
 using System.Windows.Media;
 using System.Windows.Input;
-using Cal.UI;
 
 namespace CalUI
 {

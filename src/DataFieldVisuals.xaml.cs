@@ -15,10 +15,8 @@ using System.Windows.Controls.DataVisualization.Charting;
 using System.Windows.Controls.DataVisualization;
 using System.Windows.Media.Animation;
 using System.Windows.Controls.Ribbon;
-using Cal.Controls;
 using Keys = System.Windows.Forms.Keys;
 using Binding = System.Windows.Data.Binding;
-using Cal.UI;
 
 
 namespace CalUI

@@ -12,19 +12,25 @@ namespace CalMAN_Workflow
     public abstract partial class DataChildWindow : ChildWindow
     {
         private readonly ChildWindowBaseVM childContext;
-        private INotifyPropertyChanged followed;
+        private IContextInfo current;
 
         protected DataChildWindow(ChildWindowTypes itemType) : base(itemType)
         {
             childContext = new ChildWindowBaseVM(this);
-            childContext.PropertyChanged += (sender, e) => Follow(childContext.ChildCalContext as INotifyPropertyChanged);
+            childContext.PropertyChanged += (sender, e) => UpdateContext();
         }
 
         /// <summary>The data the window shows; null while it is on no layout.</summary>
         [XmlIgnore]
+        public IContextInfo ChildCalContext
+        {
+            get { return current; }
+        }
+
+        [XmlIgnore]
         public CalDataSet CurrentDataset
         {
-            get { return childContext.ChildCalContext == null ? null : childContext.ChildCalContext.CurrentDataset; }
+            get { return current == null ? null : current.CurrentDataset; }
         }
 
         /// <summary>The context of the window's workflow and page.</summary>
@@ -34,19 +40,33 @@ namespace CalMAN_Workflow
             get { return childContext; }
         }
 
+        /// <summary>The data to show: that of the selected history of the window's layout.</summary>
+        protected virtual IContextInfo SelectContext()
+        {
+            return childContext.ChildCalContext;
+        }
+
         /// <summary>Works the shown values out again; windows add theirs.</summary>
         protected virtual void OnDataChanged()
         {
             OnPropertyChanged("CurrentDataset");
         }
 
-        private void Follow(INotifyPropertyChanged context)
+        /// <summary>Takes the data to show afresh and follows its new measurements.</summary>
+        protected void UpdateContext()
         {
-            if (followed != null)
-                followed.PropertyChanged -= Data_PropertyChanged;
-            followed = context;
-            if (followed != null)
-                followed.PropertyChanged += Data_PropertyChanged;
+            IContextInfo context = SelectContext();
+            if (context != current)
+            {
+                var old = current as INotifyPropertyChanged;
+                if (old != null)
+                    old.PropertyChanged -= Data_PropertyChanged;
+                current = context;
+                var now = current as INotifyPropertyChanged;
+                if (now != null)
+                    now.PropertyChanged += Data_PropertyChanged;
+                OnPropertyChanged("ChildCalContext");
+            }
             OnDataChanged();
         }
 

@@ -171,5 +171,25 @@ namespace CalUI.Tests
             Assert.Equal(0, check.ComparisionArray[0, 2].dE.dE2000, 9);
             Assert.Equal(ChartSubType.dE_2000, check.SubTypeProps.SelectedSubType);
         }
+    
+        [Fact]
+        public void DataFieldShowsTheChosenQuantityOfItsLayoutAndKeepsTheChoiceWhenSaved()
+        {
+            var field = new DataFieldWindow();
+            int rebuilds = 0;
+            field.UpdateVisualsRequest += (s, e) => rebuilds++;
+            app.CurrentWorkflow.LayoutCategories[0].Layouts[0].ChildWindows.Add(field);
+            DataProviderSource data = field.FieldChooserProp.MyDataSource;
+            Assert.Equal("DATA_SET", data.ProviderName);
+
+            data.CurrentPropertyName = data.PropertyNames.Single(n => n.Key == "Y");
+
+            Assert.Equal(MeasureDataPoint.Format(readings[1].Y), field.CurrentDataField.ValueAsString);
+            Assert.True(rebuilds > 0);
+            string path = Path.GetTempFileName();
+            WorkflowLoadSave.WriteWorkflow(app.CurrentWorkflow, path, WorkflowSaveRestoreTypes.XML_Workflow, false);
+            var loaded = (DataFieldWindow)WorkflowLoadSave.ReadWorkflow(path, WorkflowSaveRestoreTypes.XML_Workflow).LayoutCategories[0].Layouts[0].ChildWindows[0];
+            Assert.Equal("Y", loaded.FieldChooserProp.PropertyName);
+        }
     }
 }

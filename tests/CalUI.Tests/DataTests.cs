@@ -10,39 +10,19 @@ namespace CalUI.Tests
 {
     public class DataTests
     {
-        private class Pattern : ISourcePattern
-        {
-            public Pattern(int level)
-            {
-                RedLevel = GreenLevel = BlueLevel = level;
-            }
-
-            public int RedLevel { get; private set; }
-            public int GreenLevel { get; private set; }
-            public int BlueLevel { get; private set; }
-            public bool Is8Bit { get { return true; } }
-            public bool IsVideoLevel { get { return false; } }
-            public double CommandWindowSize { get { return 10; } }
-        }
-
         private readonly TestAppContext app = new TestAppContext();
         private readonly DataHistory history;
         private readonly List<MeasureDataPoint> readings = new List<MeasureDataPoint>();
 
-        /// <summary>A workflow whose first history holds a white and a grey reading of the simulated meter.</summary>
+        /// <summary>A workflow whose first history holds a white and a grey measurement.</summary>
         public DataTests()
         {
             app.StartNewWorkFlow("Data");
             history = (DataHistory)app.CurrentWorkflow.LayoutCategories[0].Layouts[0].History[0];
-            ContextManager manager = app.TheContextManager;
-            manager.MeterResponse = manager.GetMetersUSB().Single();
-            SourceDeviceInfo info = DeviceDrivers.SupportedSources.Values.Single(s => s.Value == CalAppContext.SimulatedDeviceID);
-            manager.SourceResponse = manager.AddSource(new SourceInitObject(info.Key, 1, info));
             foreach (int level in new[] { 255, 128 })
             {
-                manager.SourceResponse.Source.ShowPattern(new Pattern(level));
-                MeasureDataPoint point = manager.MeterResponse.Meter.Read();
-                point.Label = "Level " + level;
+                var point = new MeasureDataPoint { Label = "Level " + level };
+                point.SetMeasured(0.3727 * level, 0.3922 * level + 0.01, 0.427 * level);
                 history.calContext.AddMeasurement(RunType.NONE, point);
                 readings.Add(point);
             }

@@ -171,5 +171,85 @@ namespace CalUI.Tests
             var loaded = (DataFieldWindow)WorkflowLoadSave.ReadWorkflow(path, WorkflowSaveRestoreTypes.XML_Workflow).LayoutCategories[0].Layouts[0].ChildWindows[0];
             Assert.Equal("Y", loaded.FieldChooserProp.PropertyName);
         }
+    
+        private PassFailDataFieldEvaluator LuminanceCheck(CompareOperators compare, string value)
+        {
+            Layout layout = app.CurrentWorkflow.LayoutCategories[0].Layouts[0];
+            var check = new PassFailDataFieldEvaluator(app, app.CurrentWorkflow, layout, null) { Operator = compare, StaticValue = value };
+            DataProviderSource data = check.LeftFieldContext.FieldChooserProp.MyDataSource;
+            data.CurrentPropertyName = data.PropertyNames.Single(n => n.Key == "Y");
+            return check;
+        }
+
+        [Fact]
+        public void PassFailCheckComparesTheFieldOfTheLatestDataNumerically()
+        {
+            PassFailDataFieldEvaluator check = LuminanceCheck(CompareOperators.Greater, "60");
+            Assert.False(check.Evaluate());
+
+            history.calContext.AddMeasurement(RunType.NONE, readings[0]);
+
+            Assert.True(check.Evaluate());
+            check.IsStaticValue = false;
+            DataProviderSource right = check.RightFieldContext.FieldChooserProp.MyDataSource;
+            right.CurrentPropertyName = right.PropertyNames.Single(n => n.Key == "X");
+            Assert.True(check.Evaluate());
+            Assert.True(LogicHelper.Compare("b", CompareOperators.Greater, "a"));
+            Assert.False(LogicHelper.Compare("10", CompareOperators.Less, "9"));
+        }
+
+        [Fact]
+        public void StatementTreeJoinsChecksRebuildsFromItsSavedFormAndDrivesThePassFailWindow()
+        {
+            var window = new PassFailWindow();
+            app.CurrentWorkflow.LayoutCategories[0].Layouts[0].ChildWindows.Add(window);
+            var tree = new LogicComparision(window.ChildContext, LuminanceCheck(CompareOperators.Less, "60"), LuminanceCheck(CompareOperators.Greater, "60"));
+            Assert.False(tree.Evaluate());
+            tree.Operator = LogicOperators.OR;
+            var inner = new LogicComparision(window.ChildContext, tree.RightObj.Copy(), LuminanceCheck(CompareOperators.Equal, "0"));
+            tree.RightObj = inner;
+
+            LogicComparision parent;
+            Assert.True(LogicHelper.TryFindParentComparer(tree, inner.LeftObj, out parent));
+            Assert.Same(inner, parent);
+            var rebuilt = (LogicComparision)LogicHelper.BuildLogicComponent(tree.GetSavedPropertyNode(), window.ChildContext);
+            Assert.Equal(LogicOperators.OR, rebuilt.Operator);
+            Assert.Equal("60", ((PassFailDataFieldEvaluator)rebuilt.LeftObj).StaticValue);
+            Assert.True(rebuilt.Evaluate());
+
+            Assert.Null(window.Result);
+            window.StatementProp.Statement = ((LogicComparision)rebuilt.RightObj).LeftObj.Copy();
+            Assert.False(window.Result);
+            history.calContext.AddMeasurement(RunType.NONE, readings[0]);
+            Assert.True(window.Result);
+        }
+
+        [Fact]
+        public void LogicActionPicksTheFirstClauseThatHoldsAndIsSavedWithItsField()
+        {
+            var field = new DataFieldWindow();
+            app.CurrentWorkflow.LayoutCategories[0].Layouts[0].ChildWindows.Add(field);
+            LogicActionClauses clauses = field.ConditionalActionProperty.LogicActions;
+            clauses.IfClause.Condition.Statement = LuminanceCheck(CompareOperators.Greater, "60");
+            clauses.IfClause.ActionString = "Workflow.Next()";
+            clauses.AddElseIfClause();
+            clauses.ElseIfClauses[0].Condition.Statement = LuminanceCheck(CompareOperators.Greater, "40");
+            clauses.ElseIfClauses[0].ActionString = "Workflow.Previous()";
+            clauses.ElseClause.ActionString = "DataSet.ClearData()";
+
+            Assert.Equal("Workflow.Previous()", field.ConditionalActionProperty.LogicActionString);
+            history.calContext.AddMeasurement(RunType.NONE, readings[0]);
+            Assert.Equal("Workflow.Next()", field.ConditionalActionProperty.LogicActionString);
+            clauses.IfClause.Condition.Statement = null;
+            clauses.RemoveElseIfClause(clauses.ElseIfClauses[0]);
+            Assert.Equal("DataSet.ClearData()", field.ConditionalActionProperty.LogicActionString);
+
+            clauses.IfClause.Condition.Statement = LuminanceCheck(CompareOperators.NotEqual, "5");
+            string path = Path.GetTempFileName();
+            WorkflowLoadSave.WriteWorkflow(app.CurrentWorkflow, path, WorkflowSaveRestoreTypes.XML_Workflow, false);
+            var loaded = (DataFieldWindow)WorkflowLoadSave.ReadWorkflow(path, WorkflowSaveRestoreTypes.XML_Workflow).LayoutCategories[0].Layouts[0].ChildWindows[0];
+            Assert.Equal(clauses.IfClause.Condition.StatementNode.ToString(), loaded.ConditionalActionProperty.LogicActions.IfClause.Condition.StatementNode.ToString());
+            Assert.Equal("DataSet.ClearData()", loaded.ConditionalActionProperty.LogicActions.ElseClause.ActionString);
+        }
     }
 }

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 
 using CalMAN_Workflow;
 using CalAppPlatform;
-using COM;
 using System.Windows.Controls.Primitives;
 
 namespace CalUI

@@ -186,7 +186,7 @@ namespace CalMAN_Workflow
         }
 
         /// <summary>Opens the statement editor; after OK the edited statement replaces this one.</summary>
-        public void OpenStatementEditor()
+        partial void EditStatement()
         {
             ChildWindowBaseVM context = Context ?? LogicHelper.CurrentLayoutContext();
             if (context == null)
@@ -300,7 +300,7 @@ namespace CalMAN_Workflow
         }
 
         /// <summary>Opens the editor of the pre-action, the clauses and the post-action.</summary>
-        public void PromptNewLogicAction()
+        partial void EditLogic()
         {
             ILogicActionCreator creator = UI_Provider.Provider.NewLogicActionCreator();
             creator.ActionProperty = this;

@@ -8,6 +8,7 @@ using Xunit;
 
 namespace CalUI.Tests
 {
+    [Collection("Simulated devices")]
     public class DataTests
     {
         private readonly TestAppContext app = new TestAppContext();

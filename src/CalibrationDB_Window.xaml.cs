@@ -129,10 +129,9 @@ namespace CalUI
                     case CalibrationDB_Window_Mode.FindSession:
                         currentModeControl = new FindSession();
                         break;
-                    // Leaves currentModeControl as the panel already removed above, so the block
-                    // below re-adds and rewires that same panel.
                     case CalibrationDB_Window_Mode.CloseMainWindow:
                         Close();
+                        currentModeControl = null;
                         break;
                     case CalibrationDB_Window_Mode.LastMode:
                     case CalibrationDB_Window_Mode.UnSet:

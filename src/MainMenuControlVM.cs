@@ -34,7 +34,7 @@ namespace CalUI
     /// <summary>
     /// One entry of a load menu: a workflow file, or the entry that browses for one.
     /// </summary>
-    public class WorkflowMenuItemInfo
+    public partial class WorkflowMenuItemInfo
     {
         public WorkflowMenuItemInfo(WorkflowInfo info)
         {
@@ -51,7 +51,7 @@ namespace CalUI
             return new WorkflowMenuItemInfo { IsBrowse = true, Name = Localizer.LOC("BROWSE") };
         }
 
-        public string Name { get; private set; }
+        public string Name { get; set; }
 
         /// <summary>
         /// The workflow file; null for the browse entry.

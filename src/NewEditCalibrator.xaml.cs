@@ -4,9 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Drawing;
 using Cal.CalDB;
-using CalApp;
 using CalAppPlatform;
-using CalIO;
 
 namespace CalUI
 {

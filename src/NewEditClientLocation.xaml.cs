@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using CalMAN_Workflow;
 using Cal.CalDB;
-using CalApp;
-using CalIO;
 
 namespace CalUI
 {

@@ -207,6 +207,7 @@ namespace CalUI
                     {
                         this.CurrentCalibration.Display = state as IDisplays;
                     }
+                    OnPropertyChanged("CurrentCalibration");
                 }
             }
             else

@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using CalMAN_Workflow;
 using Cal.CalDB;
-using CalApp;
-using CalIO;
 
 namespace CalUI
 {
@@ -203,7 +201,7 @@ namespace CalUI
                         }
                         else
                         {
-                            ParentLocation.SelectedWorkstation.AddDisplay(CurrentCalibrator.SelectedDisplay.Manufacturer, CurrentCalibrator.SelectedDisplay.Model, ser, "", Y, X);
+                            ws.AddDisplay(CurrentCalibrator.SelectedDisplay.Manufacturer, CurrentCalibrator.SelectedDisplay.Model, ser, "", Y, X);
                         }
                     }
                 }

@@ -64,15 +64,14 @@ namespace CalUI
                 // The placeholder text stands for an empty query, which is passed as "" rather
                 // than searched literally.
                 string search =  SearchText == SearchPlaceHolder ? "" : SearchText;
-                // The search runs off the UI thread; the change notification below may fire before
-                // the results are assigned.
+                // The search runs off the UI thread; the change is raised once the results are in.
                 Cal.CalIO.Utility.BackgroundVoid(() => 
                 {
                     // Each -1 leaves that filter unrestricted, so only the text narrows the
                     // results.
                     this.SummariesFound = CalDB.SearchCalibrations(-1, -1, -1, -1, -1, -1, search);
+                    OnPropertyChanged("SummariesFound");
                 });
-                OnPropertyChanged("SummariesFound");
             }
         }
         public string SearchText 
@@ -243,7 +242,7 @@ namespace CalUI
                         CalibrationFileName = summary.Path.Name,
                         CalibrationFileNameFullPath = summary.Path.FullName
                     };
-                    ((CalMAN_Workflow.WorkflowBase)context.CurrentReport).NamedImages.COMPANY_LOGO.CurrentImageData = ImageByteConverter.GetBytes(context.ActiveCalibrationSession.Identity.Logo);
+                    ((CalMAN_Workflow.WorkflowBase)context.CurrentReport).NamedImages.COMPANY_LOGO.CurrentImageData = ImageByteConverter.GetBytes(context.ActiveCalibrationSession.Identity == null ? null : context.ActiveCalibrationSession.Identity.Logo);
                     context.WFLoadSave.LoadWorkFlowFromFile(summary.Path.FullName, -1, CalMAN_Workflow.WorkflowSaveRestoreTypes.Full);
                     context.IsSessionUnrecorded = false;
                     context.IsSessionStarted = false;

@@ -1,0 +1,49 @@
+using System.IO;
+using Cal.CalDB;
+
+namespace CalUI
+{
+    public partial class Window1VM
+    {
+        private CalibrationDB_Window calibrationDB_Window;
+
+        partial void OpenStartCalibration()
+        {
+            ShowCalibrationDB_Window(CalibrationDB_Window_Mode.StartSession, CalibrationDB_Control_State.New);
+        }
+
+        partial void OpenFindCalibration()
+        {
+            ShowCalibrationDB_Window(CalibrationDB_Window_Mode.FindSession, CalibrationDB_Control_State.New);
+        }
+
+        partial void OpenEditCalibration()
+        {
+            ShowCalibrationDB_Window(CalibrationDB_Window_Mode.StartSession, CalibrationDB_Control_State.Edit);
+        }
+
+        partial void OpenSaveCalibration()
+        {
+            ShowCalibrationDB_Window(CalibrationDB_Window_Mode.SaveSession, CalibrationDB_Control_State.New);
+        }
+
+        /// <summary>
+        /// Shows the calibration database window (made once; closing hides it) on a panel. The
+        /// database's column names are first given their texts: from DB_Definitions.xml in the
+        /// database folder when there is one, else the default definition.
+        /// </summary>
+        private void ShowCalibrationDB_Window(CalibrationDB_Window_Mode mode, CalibrationDB_Control_State state)
+        {
+            if (CalDB != null && CalDB.Localizer == null)
+            {
+                string path = Path.Combine(CalDB_Finder.DefaultFolder, "DB_Definitions.xml");
+                CalDB.Localizer = File.Exists(path) ? new DB_Localizer(path, ConfigManager, CurrentAppSettings.UI_Preferences) : new DB_Localizer();
+            }
+            if (calibrationDB_Window == null)
+            {
+                calibrationDB_Window = new CalibrationDB_Window { MainAppContext = this };
+            }
+            calibrationDB_Window.ShowDialog(new CalibrationModeChangeEventArgs(mode, state, CalibrationDB_Result_Message.DB_NoMessage));
+        }
+    }
+}

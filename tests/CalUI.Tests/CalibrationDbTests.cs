@@ -134,5 +134,70 @@ namespace CalUI.Tests
             localizer.SelectedDefinition = localizer.AvailableDefinitions[0];
             Assert.Equal("A", preferences.SelectedDB_Definition);
         }
+
+        [Fact]
+        public void EditCopiesReachTheRecordsOnlyOnSave()
+        {
+            ICalDB_Source db = Open();
+            IIdentity identity = db.AddIdentity("Acme Cal", "", "", "", new TemporaryAddress(), null);
+            ICalibrator calibrator = db.AddCalibrator("Ann", "555", "", "", null);
+            TemporaryCalibration session = Record(db, "Globex", "Sony", "S-1");
+
+            var client = new EditableClient(session.Client) { Email = "it@globex.example" };
+            client.Address.City = "Cypress Creek";
+            var location = new EditableClientLocation(session.Location) { Name = "Plant 2" };
+            var workstation = new EditableWorkstation(session.Workstation) { Description = "Grading" };
+            var display = new EditableDisplay(session.Display) { Serial = "S-2", Row = 2 };
+            var editedIdentity = new EditableIdentity(identity) { URL = "http://acme.example" };
+            var editedCalibrator = new EditableCalibrator(calibrator) { Phone = "556" };
+            Assert.Equal("", session.Client.Email);
+
+            client.Save();
+            location.Save();
+            workstation.Save();
+            display.Save();
+            editedIdentity.Save();
+            editedCalibrator.Save();
+            TemporaryCalibration reopened = Open().GetDefaultTempCalibration();
+            Assert.Equal("Cypress Creek", reopened.Client.Address.City);
+            Assert.Equal("it@globex.example", reopened.Client.Email);
+            Assert.Equal("Plant 2", reopened.Location.Name);
+            Assert.Equal("Grading", reopened.Workstation.Description);
+            Assert.Equal("S-2", reopened.Display.Serial);
+            Assert.Equal(2, reopened.Display.Row);
+            Assert.Equal("http://acme.example", reopened.Identity.URL);
+            Assert.Equal("556", reopened.Calibrator.Phone);
+        }
+
+        [Fact]
+        public void ActiveSessionIsSavedFoundAndReopened()
+        {
+            var context = new TestAppContext();
+            context.StartNewWorkFlow("Calibration");
+            IClient client = context.CalDB.AddClient("Initech", "", "", new TemporaryAddress());
+            client.SelectedLocation = client.AddLocation("Lab", "", new TemporaryAddress());
+            context.ActiveCalibrationSession.Name = "Initech run";
+
+            context.SaveActiveCal(true);
+            Assert.True(context.IsSaveDataAction);
+            Assert.Empty(context.CalDB.SearchCalibrations(-1, -1, -1, -1, -1, -1, "initech"));
+
+            context.SaveActiveCal(false);
+            TemporaryCalibration first = context.ActiveCalibrationSession;
+            context.EditNewCalibration();
+            Assert.True(context.IsSessionUnrecorded);
+            Assert.Equal(-1, context.ActiveCalibrationSession.CalibrationID);
+            Assert.Same(first.Location, context.ActiveCalibrationSession.Location);
+            context.SaveActiveCal(false);
+            Assert.Equal(2, context.WindowsShown);
+
+            CalibrationSummary[] found = context.CalDB.SearchCalibrations(-1, -1, -1, -1, -1, -1, "initech lab");
+            Assert.Equal(2, found.Length);
+            Assert.NotEqual(found[0].Path.FullName, found[1].Path.FullName);
+            CalibrationSummary summary = found.Single(f => f.CalibrationID == first.CalibrationID);
+            context.CurrentWorkflow = null;
+            Assert.True(context.WFLoadSave.LoadWorkFlowFromFile(summary.Path.FullName, -1, WorkflowSaveRestoreTypes.Full));
+            Assert.Equal(summary.Path.FullName, context.CurrentWorkflow.WorkflowFileName);
+        }
     }
 }

@@ -43,10 +43,45 @@ namespace Cal.CalDB
         public string CalibrationFileNameFullPath { get; set; }
         public IIdentity Identity { get; set; }
         public ICalibrator Calibrator { get; set; }
-        public IClient Client { get; set; }
-        public IClientLocation Location { get; set; }
-        public IWorkstation Workstation { get; set; }
+        /// <summary>
+        /// Setting the client (location, workstation) also sets the records below it to the
+        /// ones it has selected.
+        /// </summary>
+        public IClient Client
+        {
+            get { return client; }
+            set
+            {
+                client = value;
+                Location = value == null ? null : value.SelectedLocation;
+            }
+        }
+
+        public IClientLocation Location
+        {
+            get { return location; }
+            set
+            {
+                location = value;
+                Workstation = value == null ? null : value.SelectedWorkstation;
+            }
+        }
+
+        public IWorkstation Workstation
+        {
+            get { return workstation; }
+            set
+            {
+                workstation = value;
+                Display = value == null ? null : value.SelectedDisplay;
+            }
+        }
+
         public IDisplays Display { get; set; }
+
+        private IClient client;
+        private IClientLocation location;
+        private IWorkstation workstation;
     }
 
     /// <summary>

@@ -136,6 +136,20 @@ namespace CalUI.Tests
         }
 
         [Fact]
+        public void SessionRecordsFollowTheChosenClient()
+        {
+            ICalDB_Source db = Open();
+            TemporaryCalibration recorded = Record(db, "Globex", "Sony", "S-1");
+            var session = new TemporaryCalibration(recorded) { Client = db.AddClient("Initech", "", "", new TemporaryAddress()) };
+            Assert.Null(session.Location);
+            Assert.Null(session.Display);
+
+            session.Client = recorded.Client;
+            Assert.Same(recorded.Workstation, session.Workstation);
+            Assert.Same(recorded.Display, session.Display);
+        }
+
+        [Fact]
         public void EditCopiesReachTheRecordsOnlyOnSave()
         {
             ICalDB_Source db = Open();

@@ -105,7 +105,7 @@ namespace CalUI
             {
                 if (this.DataContext is CalAppContext)
                 {
-                    CurrentIdentity = new EditableClientLocation(CalDB.SelectedClient.SelectedLocation);
+                    CurrentIdentity = new EditableClientLocation(CalDB.SelectedClient?.SelectedLocation);
                 }
             }
             else

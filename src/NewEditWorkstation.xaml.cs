@@ -126,7 +126,7 @@ namespace CalUI
             {
                 if (this.DataContext is CalAppContext)
                 {
-                    CurrentCalibrator = new EditableWorkstation(CalDB.SelectedClient.SelectedLocation.SelectedWorkstation);
+                    CurrentCalibrator = new EditableWorkstation(CalDB.SelectedClient?.SelectedLocation?.SelectedWorkstation);
                 }
             }
             else

@@ -22,9 +22,13 @@ namespace CalUI
             ShowCalibrationDB_Window(CalibrationDB_Window_Mode.StartSession, CalibrationDB_Control_State.Edit);
         }
 
+        /// <summary>
+        /// The save asked for waits for the user only while the window is open.
+        /// </summary>
         partial void OpenSaveCalibration()
         {
             ShowCalibrationDB_Window(CalibrationDB_Window_Mode.SaveSession, CalibrationDB_Control_State.New);
+            IsSaveDataAction = false;
         }
 
         /// <summary>

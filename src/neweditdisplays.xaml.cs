@@ -87,8 +87,7 @@ namespace CalUI
             {
                 if (DataContext is CalMAN_Workflow.CalAppContext)
                 {
-                    // Throws if any selection along that chain is null.
-                    CurrentRecord = new EditableDisplay(CalDB.SelectedClient.SelectedLocation.SelectedWorkstation.SelectedDisplay);
+                    CurrentRecord = new EditableDisplay(CalDB.SelectedClient?.SelectedLocation?.SelectedWorkstation?.SelectedDisplay);
                 }
             }
             else

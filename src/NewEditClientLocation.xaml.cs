@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using CalMAN_Workflow;
 using Cal.CalDB;
-using CalApp;
-using CalIO;
 
 namespace CalUI
 {
@@ -107,7 +105,7 @@ namespace CalUI
             {
                 if (this.DataContext is CalAppContext)
                 {
-                    CurrentIdentity = new EditableClientLocation(CalDB.SelectedClient.SelectedLocation);
+                    CurrentIdentity = new EditableClientLocation(CalDB.SelectedClient?.SelectedLocation);
                 }
             }
             else

@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using CalMAN_Workflow;
 using Cal.CalDB;
-using CalApp;
-using CalIO;
 
 namespace CalUI
 {
@@ -128,7 +126,7 @@ namespace CalUI
             {
                 if (this.DataContext is CalAppContext)
                 {
-                    CurrentCalibrator = new EditableWorkstation(CalDB.SelectedClient.SelectedLocation.SelectedWorkstation);
+                    CurrentCalibrator = new EditableWorkstation(CalDB.SelectedClient?.SelectedLocation?.SelectedWorkstation);
                 }
             }
             else
@@ -203,7 +201,7 @@ namespace CalUI
                         }
                         else
                         {
-                            ParentLocation.SelectedWorkstation.AddDisplay(CurrentCalibrator.SelectedDisplay.Manufacturer, CurrentCalibrator.SelectedDisplay.Model, ser, "", Y, X);
+                            ws.AddDisplay(CurrentCalibrator.SelectedDisplay.Manufacturer, CurrentCalibrator.SelectedDisplay.Model, ser, "", Y, X);
                         }
                     }
                 }

@@ -252,5 +252,22 @@ namespace CalUI.Tests
             Assert.Equal(clauses.IfClause.Condition.StatementNode.ToString(), loaded.ConditionalActionProperty.LogicActions.IfClause.Condition.StatementNode.ToString());
             Assert.Equal("DataSet.ClearData()", loaded.ConditionalActionProperty.LogicActions.ElseClause.ActionString);
         }
+    
+        [Fact]
+        public void ExportSettingsKeepTheirChoicesAsXmlAttributes()
+        {
+            var settings = new XML_DataExportSettings { SelectedDataTypes_XML = "BASE,Bogus,Meter", Delimeter_XML = "Tab", CurrentExportFormat_XML = "csv" };
+            Assert.Equal(new[] { RunType.BASE, RunType.Meter }, settings.SelectedDataTypes);
+            Assert.Equal(CSV_DelimeterOptions.Comma, new XML_DataExportSettings().Delimeter);
+            var serializer = new System.Xml.Serialization.XmlSerializer(typeof(XML_DataExportSettings));
+            var text = new StringWriter();
+
+            serializer.Serialize(text, settings);
+            var loaded = (XML_DataExportSettings)serializer.Deserialize(new StringReader(text.ToString()));
+
+            Assert.Equal(CSV_DelimeterOptions.Tab, loaded.Delimeter);
+            Assert.Equal(DataExportFormat.CSV, loaded.CurrentExportFormat);
+            Assert.Equal(settings.SelectedDataTypes, loaded.SelectedDataTypes);
+        }
     }
 }

@@ -228,3 +228,51 @@ namespace CalMAN_Workflow
         }
     }
 }
+
+namespace CalMAN_Workflow
+{
+    /// <summary>
+    /// The adjustment panel (RGB, CMS, display controls or cube LUT, as SubTypeProps picks) of
+    /// the display of the window's IO context.
+    /// </summary>
+    public partial class DisplayDataGridWindow : DataChildWindow, I_DDC_Provider
+    {
+        private SubTypeChartProperty subTypeProps = NewSubTypes();
+        private IContextInfo shown;
+
+        public DisplayDataGridWindow() : base(ChildWindowTypes.DisplayDataGrid)
+        {
+        }
+
+        public SubTypeChartProperty SubTypeProps
+        {
+            get { return subTypeProps; }
+            set { subTypeProps = value ?? NewSubTypes(); }
+        }
+
+        [XmlIgnore]
+        public DDC_VM DDC_VM { get; private set; }
+
+        protected override System.Collections.Generic.IEnumerable<PropertiesControlVM> GetProperties()
+        {
+            return base.GetProperties().Concat(new[] { subTypeProps });
+        }
+
+        protected override void OnDataChanged()
+        {
+            if (shown != ChildCalContext)
+            {
+                shown = ChildCalContext;
+                var hardware = shown as IHardwareConsumer;
+                DDC_VM = hardware == null ? null : new DDC_VM(hardware);
+                OnPropertyChanged("DDC_VM");
+            }
+            base.OnDataChanged();
+        }
+
+        private static SubTypeChartProperty NewSubTypes()
+        {
+            return new SubTypeChartProperty(ChartSubType.RGB, ChartSubType.CMS, ChartSubType.DDC, ChartSubType.CubeLUT);
+        }
+    }
+}

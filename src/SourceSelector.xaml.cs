@@ -45,11 +45,10 @@ namespace CalUI
             // DataSourcePathTB exists only after InitializeComponent, and the selection setters
             // below write to it through SetDataSourceText.
             InitializeComponent();
-            this.DataContext = this;
-
-            // Assigned after DataContext, so the first binding pass sees a null workflow; the
-            // combo boxes fill once the selection setters raise their change events.
+            // Assigned before DataContext (it raises no change notice), so the category list
+            // binds to the workflow's categories.
             this.TheWorkflow = parentWorkflow;
+            this.DataContext = this;
             if (TheWorkflow != null)
             {
                 // Assumes at least one category; an empty list throws here. This setter also

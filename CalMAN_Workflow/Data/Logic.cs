@@ -19,7 +19,7 @@ namespace CalMAN_Workflow
         ILogicComponent Copy();
 
         /// <summary>Whether the statement holds for the data its fields read now.</summary>
-        bool Evaluate();
+        bool IsTrue { get; }
     }
 
     /// <summary>How a comparison joins its two statements.</summary>
@@ -60,7 +60,7 @@ namespace CalMAN_Workflow
             return LogicHelper.BuildLogicComponent(GetSavedPropertyNode(), Context);
         }
 
-        public abstract bool Evaluate();
+        public abstract bool IsTrue { get; }
     }
 
     /// <summary>
@@ -101,11 +101,14 @@ namespace CalMAN_Workflow
         }
 
         /// <summary>Both sides (AND) or either side (OR) hold; a missing side does not hold.</summary>
-        public override bool Evaluate()
+        public override bool IsTrue
         {
-            bool left = LeftObj != null && LeftObj.Evaluate();
-            bool right = RightObj != null && RightObj.Evaluate();
-            return Operator == LogicOperators.AND ? left && right : left || right;
+            get
+            {
+                bool left = LeftObj != null && LeftObj.IsTrue;
+                bool right = RightObj != null && RightObj.IsTrue;
+                return Operator == LogicOperators.AND ? left && right : left || right;
+            }
         }
 
         public override XElement GetSavedPropertyNode()

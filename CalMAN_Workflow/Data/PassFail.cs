@@ -80,9 +80,10 @@ namespace CalMAN_Workflow
             set { SetValue(StaticValueProperty, value); }
         }
 
-        public override bool Evaluate()
+        /// <summary>The comparison for the fields' values now; a new check (nothing against nothing) holds.</summary>
+        public override bool IsTrue
         {
-            return LogicHelper.Compare(Value(LeftFieldContext), Operator, IsStaticValue ? StaticValue : Value(RightFieldContext));
+            get { return LogicHelper.Compare(Value(LeftFieldContext), Operator, IsStaticValue ? StaticValue : Value(RightFieldContext)); }
         }
 
         public override XElement GetSavedPropertyNode()
@@ -93,8 +94,9 @@ namespace CalMAN_Workflow
 
         internal static PassFailDataFieldEvaluator Build(XElement node, ChildWindowBaseVM context)
         {
-            var evaluator = new PassFailDataFieldEvaluator(context.TheAppContext, context.ParentWorkflow, context.ContainingComponent, Saved(node.Element("Left")));
-            evaluator.RightFieldContext = Field(Saved(node.Element("Right")), context.ContainingComponent);
+            WorkflowComponent component = context == null ? null : context.ContainingComponent;
+            var evaluator = new PassFailDataFieldEvaluator(null, null, component, Saved(node.Element("Left")));
+            evaluator.RightFieldContext = Field(Saved(node.Element("Right")), component);
             CompareOperators compareOperator;
             if (System.Enum.TryParse((string)node.Attribute("Operator"), out compareOperator))
                 evaluator.Operator = compareOperator;
@@ -127,7 +129,7 @@ namespace CalMAN_Workflow
     {
         private static ILogicComponent BuildEvaluator(XElement node, ChildWindowBaseVM context)
         {
-            return node.Name == "PassFailDataFieldEvaluator" && context != null ? PassFailDataFieldEvaluator.Build(node, context) : null;
+            return node.Name == "PassFailDataFieldEvaluator" ? PassFailDataFieldEvaluator.Build(node, context) : null;
         }
 
         /// <summary>
@@ -144,7 +146,8 @@ namespace CalMAN_Workflow
     }
 
     /// <summary>
-    /// A statement that passes or fails, kept in saved form and built when first used.
+    /// A statement that passes or fails, kept in saved form and built when first used. Until
+    /// one is set it is a new check, which holds.
     /// </summary>
     public partial class BoolLogicProperty
     {
@@ -160,8 +163,12 @@ namespace CalMAN_Workflow
         {
             get
             {
-                if (statement == null && savedStatement != null)
-                    statement = LogicHelper.BuildLogicComponent(savedStatement, Context ?? LogicHelper.CurrentLayoutContext());
+                if (statement == null)
+                {
+                    ChildWindowBaseVM context = Context ?? LogicHelper.CurrentLayoutContext();
+                    statement = LogicHelper.BuildLogicComponent(savedStatement, context)
+                        ?? new PassFailDataFieldEvaluator(null, null, context == null ? null : context.ContainingComponent, null);
+                }
                 return statement;
             }
             set
@@ -174,10 +181,17 @@ namespace CalMAN_Workflow
             }
         }
 
-        /// <summary>The statement in its saved form.</summary>
+        /// <summary>Whether a statement was set.</summary>
+        [XmlIgnore]
+        public bool IsSet
+        {
+            get { return savedStatement != null; }
+        }
+
+        /// <summary>The statement in its saved form; null while none is set.</summary>
         public XElement StatementNode
         {
-            get { return statement == null ? savedStatement : statement.GetSavedPropertyNode(); }
+            get { return savedStatement == null || statement == null ? savedStatement : statement.GetSavedPropertyNode(); }
             set
             {
                 statement = null;
@@ -191,8 +205,7 @@ namespace CalMAN_Workflow
             ChildWindowBaseVM context = Context ?? LogicHelper.CurrentLayoutContext();
             if (context == null)
                 return;
-            ILogicComponent current = Statement ?? new PassFailDataFieldEvaluator(context.TheAppContext, context.ParentWorkflow, context.ContainingComponent, null);
-            using (IPassFailStatementEditor editor = UI_Provider.Provider.NewPassFailStetementEditor(current, context))
+            using (IPassFailStatementEditor editor = UI_Provider.Provider.NewPassFailStetementEditor(Statement, context))
             {
                 if (editor.ShowDialog() == DialogResult.OK)
                     Statement = editor.RetrieveFinalStatement();
@@ -234,7 +247,7 @@ namespace CalMAN_Workflow
         /// <summary>Whether the condition holds; a clause without one does not.</summary>
         internal bool Holds()
         {
-            return condition.Statement != null && condition.Statement.Evaluate();
+            return condition.IsSet && condition.Statement.IsTrue;
         }
     }
 
@@ -345,8 +358,7 @@ namespace CalMAN_Workflow
 
         protected override void OnDataChanged()
         {
-            ILogicComponent statement = statementProp == null || ChildCalContext == null ? null : statementProp.Statement;
-            Result = statement == null ? (bool?)null : statement.Evaluate();
+            Result = statementProp == null || !statementProp.IsSet || ChildCalContext == null ? (bool?)null : statementProp.Statement.IsTrue;
             OnPropertyChanged("Result");
             base.OnDataChanged();
         }

@@ -186,15 +186,15 @@ namespace CalUI.Tests
         public void PassFailCheckComparesTheFieldOfTheLatestDataNumerically()
         {
             PassFailDataFieldEvaluator check = LuminanceCheck(CompareOperators.Greater, "60");
-            Assert.False(check.Evaluate());
+            Assert.False(check.IsTrue);
 
             history.calContext.AddMeasurement(RunType.NONE, readings[0]);
 
-            Assert.True(check.Evaluate());
+            Assert.True(check.IsTrue);
             check.IsStaticValue = false;
             DataProviderSource right = check.RightFieldContext.FieldChooserProp.MyDataSource;
             right.CurrentPropertyName = right.PropertyNames.Single(n => n.Key == "X");
-            Assert.True(check.Evaluate());
+            Assert.True(check.IsTrue);
             Assert.True(LogicHelper.Compare("b", CompareOperators.Greater, "a"));
             Assert.False(LogicHelper.Compare("10", CompareOperators.Less, "9"));
         }
@@ -205,7 +205,7 @@ namespace CalUI.Tests
             var window = new PassFailWindow();
             app.CurrentWorkflow.LayoutCategories[0].Layouts[0].ChildWindows.Add(window);
             var tree = new LogicComparision(window.ChildContext, LuminanceCheck(CompareOperators.Less, "60"), LuminanceCheck(CompareOperators.Greater, "60"));
-            Assert.False(tree.Evaluate());
+            Assert.False(tree.IsTrue);
             tree.Operator = LogicOperators.OR;
             var inner = new LogicComparision(window.ChildContext, tree.RightObj.Copy(), LuminanceCheck(CompareOperators.Equal, "0"));
             tree.RightObj = inner;
@@ -216,9 +216,10 @@ namespace CalUI.Tests
             var rebuilt = (LogicComparision)LogicHelper.BuildLogicComponent(tree.GetSavedPropertyNode(), window.ChildContext);
             Assert.Equal(LogicOperators.OR, rebuilt.Operator);
             Assert.Equal("60", ((PassFailDataFieldEvaluator)rebuilt.LeftObj).StaticValue);
-            Assert.True(rebuilt.Evaluate());
+            Assert.True(rebuilt.IsTrue);
 
             Assert.Null(window.Result);
+            Assert.True(new VisibilityBoolLogicProperty().Statement.IsTrue);
             window.StatementProp.Statement = ((LogicComparision)rebuilt.RightObj).LeftObj.Copy();
             Assert.False(window.Result);
             history.calContext.AddMeasurement(RunType.NONE, readings[0]);

@@ -86,6 +86,7 @@ namespace CalUI
             // Brand keys are read through this navigator from here on, so it must be set before
             // any GetBrandKey or GetBrandImage call.
             Util.navBrandInfo = xDoc.CreateNavigator();
+            CalAppContext.BrandInfo = xDoc;
 
             // Convert.ToInt32 throws if the brand value is not a number; it returns 0 if the value
             // is null.

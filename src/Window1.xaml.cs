@@ -1,12 +1,14 @@
+using System;
 using System.Diagnostics;
 using System.Windows;
+using CalAppPlatform;
 using CalMAN_Workflow;
 
 namespace CalUI
 {
     /// <summary>
     /// The main window: the main menu, the hardware status strip, the workflow tree, tabs and
-    /// canvas, and the property panel in design mode.
+    /// canvas, the property and help panels, and the report view.
     /// </summary>
     public partial class Window1 : Window, IMainUI
     {
@@ -15,6 +17,7 @@ namespace CalUI
             MainWindowVM = mainWindowVM;
             DataContext = mainWindowVM;
             InitializeComponent();
+            mainWindowVM.ChildWindowRequested += ChildWindowRequested;
         }
 
         public Window1VM MainWindowVM { get; private set; }
@@ -34,6 +37,59 @@ namespace CalUI
         {
             Process.Start(packagePath);
             Application.Current.Shutdown();
+        }
+
+        /// <summary>
+        /// Keeps the connected hardware and the settings for the next start.
+        /// </summary>
+        protected override void OnClosed(EventArgs e)
+        {
+            MainWindowVM.CurrentAppSettings.RememberHardware(MainWindowVM.TheContextManager);
+            MainWindowVM.CurrentAppSettings.Save();
+            base.OnClosed(e);
+        }
+
+        /// <summary>
+        /// Brings the property or help panel into view when the core asks for it.
+        /// </summary>
+        private void ChildWindowRequested(ChildWindow window, ChildWindowRequestType requestType)
+        {
+            if (requestType == ChildWindowRequestType.GenericHelp)
+            {
+                helpPanel.BringIntoView();
+            }
+            else
+            {
+                propertyPanel.BringIntoView();
+            }
+        }
+
+        private void MainMenu_PrintRequest(object sender, RoutedEventArgs e)
+        {
+            MainWindowVM.MakeReportRequest(ReportRequestType.Print);
+        }
+
+        private void DesignMode_Click(object sender, RoutedEventArgs e)
+        {
+            if (MainWindowVM.CurrentWorkflow != null)
+            {
+                MainWindowVM.HandleUserRequestedDesignMode(!MainWindowVM.CurrentWorkflow.IsInDesignMode);
+            }
+        }
+
+        private void WorkflowImages_Click(object sender, RoutedEventArgs e)
+        {
+            UI_Provider.Provider.NewWorkflowImageEditor(MainWindowVM.CurrentWorkflow).ShowDialog();
+        }
+
+        private void WorkflowTabs_HelpMenuRequest(object sender, EventArgs e)
+        {
+            MainWindowVM.MakeChildWindowRequest(null, ChildWindowRequestType.GenericHelp);
+        }
+
+        private void WorkflowTabs_PropertiesMenuRequest(object sender, EventArgs e)
+        {
+            MainWindowVM.MakeChildWindowRequest(null, ChildWindowRequestType.Main);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.IO;
 using Cal.CalIO;
 using CalMAN_Workflow;
 
@@ -71,6 +72,25 @@ namespace CalUI
         public override void ShowFindCalibration() { OpenFindCalibration(); }
         public override void EditCalibration() { OpenEditCalibration(); }
         protected override void ShowSaveCalibration() { OpenSaveCalibration(); }
+
+        /// <summary>
+        /// Opens the workflow the program starts with: the first-run workflow once, else the
+        /// workflow the preferences name, else a new one.
+        /// </summary>
+        public void OpenStartWorkflow()
+        {
+            Preferences preferences = CurrentAppSettings.UI_Preferences;
+            string path = preferences.FirstRunWorkflowPath;
+            preferences.FirstRunWorkflowPath = null;
+            if (string.IsNullOrEmpty(path) || !File.Exists(path))
+            {
+                path = preferences.SpecificWorkflowPath;
+            }
+            if (string.IsNullOrEmpty(path) || !File.Exists(path) || !LoadWorkFlowFromFile(path, WorkflowSaveRestoreTypes.WF_FOLDER))
+            {
+                StartNewWorkFlow(null);
+            }
+        }
 
         /// <summary>
         /// Saves the workflow with its data as the calibration session's file.

@@ -55,11 +55,7 @@ namespace CalMAN_Workflow
         /// </summary>
         public HelpTopic[] AvailableHelpTopics
         {
-            get
-            {
-                string folder = CalAppContext.RoboHelp.HelpFolder;
-                return Directory.Exists(folder) ? Directory.GetFiles(folder, "*.htm").Select(f => new HelpTopic(Path.GetFileNameWithoutExtension(f))).OrderBy(t => t.TopicID).ToArray() : new HelpTopic[0];
-            }
+            get { return CalAppContext.RoboHelp.Topics; }
         }
 
         public ObservableCollection<HelpTopic> SelectedHelpTopics

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using CalAppPlatform;
@@ -140,6 +141,17 @@ namespace CalMAN_Workflow
         }
 
         public string HelpFolder { get; set; }
+
+        /// <summary>
+        /// The topics of the help system: the pages of its folder.
+        /// </summary>
+        public HelpTopic[] Topics
+        {
+            get
+            {
+                return Directory.Exists(HelpFolder) ? Directory.GetFiles(HelpFolder, "*.htm").Select(f => new HelpTopic(Path.GetFileNameWithoutExtension(f))).OrderBy(t => t.TopicID).ToArray() : new HelpTopic[0];
+            }
+        }
 
         /// <summary>
         /// Opens the page of a topic in the system's browser; the user is told when it is missing.

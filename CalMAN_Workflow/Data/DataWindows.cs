@@ -12,19 +12,25 @@ namespace CalMAN_Workflow
     public abstract partial class DataChildWindow : ChildWindow
     {
         private readonly ChildWindowBaseVM childContext;
-        private INotifyPropertyChanged followed;
+        private IContextInfo current;
 
         protected DataChildWindow(ChildWindowTypes itemType) : base(itemType)
         {
             childContext = new ChildWindowBaseVM(this);
-            childContext.PropertyChanged += (sender, e) => Follow(childContext.ChildCalContext as INotifyPropertyChanged);
+            childContext.PropertyChanged += (sender, e) => UpdateContext();
         }
 
         /// <summary>The data the window shows; null while it is on no layout.</summary>
         [XmlIgnore]
+        public IContextInfo ChildCalContext
+        {
+            get { return current; }
+        }
+
+        [XmlIgnore]
         public CalDataSet CurrentDataset
         {
-            get { return childContext.ChildCalContext == null ? null : childContext.ChildCalContext.CurrentDataset; }
+            get { return current == null ? null : current.CurrentDataset; }
         }
 
         /// <summary>The context of the window's workflow and page.</summary>
@@ -34,19 +40,33 @@ namespace CalMAN_Workflow
             get { return childContext; }
         }
 
+        /// <summary>The data to show: that of the selected history of the window's layout.</summary>
+        protected virtual IContextInfo SelectContext()
+        {
+            return childContext.ChildCalContext;
+        }
+
         /// <summary>Works the shown values out again; windows add theirs.</summary>
         protected virtual void OnDataChanged()
         {
             OnPropertyChanged("CurrentDataset");
         }
 
-        private void Follow(INotifyPropertyChanged context)
+        /// <summary>Takes the data to show afresh and follows its new measurements.</summary>
+        protected void UpdateContext()
         {
-            if (followed != null)
-                followed.PropertyChanged -= Data_PropertyChanged;
-            followed = context;
-            if (followed != null)
-                followed.PropertyChanged += Data_PropertyChanged;
+            IContextInfo context = SelectContext();
+            if (context != current)
+            {
+                var old = current as INotifyPropertyChanged;
+                if (old != null)
+                    old.PropertyChanged -= Data_PropertyChanged;
+                current = context;
+                var now = current as INotifyPropertyChanged;
+                if (now != null)
+                    now.PropertyChanged += Data_PropertyChanged;
+                OnPropertyChanged("ChildCalContext");
+            }
             OnDataChanged();
         }
 
@@ -205,6 +225,54 @@ namespace CalMAN_Workflow
         private static SubTypeChartProperty NewSubTypes()
         {
             return new SubTypeChartProperty(ChartSubType.dE_2000, ChartSubType.dE_94, ChartSubType.dE_94_L, ChartSubType.dE_76_LAB, ChartSubType.dE_76_LUV, ChartSubType.dE_ICTCP_240, ChartSubType.dE_ICTCP_720);
+        }
+    }
+}
+
+namespace CalMAN_Workflow
+{
+    /// <summary>
+    /// The adjustment panel (RGB, CMS, display controls or cube LUT, as SubTypeProps picks) of
+    /// the display of the window's IO context.
+    /// </summary>
+    public partial class DisplayDataGridWindow : DataChildWindow, I_DDC_Provider
+    {
+        private SubTypeChartProperty subTypeProps = NewSubTypes();
+        private IContextInfo shown;
+
+        public DisplayDataGridWindow() : base(ChildWindowTypes.DisplayDataGrid)
+        {
+        }
+
+        public SubTypeChartProperty SubTypeProps
+        {
+            get { return subTypeProps; }
+            set { subTypeProps = value ?? NewSubTypes(); }
+        }
+
+        [XmlIgnore]
+        public DDC_VM DDC_VM { get; private set; }
+
+        protected override System.Collections.Generic.IEnumerable<PropertiesControlVM> GetProperties()
+        {
+            return base.GetProperties().Concat(new[] { subTypeProps });
+        }
+
+        protected override void OnDataChanged()
+        {
+            if (shown != ChildCalContext)
+            {
+                shown = ChildCalContext;
+                var hardware = shown as IHardwareConsumer;
+                DDC_VM = hardware == null ? null : new DDC_VM(hardware);
+                OnPropertyChanged("DDC_VM");
+            }
+            base.OnDataChanged();
+        }
+
+        private static SubTypeChartProperty NewSubTypes()
+        {
+            return new SubTypeChartProperty(ChartSubType.RGB, ChartSubType.CMS, ChartSubType.DDC, ChartSubType.CubeLUT);
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Reflection;
 using System.Xml.Serialization;
 using Cal.CalIO;
-using CalAppPlatform;
 using CalBinding;
 
 namespace CalMAN_Workflow

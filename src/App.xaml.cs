@@ -13,6 +13,12 @@ namespace CalUI
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
+            // An error nothing else handled is offered to the user as an error report.
+            DispatcherUnhandledException += (sender, args) =>
+            {
+                CalBugs.ErrorReport.Offer(args.Exception);
+                args.Handled = true;
+            };
             UI_IUserInteraction.Interaction = new CalIOPrompt();
             DataProviderProperty.SharedProviders["DATE_TIME"] = new DateTimeSource();
 
@@ -29,6 +35,8 @@ namespace CalUI
             CalIOPrompt.MainWindow = mainWindow;
             ShutdownMode = ShutdownMode.OnMainWindowClose;
             mainWindow.Show();
+            // The nag comes first: a licence activated in it names the first workflow to open.
+            mainWindow.MainWindowVM.ShowLicenseNag();
             mainWindow.MainWindowVM.OpenStartWorkflow();
         }
     }

@@ -313,6 +313,55 @@ namespace CalMAN_Workflow
     }
 
     /// <summary>
+    /// An XY chart: each point's tristimulus Y against its X.
+    /// </summary>
+    public partial class XY_ChartWindow : BaseLineChartWindow
+    {
+        public XY_ChartWindow() : base(ChildWindowTypes.XY_Chart, "X", "Y", AxisType.Linear, ChartStyle.PointPlot, ChartStyle.Line)
+        {
+        }
+    }
+
+    /// <summary>
+    /// The line-chart kinds that plot each point's luminance by its index: radar, colour
+    /// sweep, box plot, histogram and stacked bars, in the styles their kind offers.
+    /// </summary>
+    public partial class RadarChartWindow : BaseLineChartWindow
+    {
+        public RadarChartWindow() : base(ChildWindowTypes.RadarChart, "PatternIndex", "Y", AxisType.Category, ChartStyle.Line, ChartStyle.Filled)
+        {
+        }
+    }
+
+    public partial class ColorSweepChartWindow : BaseLineChartWindow
+    {
+        public ColorSweepChartWindow() : base(ChildWindowTypes.ColorSweepChart, "PatternIndex", "Y", AxisType.Category, ChartStyle.Line, ChartStyle.PointPlot)
+        {
+        }
+    }
+
+    public partial class BoxPlotWindow : BaseLineChartWindow
+    {
+        public BoxPlotWindow() : base(ChildWindowTypes.BoxPlot, "PatternIndex", "Y", AxisType.Category, ChartStyle.PointPlot, ChartStyle.Column)
+        {
+        }
+    }
+
+    public partial class HistogramChartWindow : BaseLineChartWindow
+    {
+        public HistogramChartWindow() : base(ChildWindowTypes.HistogramChart, "PatternIndex", "Y", AxisType.Category, ChartStyle.Column, ChartStyle.BarPlot)
+        {
+        }
+    }
+
+    public partial class StackedBarChartWindow : BaseLineChartWindow
+    {
+        public StackedBarChartWindow() : base(ChildWindowTypes.StackedBarChart, "PatternIndex", "Y", AxisType.Category, ChartStyle.BarPlot, ChartStyle.Column)
+        {
+        }
+    }
+
+    /// <summary>
     /// A CIE 1931 xy chart: the points' chromaticity over the diagram's range.
     /// </summary>
     public partial class CIE_ChartWindow : ScatterChartWindow

@@ -30,16 +30,17 @@ namespace Cal.CalIO
         public string Label { get; set; }
         public int PatternIndex { get; set; }
 
-        public double X { get; private set; }
-        public double Y { get; private set; }
-        public double Z { get; private set; }
+        // SetMeasured and SetTarget raise the changes; the setters serve data files (.cdfx).
+        public double X { get; set; }
+        public double Y { get; set; }
+        public double Z { get; set; }
         public double x { get { return Chromaticity(X, X, Y, Z); } }
         public double y { get { return Chromaticity(Y, X, Y, Z); } }
         public double Yn { get { return Relative(Y); } }
 
-        public double Target_X { get; private set; }
-        public double Target_Y { get; private set; }
-        public double Target_Z { get; private set; }
+        public double Target_X { get; set; }
+        public double Target_Y { get; set; }
+        public double Target_Z { get; set; }
         public double Target_Yn { get { return Relative(Target_Y); } }
 
         /// <summary>Luminance of the reference white, in cd/m².</summary>

@@ -525,10 +525,11 @@ namespace CalMAN_Workflow
     {
         private ObservableCollection<CalGamut> gamutTargetList;
 
-        /// <summary>The display actions (AutoCal) are run here.</summary>
+        /// <summary>The display actions (AutoCal) are run here, the measuring ones in CalAppContext.Measure.cs.</summary>
         static CalAppContext()
         {
             AppActions.SetAgentHandler(ActionAgents.Display, a => a.AppContext.PerformDisplayAction(a));
+            SetMeasureActions();
         }
 
         /// <summary>The gamut targets: the built-in ones, then the user's.</summary>

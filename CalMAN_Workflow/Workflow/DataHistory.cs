@@ -24,7 +24,7 @@ namespace CalMAN_Workflow
 
         /// <summary>
         /// The measured data of this history: an IO context of the application, made when first
-        /// read once the history belongs to a workflow.
+        /// read once the history belongs to a workflow, with the data a data file held.
         /// </summary>
         [XmlIgnore]
         public CalContext calContext
@@ -35,6 +35,7 @@ namespace CalMAN_Workflow
                 if (context == null && MainAppContext != null)
                 {
                     context = MainAppContext.NewIOContext();
+                    RestoreData(context);
                     SetValue(calContextProperty, context);
                 }
                 return context;
@@ -57,6 +58,7 @@ namespace CalMAN_Workflow
         /// </summary>
         public override void ClearData()
         {
+            pendingData = null;
             calContext = null;
             DataChanged();
         }

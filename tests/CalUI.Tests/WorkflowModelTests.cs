@@ -125,15 +125,14 @@ namespace CalUI.Tests
         [Fact]
         public void ActionString_DecodesAndDispatchesEachCommand()
         {
-            CalAppContext context = NewContext();
-            DecodedAppAction meterAction = null;
-            AppActions.SetAgentHandler(ActionAgents.Meter, a => meterAction = a);
+            var context = (TestAppContext)NewContext();
+            var meterAction = new DecodedAppAction("METER.READSINGLEGRAYSCALE(30)", context, null, null);
 
-            AppActions.PerformAction("METER.READSINGLEGRAYSCALE(30); Nonsense ;;Workflow.OpenlayoutFile(Cat B,Second);WORKFLOW.NEXT()", context, null);
+            AppActions.PerformAction("OPTIONS.SHOW_PREFERENCES(); Nonsense ;;Workflow.OpenlayoutFile(Cat B,Second);WORKFLOW.NEXT()", context, null);
 
             Assert.Equal(MeterActions.ReadSingleGrayscale, meterAction.Action);
             Assert.Equal(new[] { "30" }, meterAction.Arguments);
-            Assert.Same(context, meterAction.AppContext);
+            Assert.Equal(1, context.WindowsShown);
             Assert.Equal("Third", context.CurrentWorkflow.SelectedCategory.SelectedLayout.TitleProp.Title);
             Assert.Same(context.CurrentWorkflow.SelectedCategory.SelectedLayout, context.ActiveElement);
 

@@ -23,6 +23,7 @@ namespace CalMAN_Workflow
             }
             // Without a licence, only the program's own simulated devices are usable: the
             // simulated meter, and the source and display with ID 61.
+            FollowEnteredLayout();
             InitializeLicensing(loader.LicenseControler, LicensePermissions.Evaluation((int)MeterProductID.Simulated,
                 SimulatedDeviceID, "SIMULATED_SOURCE", SimulatedDeviceID, "SIMULATED_DISPLAY"));
         }

@@ -1,6 +1,7 @@
 // Simulated stand-in for a pattern generator: it puts the pattern's RGB window on the simulated
 // screen and reads the EDID of the simulated display.
 using System;
+using System.Linq;
 using Cal.CalIO;
 
 namespace Cal.SimulatedDevices
@@ -33,9 +34,13 @@ namespace Cal.SimulatedDevices
             SimulatedScreen.Show(red, green, blue, is8Bit, isVideoLevel, windowSize);
         }
 
+        /// <summary>
+        /// The generator has the program's specialty patterns built in; the screen model keeps
+        /// its last level, since it holds only a uniform window.
+        /// </summary>
         public bool ShowSpecialtyPattern(string command, string key)
         {
-            return false;
+            return CalAppPlatform.SpecialtyPattern.All.Any(p => p.Command == command);
         }
 
         public string GetEdid()

@@ -55,6 +55,27 @@ namespace CalUI.Tests
         }
 
         [Fact]
+        public void LayoutActions_RunWhenTheLayoutIsEnteredAndLeft()
+        {
+            var context = new TestAppContext();
+            Workflow workflow = NewWorkflow(context);
+            LayoutCategory category = workflow.LayoutCategories[0];
+            category.AddNewLayout();
+            Layout first = category.Layouts[0], second = category.Layouts[1];
+            second.PreActionProp.PreLogicAction = "Workflow.ToggleShowGrid()";
+            first.PostActionProp.PostLogicAction = "Workflow.ToggleDesignMode()";
+            bool grid = workflow.ShowGridProp.IsRequested;
+            category.SelectedLayout = first;
+
+            category.SelectedLayout = second;
+            Assert.NotEqual(grid, workflow.ShowGridProp.IsRequested);
+            Assert.True(workflow.DesignModeProp.IsRequested);
+
+            category.SelectedLayout = first;
+            Assert.NotEqual(grid, workflow.ShowGridProp.IsRequested);
+        }
+
+        [Fact]
         public void PageSize_LandscapeSwapsSidesOnceAndKeepsThem()
         {
             var size = new PageSizeProperty();

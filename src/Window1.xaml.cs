@@ -18,7 +18,10 @@ namespace CalUI
             DataContext = mainWindowVM;
             InitializeComponent();
             mainWindowVM.ChildWindowRequested += ChildWindowRequested;
+            shortcuts = new ShortcutCommands(mainWindowVM);
         }
+
+        private readonly ShortcutCommands shortcuts;
 
         public Window1VM MainWindowVM { get; private set; }
 
@@ -62,6 +65,14 @@ namespace CalUI
             {
                 propertyPanel.BringIntoView();
             }
+        }
+
+        /// <summary>
+        /// The keyboard shortcuts (Alt and Ctrl with a key) run their actions.
+        /// </summary>
+        private void Window_PreviewKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
+        {
+            shortcuts.DoKeyboardShortcut(e);
         }
 
         private void MainMenu_PrintRequest(object sender, RoutedEventArgs e)

@@ -139,13 +139,17 @@ namespace Cal.CalIO
                 manager.MeterIO(response, Driver.DarkCalibrate);
         }
 
-        /// <summary>Takes one reading, corrected by the current profile.</summary>
+        /// <summary>Takes one reading, corrected by the current profile, with its spectrum when the meter measures one.</summary>
         public MeasureDataPoint Read()
         {
-            double[] xyz = null;
-            manager.MeterIO(response, () => xyz = Driver.ReadXYZ());
+            double[] xyz = null, spectrum = null;
+            manager.MeterIO(response, () =>
+            {
+                xyz = Driver.ReadXYZ();
+                spectrum = Driver.Spectrum;
+            });
             double[] m = CurrentProfile.Matrix;
-            var point = new MeasureDataPoint();
+            var point = new MeasureDataPoint { Spectrum = spectrum };
             point.SetMeasured(m[0] * xyz[0] + m[1] * xyz[1] + m[2] * xyz[2], m[3] * xyz[0] + m[4] * xyz[1] + m[5] * xyz[2], m[6] * xyz[0] + m[7] * xyz[1] + m[8] * xyz[2]);
             EventHandler handler = MeterRead;
             if (handler != null)

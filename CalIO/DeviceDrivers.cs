@@ -18,6 +18,8 @@ namespace Cal.CalIO
         bool Open(MeterInitObject init);
         /// <summary>Reads X, Y, Z in cd/m².</summary>
         double[] ReadXYZ();
+        /// <summary>The spectral radiance of the last reading (W/(sr·m²·nm), 380 to 780 nm in 5 nm steps); null when the meter measures no spectra.</summary>
+        double[] Spectrum { get; }
         void DarkCalibrate();
         /// <summary>Path of the unit's calibration certificate, or null.</summary>
         string CertificatePath { get; }

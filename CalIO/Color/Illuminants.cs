@@ -101,10 +101,19 @@ namespace Cal.CalIO
         /// </summary>
         public static void Illuminant_To_xy(double[][] colorMatchingFunction, double[] spectrum, out double x, out double y)
         {
-            double[] xyz = colorMatchingFunction.Select(cmf => cmf.Zip(spectrum, (c, s) => c * s).Sum()).ToArray();
+            double[] xyz = Spectrum_To_XYZ(colorMatchingFunction, spectrum);
             double sum = xyz.Sum();
             x = xyz[0] / sum;
             y = xyz[1] / sum;
+        }
+
+        /// <summary>
+        /// The XYZ (cd/m²) of a spectral radiance (W/(sr·m²·nm)) at the colour-matching functions'
+        /// wavelengths: 683 lm/W times the sum over the 5 nm steps.
+        /// </summary>
+        public static double[] Spectrum_To_XYZ(double[][] colorMatchingFunction, double[] spectrum)
+        {
+            return colorMatchingFunction.Select(cmf => 683 * 5 * cmf.Zip(spectrum, (c, s) => c * s).Sum()).ToArray();
         }
     }
 }

@@ -329,7 +329,7 @@ namespace CalMAN_Workflow
     /// <summary>
     /// A spectrum chart: power against wavelength.
     /// </summary>
-    public partial class SpectrumWindow : ChildWindow
+    public partial class SpectrumWindow : ChartWindowBase
     {
         private SpectrumVM chartVM;
 
@@ -350,30 +350,51 @@ namespace CalMAN_Workflow
         {
             return base.GetProperties().Concat(new[] { AxisProp });
         }
+
+        protected override void OnDatasetChanged()
+        {
+            chartVM?.Update();
+        }
     }
 
     /// <summary>
     /// The series of a spectrum chart. The target is the spectral power distribution of the
-    /// reference white (D65, relative); measured points carry no spectra, so there is no measured
-    /// series.
+    /// reference white (D65, relative); the measured series is the spectrum of the current point
+    /// of the window's data (the last one measured), empty when it carries none.
     /// </summary>
     public class SpectrumVM : SimpleDependencyObject
     {
         internal SpectrumVM(SpectrumWindow window)
         {
             WindowData = window;
-            var d65 = Illuminants.GetIlluminant(IlluminatTypes.D65).Select((power, i) => new SpectralPoint { Wavelength = 380 + 5 * i, Power = power }).ToList();
             TargetBindings = new List<SeriesBindingInfo>
             {
-                new SeriesBindingInfo { DataBinding = new DataBindingInfo(d65, string.Empty), IndependentPath = "Wavelength", DependentPath = "Power", SeriesDisplayType = ChartStyle.Filled, SeriesColorInfo = new PointSeriesColor(Color.Gray, true) }
+                new SeriesBindingInfo { DataBinding = new DataBindingInfo(SpectralPoint.Of(Illuminants.GetIlluminant(IlluminatTypes.D65)), string.Empty), IndependentPath = "Wavelength", DependentPath = "Power", SeriesDisplayType = ChartStyle.Filled, SeriesColorInfo = new PointSeriesColor(Color.Gray, true) }
             };
+            MeasuredBindings = new List<SeriesBindingInfo>
+            {
+                new SeriesBindingInfo { DataBinding = new DataBindingInfo(this, "MeasuredSpectrum"), IndependentPath = "Wavelength", DependentPath = "Power", SeriesDisplayType = ChartStyle.Spectrum, SeriesColorInfo = new PointSeriesColor(Color.Gold, false) }
+            };
+            Update();
         }
 
         public SpectrumWindow WindowData { get; }
 
         public List<SeriesBindingInfo> TargetBindings { get; }
 
-        public List<SeriesBindingInfo> MeasuredBindings { get; } = new List<SeriesBindingInfo>();
+        public List<SeriesBindingInfo> MeasuredBindings { get; }
+
+        /// <summary>
+        /// The spectrum of the current point, which the measured series is bound to.
+        /// </summary>
+        public List<SpectralPoint> MeasuredSpectrum { get; private set; }
+
+        internal void Update()
+        {
+            MeasureDataPoint point = WindowData.Measurements.LastOrDefault();
+            MeasuredSpectrum = SpectralPoint.Of(point == null ? null : point.Spectrum);
+            OnPropertyChanged("MeasuredSpectrum");
+        }
     }
 
     /// <summary>
@@ -383,5 +404,13 @@ namespace CalMAN_Workflow
     {
         public double Wavelength { get; set; }
         public double Power { get; set; }
+
+        /// <summary>
+        /// The points of a spectrum of 380 to 780 nm in 5 nm steps; none for null.
+        /// </summary>
+        public static List<SpectralPoint> Of(double[] spectrum)
+        {
+            return (spectrum ?? new double[0]).Select((power, i) => new SpectralPoint { Wavelength = 380 + 5 * i, Power = power }).ToList();
+        }
     }
 }

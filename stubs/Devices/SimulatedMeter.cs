@@ -1,6 +1,6 @@
-// Simulated stand-in for a USB colorimeter: it measures the simulated screen, with a small
-// zero offset until dark-calibrated and ±0.05 % reading noise. Its calibration certificate is an
-// RTF file it writes to the temp folder.
+// Simulated stand-in for a USB spectroradiometer: it measures the simulated screen's XYZ, with a
+// small zero offset until dark-calibrated and ±0.05 % reading noise, and its spectrum. Its
+// calibration certificate is an RTF file it writes to the temp folder.
 using System;
 using System.IO;
 using System.Linq;
@@ -22,7 +22,7 @@ namespace Cal.SimulatedDevices
             {
                 return new MeterDeviceInfo
                 {
-                    Key = "SIMULATED_METER", Value = (int)MeterProductID.Simulated, Manufacture = "Simulated", Model = "Colorimeter",
+                    Key = "SIMULATED_METER", Value = (int)MeterProductID.Simulated, Manufacture = "Simulated", Model = "Spectroradiometer",
                     ImagePath = "SimulatedMeter.png", Modes = new[] { new MeterMode("Emissive") }
                 };
             }
@@ -49,9 +49,13 @@ namespace Cal.SimulatedDevices
             return true;
         }
 
+        public double[] Spectrum { get; private set; }
+
         public double[] ReadXYZ()
         {
-            double[] xyz = SimulatedScreen.Measure();
+            double[] spectrum;
+            double[] xyz = SimulatedScreen.Measure(out spectrum);
+            Spectrum = spectrum;
             lock (noise)
                 return xyz.Select(v => v * (1 + Noise * (2 * noise.NextDouble() - 1)) + darkOffset).ToArray();
         }

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using Cal.CalIO;
 
 namespace Cal.SimulatedDevices
 {
@@ -30,11 +31,11 @@ namespace Cal.SimulatedDevices
             }
         }
 
-        /// <summary>XYZ, in cd/m², at the centre of the window.</summary>
-        internal static double[] Measure()
+        /// <summary>XYZ, in cd/m², at the centre of the window, and the spectral radiance there.</summary>
+        internal static double[] Measure(out double[] spectrum)
         {
             lock (sync)
-                return Panel.Render(Current());
+                return Panel.Render(Current(), out spectrum);
         }
 
         private static double[] Current()
@@ -54,6 +55,8 @@ namespace Cal.SimulatedDevices
     /// The panel: picture modes (memories) of settings, a 1D LUT, and the signal-to-light model:
     /// 1D LUT, contrast and brightness, RGB gain and offset, gamma, CMS saturation of the Rec.709
     /// primaries, CMS hue (each primary turned toward its neighbour), backlight, eco and blue-only, window-size limiting, 1000:1 native contrast.
+    /// Each primary emits a spectrum: smooth bands at 620, 545 and 460 nm, mixed with a little of the
+    /// others so that it integrates to the primary's XYZ.
     /// </summary>
     internal class SimulatedPanel
     {
@@ -61,6 +64,7 @@ namespace Cal.SimulatedDevices
         internal static readonly string[] Channels = { "Red", "Green", "Blue" };
         private static readonly double[][] primaries = { new[] { 0.4124, 0.2126, 0.0193 }, new[] { 0.3576, 0.7152, 0.1192 }, new[] { 0.1805, 0.0722, 0.9505 } };
         private static readonly double[] white = Enumerable.Range(0, 3).Select(k => primaries.Sum(p => p[k])).ToArray();
+        private static readonly double[][] spectra = PrimarySpectra();
         private readonly object sync = new object();
         private Dictionary<string, double>[] memories;
         private double[][] lut;
@@ -113,8 +117,16 @@ namespace Cal.SimulatedDevices
                 lut = curves;
         }
 
-        /// <summary>XYZ of a signal: R, G, B (0..1) and window size in percent.</summary>
-        internal double[] Render(double[] signal)
+        /// <summary>XYZ and spectral radiance of a signal: R, G, B (0..1) and window size in percent.</summary>
+        internal double[] Render(double[] signal, out double[] spectrum)
+        {
+            double[] drive = Drive(signal);
+            spectrum = Mix(drive, spectra);
+            return Mix(drive, primaries);
+        }
+
+        /// <summary>How much of each primary a signal lights.</summary>
+        private double[] Drive(double[] signal)
         {
             lock (sync)
             {
@@ -122,7 +134,7 @@ namespace Cal.SimulatedDevices
                 double peak = 3 * m["Backlight"] * (m["Eco"] == 1 ? 0.7 : 1);
                 if (signal[3] > 25)
                     peak *= 1 - 0.2 * (signal[3] - 25) / 75;
-                double[] xyz = white.Select(w => w * peak / 1000).ToArray();
+                double[] drive = { peak / 1000, peak / 1000, peak / 1000 };
                 for (int c = 0; c < 3; c++)
                 {
                     double s = Clamp(signal[c]);
@@ -132,13 +144,37 @@ namespace Cal.SimulatedDevices
                     s = s * m[Channels[c] + "Gain"] / 100 + m[Channels[c] + "Offset"] / 500;
                     double light = c < 2 && m["BlueOnly"] == 1 ? 0 : peak * Math.Pow(Clamp(s), m["Gamma"]);
                     double saturation = m[Channels[c] + "Saturation"] / 50;
-                    double hue = m[Channels[c] + "Hue"] / 100;
-                    double[] primary = primaries[c].Select((v, k) => v * (1 - Math.Abs(hue)) + primaries[(c + (hue > 0 ? 1 : 2)) % 3][k] * Math.Abs(hue)).ToArray();
+                    double hue = Math.Abs(m[Channels[c] + "Hue"] / 100);
+                    int next = (c + (m[Channels[c] + "Hue"] > 0 ? 1 : 2)) % 3;
+                    double luminance = primaries[c][1] * (1 - hue) + primaries[next][1] * hue;
                     for (int k = 0; k < 3; k++)
-                        xyz[k] += light * (saturation * primary[k] + (1 - saturation) * primary[1] * white[k]);
+                        drive[k] += light * (1 - saturation) * luminance;
+                    drive[c] += light * saturation * (1 - hue);
+                    drive[next] += light * saturation * hue;
                 }
-                return xyz;
+                return drive;
             }
+        }
+
+        /// <summary>The sum of the rows weighted by the drive of their primaries.</summary>
+        private static double[] Mix(double[] drive, double[][] rows)
+        {
+            return Enumerable.Range(0, rows[0].Length).Select(k => drive.Select((d, c) => d * rows[c][k]).Sum()).ToArray();
+        }
+
+        /// <summary>Gaussian bands mixed, by Cramer's rule, so that their CIE 1931 XYZ are the primaries'.</summary>
+        private static double[][] PrimarySpectra()
+        {
+            double[][] cmf = Formulas.GetColorMatchingFunction(ColorMatchingFunction.CIE1931StdObserver);
+            double[][] bands = new[] { new[] { 620.0, 15 }, new[] { 545.0, 20 }, new[] { 460.0, 12 } }
+                .Select(b => Enumerable.Range(0, cmf[0].Length).Select(i => Math.Exp(-Math.Pow((380 + 5 * i - b[0]) / b[1], 2) / 2)).ToArray()).ToArray();
+            double[][] xyz = bands.Select(b => Formulas.Spectrum_To_XYZ(cmf, b)).ToArray();
+            return primaries.Select(p => Mix(Enumerable.Range(0, 3).Select(j => Det(xyz.Select((b, k) => k == j ? p : b).ToArray()) / Det(xyz)).ToArray(), bands)).ToArray();
+        }
+
+        private static double Det(double[][] v)
+        {
+            return v[0][0] * (v[1][1] * v[2][2] - v[1][2] * v[2][1]) + v[0][1] * (v[1][2] * v[2][0] - v[1][0] * v[2][2]) + v[0][2] * (v[1][0] * v[2][1] - v[1][1] * v[2][0]);
         }
 
         /// <summary>An EDID 1.4 block, as hex text: maker "SIM", the Rec.709 chromaticities, the name and serial.</summary>

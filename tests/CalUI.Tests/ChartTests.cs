@@ -204,6 +204,27 @@ namespace CalUI.Tests
         }
 
         [Fact]
+        public void SpectrumMeasuredSeriesFollowsTheCurrentPoint()
+        {
+            var app = new TestAppContext();
+            app.StartNewWorkFlow("Calibration");
+            Layout layout = app.CurrentWorkflow.LayoutCategories[0].Layouts[0];
+            var window = new SpectrumWindow();
+            layout.ChildWindows.Add(window);
+            SpectrumVM vm = window.CurrentChartVM;
+            Assert.Same(vm, vm.MeasuredBindings.Single().DataBinding.Source);
+            Assert.Empty(vm.MeasuredSpectrum);
+
+            MeasureDataPoint point = Point(0, 95, 100, 109);
+            point.Spectrum = Enumerable.Range(0, 81).Select(i => i / 1000.0).ToArray();
+            ((DataHistory)layout.SelectedHistory).calContext.AddMeasurement(RunType.NONE, point);
+            Assert.Equal(0.04, vm.MeasuredSpectrum.Single(p => p.Wavelength == 580).Power, 9);
+
+            ((DataHistory)layout.SelectedHistory).calContext.AddMeasurement(RunType.NONE, Point(1, 1, 1, 1));
+            Assert.Empty(vm.MeasuredSpectrum);
+        }
+
+        [Fact]
         public void ChartDefinitionsReadFromTheirFileAndAFaultyFileIsNamed()
         {
             string file = Path.GetTempFileName();

@@ -80,6 +80,24 @@ namespace CalUI.Tests
         }
 
         [Fact]
+        public void ReadingCarriesTheSpectrumOfItsXYZ()
+        {
+            double[][] cmf = Formulas.GetColorMatchingFunction(ColorMatchingFunction.CIE1931StdObserver);
+            display.Display.Controls["RedHue"].Value = 20;
+            foreach (Pattern pattern in new[] { new Pattern(255, 255, 255), new Pattern(255, 0, 0) })
+            {
+                source.Source.ShowPattern(pattern);
+                MeasureDataPoint point = meter.Meter.Read();
+                Assert.Equal(81, point.Spectrum.Length);
+                double[] xyz = Formulas.Spectrum_To_XYZ(cmf, point.Spectrum);
+                Assert.InRange(xyz[0] / point.X, 0.998, 1.002);
+                Assert.InRange(xyz[1] / point.Y, 0.998, 1.002);
+                Assert.InRange(xyz[2] / point.Z, 0.998, 1.002);
+            }
+            display.InitDisplay();
+        }
+
+        [Fact]
         public void QueuedMeterCommandReadsInTheContextAndReportsIO()
         {
             int started = 0, ended = 0;

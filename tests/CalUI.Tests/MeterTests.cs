@@ -31,6 +31,7 @@ namespace CalUI.Tests
             }
 
             public string CertificatePath { get { return null; } }
+            public double[] Spectrum { get { return null; } }
             public string[] FindUSB() { return new string[0]; }
             public bool Open(MeterInitObject init) { return init.IpAddress == "127.0.0.1"; }
             public void DarkCalibrate() { inner.DarkCalibrate(); }

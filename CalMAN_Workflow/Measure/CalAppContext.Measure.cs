@@ -115,6 +115,7 @@ namespace CalMAN_Workflow
                     return;
                 }
                 read.Point.SetMeasured(read.Reading.X, read.Reading.Y, read.Reading.Z);
+                read.Point.Spectrum = read.Reading.Spectrum;
                 Store(context, read.Point);
                 if (CurrentWorkflow != null)
                 {

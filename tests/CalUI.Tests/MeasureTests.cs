@@ -63,6 +63,7 @@ namespace CalUI.Tests
             // The simulated panel has the options' gamma, 2.2, so half stimulus reads its target.
             Assert.InRange(points[1].Y / points[1].Target_Y, 0.97, 1.03);
             Assert.Equal(points[0].Y, points[1].WhiteY);
+            Assert.Equal(81, points[1].Spectrum.Length);
             System.Data.DataRow y = grid.DataGridProp.TableManager.PivotTable.Rows.Cast<System.Data.DataRow>().Single(r => (string)r["Key"] == "Y");
             Assert.Equal(Math.Round(points[1].Y, 4), y[half]);
             Assert.True(app.CurrentWorkflow.IsDataDirty);
@@ -107,6 +108,7 @@ namespace CalUI.Tests
             var point = new MeasureDataPoint { Label = "White 100%", PatternIndex = 10, WhiteY = 100.5 };
             point.SetMeasured(95.1, 100.5, 108.7);
             point.SetTarget(95.047, 100, 108.883);
+            point.Spectrum = new[] { 0.001, 0.0025 };
             data.AddMeasurement(RunType.NONE, point);
             string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + WorkflowLoadSave.DataExtension);
 
@@ -115,6 +117,7 @@ namespace CalUI.Tests
 
             MeasureDataPoint loaded = ((DataHistory)app.CurrentWorkflow.LayoutCategories[0].Layouts[0].History[0]).calContext.CurrentDataset.Measurements.Single();
             Assert.Equal(new object[] { point.Label, point.PatternIndex, point.WhiteY, point.X, point.Target_Z }, new object[] { loaded.Label, loaded.PatternIndex, loaded.WhiteY, loaded.X, loaded.Target_Z });
+            Assert.Equal(point.Spectrum, loaded.Spectrum);
             app.LoadWorkFlowFromFile(path, WorkflowSaveRestoreTypes.WF_FOLDER);
             Assert.Empty(((DataHistory)app.CurrentWorkflow.LayoutCategories[0].Layouts[0].History[0]).calContext.CurrentDataset.Measurements);
         }

@@ -103,13 +103,20 @@ namespace CalMAN_Workflow
 
         /// <summary>
         /// Replaces the current workflow by a new one with one category and layout, after
-        /// offering to save changes.
+        /// offering to save changes. Without a title, the user confirms the default one.
         /// </summary>
         public void StartNewWorkFlow(string title)
         {
             if (ConfirmDiscard())
             {
-                CurrentWorkflow = Workflow.CreateNew(title ?? Localizer.LOC("NEW_WORKFLOW"));
+                Workflow workflow = Workflow.CreateNew(title ?? Localizer.LOC("NEW_WORKFLOW"));
+                if (title == null && UI_Provider.Provider != null)
+                {
+                    IPromptTitleConfirm prompt = UI_Provider.Provider.NewPromptTitleConfirm();
+                    prompt.DataContext = workflow.TitleProp;
+                    prompt.ShowDialog();
+                }
+                CurrentWorkflow = workflow;
             }
         }
 

@@ -1,5 +1,6 @@
 using System.IO;
 using Cal.CalIO;
+using CalAppPlatform;
 using CalMAN_Workflow;
 
 namespace CalUI
@@ -88,7 +89,7 @@ namespace CalUI
             }
             if (string.IsNullOrEmpty(path) || !File.Exists(path) || !LoadWorkFlowFromFile(path, WorkflowSaveRestoreTypes.WF_FOLDER))
             {
-                StartNewWorkFlow(null);
+                StartNewWorkFlow(Localizer.LOC("NEW_WORKFLOW"));
             }
         }
 

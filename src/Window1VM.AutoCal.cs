@@ -6,12 +6,12 @@ namespace CalUI
 {
     public partial class Window1VM
     {
-        partial void OpenLevelsEditor()
+        public override void ShowLevelsEditor()
         {
             new LevelsEditorAppWindow(Loader) { Owner = Application.Current.MainWindow }.Show();
         }
 
-        partial void OpenDiscIR_Editor()
+        public override void ShowDiscIR_Editor()
         {
             new DiscIR_AppWindow().Show();
         }
@@ -20,7 +20,7 @@ namespace CalUI
         /// Shows the gamut target editor of the current workflow in a window of its own; closing
         /// it disposes the editor's view model.
         /// </summary>
-        partial void OpenGamutTargetEditor()
+        public override void ShowGamutTargetEditor()
         {
             var editor = new GamutEditorContext { GamutVM = new GamutTargetEditorVM(this, CurrentWorkflow) };
             var window = new Window { Title = Localizer.LOC("GamutTargetEditor"), Content = new GamutTargetEditor { DataContext = editor }, Width = 600, Height = 450, Owner = Application.Current.MainWindow };

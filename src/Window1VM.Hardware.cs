@@ -2,13 +2,13 @@ namespace CalUI
 {
     public partial class Window1VM
     {
-        partial void OpenFindSource()
+        public override void ShowFindSource()
         {
             using (var finder = new SourceFinder(new UI_SourceSettingsVM(this)))
                 finder.ShowDialog();
         }
 
-        partial void OpenFindDisplay()
+        public override void ShowFindDisplay()
         {
             using (var finder = new DisplayFinder(new UI_DisplaySettingsVM(this), true))
                 finder.ShowDialog();

@@ -6,7 +6,7 @@ namespace CalUI
 {
     public partial class Window1VM
     {
-        partial void OpenAboutWindow()
+        public override void ShowAboutWindow()
         {
             new AboutWindow().ShowDialog();
         }
@@ -14,7 +14,7 @@ namespace CalUI
         /// <summary>
         /// Shows the licence settings on their own, for the current workflow.
         /// </summary>
-        partial void OpenLicensing()
+        public override void ShowLicensing()
         {
             var settings = new LicenseSettings { ChildContext = ChildWindowBaseVM.ForCurrentWorkflow(this, ChildWindowTypes.LicenseSettings) };
             new Window { Title = Localizer.LOC("LicenseSettings"), Content = settings, SizeToContent = SizeToContent.WidthAndHeight, Owner = Application.Current.MainWindow }.ShowDialog();
@@ -23,7 +23,7 @@ namespace CalUI
         /// <summary>
         /// Shows the preferences; they are saved to the settings file when the window closes.
         /// </summary>
-        partial void OpenPreferences()
+        public override void ShowPreferences()
         {
             new Window { Title = Localizer.LOC("Preferences"), Content = new UI_Prefrences { MainAppContext = this }, Width = 600, Height = 400, Owner = Application.Current.MainWindow }.ShowDialog();
             CurrentAppSettings.Save();

@@ -8,7 +8,7 @@ namespace CalUI
         /// <summary>
         /// Shows the meter profiler in a window of its own; closing it disposes the profiler.
         /// </summary>
-        partial void OpenMeterProfiler()
+        public override void ShowMeterProfiler()
         {
             var profiler = new MeterProfiler { TheAppContext = this };
             var window = new Window { Title = Localizer.LOC("Meter Profiler"), Content = profiler, SizeToContent = SizeToContent.WidthAndHeight, Owner = Application.Current.MainWindow };

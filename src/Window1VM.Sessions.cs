@@ -7,17 +7,17 @@ namespace CalUI
     {
         private CalibrationDB_Window calibrationDB_Window;
 
-        partial void OpenStartCalibration()
+        public override void ShowStartCalibration()
         {
             ShowCalibrationDB_Window(CalibrationDB_Window_Mode.StartSession, CalibrationDB_Control_State.New);
         }
 
-        partial void OpenFindCalibration()
+        public override void ShowFindCalibration()
         {
             ShowCalibrationDB_Window(CalibrationDB_Window_Mode.FindSession, CalibrationDB_Control_State.New);
         }
 
-        partial void OpenEditCalibration()
+        public override void EditCalibration()
         {
             ShowCalibrationDB_Window(CalibrationDB_Window_Mode.StartSession, CalibrationDB_Control_State.Edit);
         }
@@ -25,7 +25,7 @@ namespace CalUI
         /// <summary>
         /// The save asked for waits for the user only while the window is open.
         /// </summary>
-        partial void OpenSaveCalibration()
+        protected override void ShowSaveCalibration()
         {
             ShowCalibrationDB_Window(CalibrationDB_Window_Mode.SaveSession, CalibrationDB_Control_State.New);
             IsSaveDataAction = false;

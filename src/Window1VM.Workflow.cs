@@ -9,7 +9,7 @@ namespace CalUI
         /// <summary>
         /// Shows the program's log in a window of its own.
         /// </summary>
-        partial void OpenLogging()
+        public override void ShowLogging()
         {
             new Window { Title = Localizer.LOC("LOGGING"), Width = 700, Height = 500, Owner = Application.Current.MainWindow, Content = new Logging { DataContext = new LoggingWindow() } }.Show();
         }

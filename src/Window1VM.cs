@@ -7,8 +7,8 @@ namespace CalUI
 {
     /// <summary>
     /// The main window's view model: the application context, plus what the main window shows
-    /// (the workflow's name, the window mode). It opens the windows the core asks for; each
-    /// area of the program supplies the opening of its own windows beside them.
+    /// (the workflow's name, the window mode). It opens the windows the core asks for; the
+    /// opening of each area's windows stands beside them (Window1VM.&lt;area&gt;.cs).
     /// </summary>
     public partial class Window1VM : CalAppContext
     {
@@ -59,20 +59,6 @@ namespace CalUI
             }
         }
 
-        public override void ShowAboutWindow() { OpenAboutWindow(); }
-        public override void ShowPreferences() { OpenPreferences(); }
-        public override void ShowLicensing() { OpenLicensing(); }
-        public override void ShowLogging() { OpenLogging(); }
-        public override void ShowLevelsEditor() { OpenLevelsEditor(); }
-        public override void ShowDiscIR_Editor() { OpenDiscIR_Editor(); }
-        public override void ShowGamutTargetEditor() { OpenGamutTargetEditor(); }
-        public override void ShowMeterProfiler() { OpenMeterProfiler(); }
-        public override void ShowFindSource() { OpenFindSource(); }
-        public override void ShowFindDisplay() { OpenFindDisplay(); }
-        public override void ShowStartCalibration() { OpenStartCalibration(); }
-        public override void ShowFindCalibration() { OpenFindCalibration(); }
-        public override void EditCalibration() { OpenEditCalibration(); }
-        protected override void ShowSaveCalibration() { OpenSaveCalibration(); }
 
         /// <summary>
         /// Opens the workflow the program starts with: the first-run workflow once, else the
@@ -100,21 +86,5 @@ namespace CalUI
         {
             WFLoadSave.SaveWorkflowToFile(CurrentWorkflow, path, WorkflowSaveRestoreTypes.Full, true);
         }
-
-        // The windows, each opened by the part of the program it belongs to.
-        partial void OpenAboutWindow();
-        partial void OpenPreferences();
-        partial void OpenLicensing();
-        partial void OpenLogging();
-        partial void OpenLevelsEditor();
-        partial void OpenDiscIR_Editor();
-        partial void OpenGamutTargetEditor();
-        partial void OpenMeterProfiler();
-        partial void OpenFindSource();
-        partial void OpenFindDisplay();
-        partial void OpenStartCalibration();
-        partial void OpenFindCalibration();
-        partial void OpenEditCalibration();
-        partial void OpenSaveCalibration();
     }
 }

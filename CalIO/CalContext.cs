@@ -115,7 +115,8 @@ namespace Cal.CalIO
             return !CancelRequested;
         }
 
-        internal void ReportStatus(BlockingIOEventArg status)
+        /// <summary>Raises BlockingIOStatus with a step of a long IO run.</summary>
+        public void ReportStatus(BlockingIOEventArg status)
         {
             EventHandler<BlockingIOEventArg> handler = BlockingIOStatus;
             if (handler != null)

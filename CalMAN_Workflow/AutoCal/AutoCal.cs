@@ -15,6 +15,9 @@ namespace CalAppPlatform
     public partial interface IUI_Provider
     {
         CalMAN_Workflow.IAutoCalSetupWindow NewAutoCalSetupWindow(CalMAN_Workflow.MasterAutoCalSetting settings);
+
+        /// <summary>Shows the context's IO status while its run updates the device; disposing closes it.</summary>
+        IDisposable ShowBlockingIO(CalContext context, string deviceName);
     }
 }
 
@@ -96,9 +99,11 @@ namespace CalMAN_Workflow
             {
                 return false;
             }
+            IDisposable blocking = UI_Provider.Provider.ShowBlockingIO(Context, Setting.Display == null ? null : Setting.Display.DisplayName);
             ContextIOCommand command = null;
             command = new ContextIOCommand(new AutoCalAction(c => Setting.Run()), Context, state =>
             {
+                blocking.Dispose();
                 UI_IUserInteraction.ShowUserMessage(command.Error == null ? Localizer.LOC("AUTOCAL_COMPLETE") : command.Error.Message, Localizer.LOC(Type.ToString()),
                     command.Error == null ? MessageBoxIcon.Information : MessageBoxIcon.Error);
                 if (done != null)
@@ -181,8 +186,10 @@ namespace CalMAN_Workflow
             DisplayHardwareResponse display = RequireDisplay();
             bool loads = display.Display.Available1DFormats.Any();
             double[] identity = { 0, 1 };
+            var loading = new BlockingIOEventArg(Localizer.LOC("LOADING_1D_LUT"), BlockingStatusTypes.Simple, false);
             if (loads)
             {
+                Context.ReportStatus(loading);
                 display.Display.Load1DLut(new[] { identity, identity, identity });
             }
             Profile measured = Profile.Measure(Context, Options, Levels == null ? new double[0] : Levels.Stimuli(), null);
@@ -190,6 +197,7 @@ namespace CalMAN_Workflow
             Profile.Write1DLut(WithExtension(display.OutputPath1D, display.Selected1DFormat), lut);
             if (loads)
             {
+                Context.ReportStatus(loading);
                 display.Display.Load1DLut(lut);
             }
         }
@@ -221,6 +229,7 @@ namespace CalMAN_Workflow
         protected void Tune(string[] keys, Func<double[]> measure, double[] target)
         {
             NumericDynamicControl[] controls = keys.Select(Control).ToArray();
+            Context.ReportStatus(new BlockingIOEventArg(Localizer.LOC("AUTOCAL_ADJUSTING") + " " + string.Join(", ", keys), BlockingStatusTypes.Simple, true));
             for (int pass = 0; pass < MaxIterations; pass++)
             {
                 double[] reading = measure();

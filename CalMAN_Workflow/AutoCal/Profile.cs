@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using System.Xml.Serialization;
 using Cal.CalIO;
+using CalAppPlatform;
 
 namespace CalMAN_Workflow
 {
@@ -75,7 +76,7 @@ namespace CalMAN_Workflow
         /// <summary>
         /// Measures black, then each channel's ramp at the stimuli (0 and 1 added) at the options'
         /// encoding. With patches (drives 0..1), the primaries are fitted to their readings by
-        /// least squares. Runs on the IO thread.
+        /// least squares. Tells the context how many reads it takes. Runs on the IO thread.
         /// </summary>
         public static Profile Measure(CalContext context, ColorspaceOptions options, IEnumerable<double> stimuli, IList<double[]> patches)
         {
@@ -85,10 +86,14 @@ namespace CalMAN_Workflow
             {
                 DisplayName = context.DisplayResponse == null ? null : context.DisplayResponse.QualifiedName,
                 Levels = stimuli.Concat(new[] { 0.0, 1.0 }).Where(s => s >= 0 && s <= 1).Select(shown).Distinct().OrderBy(s => s).ToArray(),
-                Black = read(0, 0, 0),
                 Primaries = new double[3][],
                 Curves = new double[3][]
             };
+            context.ReportStatus(new BlockingIOEventArg(Localizer.LOC("READS_REMAINING") + " {r}", BlockingStatusTypes.ReadTimeRemaining, true)
+            {
+                ReadsRemaining = 1 + 3 * profile.Levels.Length + (patches != null && patches.Count >= 3 ? patches.Count : 0)
+            });
+            profile.Black = read(0, 0, 0);
             for (int c = 0; c < 3; c++)
             {
                 double[][] ramp = profile.Levels.Select(l => Subtract(read(c == 0 ? l : 0, c == 1 ? l : 0, c == 2 ? l : 0), profile.Black)).ToArray();

@@ -173,12 +173,30 @@ namespace CalUI.Tests
         }
 
         [Fact]
-        public void GrayscaleAutoCalMakesA24GammaDisplayFollowTheTarget()
+        public void GrayscaleAutoCalReportsItsStepsAndMakesA24GammaDisplayFollowTheTarget()
         {
             display.Display.Controls["PictureMode"].Value = 1;
             var settings = (GrayscaleAutoCalSettings)new MasterAutoCalSetting(AutoCalTypes.Grayscale, context).Setting;
             Assert.Equal("10% Steps", settings.Levels.LevelFamily.Key);
-            settings.Run();
+            var steps = new System.Collections.Generic.List<BlockingIOEventArg>();
+            int reads = 0;
+            EventHandler count = (s, e) => reads++;
+            context.BlockingIOStatus += (s, e) => steps.Add(e);
+            CalMeter.MeterRead += count;
+            try
+            {
+                settings.Run();
+            }
+            finally
+            {
+                CalMeter.MeterRead -= count;
+            }
+            // The LUT uploads can't be cancelled; the measurement announces every read it takes.
+            Assert.Equal(new[] { BlockingStatusTypes.Simple, BlockingStatusTypes.ReadTimeRemaining, BlockingStatusTypes.Simple }, steps.Select(e => e.BlockingType).ToArray());
+            Assert.Equal(new[] { false, true, false }, steps.Select(e => e.CanCancel).ToArray());
+            Assert.Equal(1 + 3 * 11, steps[1].ReadsRemaining);
+            Assert.Equal(steps[1].ReadsRemaining, reads);
+            Assert.Contains("{r}", steps[1].StatusMessage);
             Assert.True(File.Exists(display.OutputPath1D + ".txt"));
             double white = ReadY(1), black = ReadY(0);
             foreach (double s in new[] { 0.3, 0.5, 0.8 })

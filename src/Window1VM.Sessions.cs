@@ -40,7 +40,7 @@ namespace CalUI
         {
             if (CalDB != null && CalDB.Localizer == null)
             {
-                string path = Path.Combine(CalDB_Finder.DefaultFolder, "DB_Definitions.xml");
+                string path = Path.Combine(CalDB_Finder.Folder(ConfigManager), "DB_Definitions.xml");
                 CalDB.Localizer = File.Exists(path) ? new DB_Localizer(path, ConfigManager, CurrentAppSettings.UI_Preferences) : new DB_Localizer();
             }
             if (calibrationDB_Window == null)

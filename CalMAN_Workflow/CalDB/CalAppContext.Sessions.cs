@@ -23,7 +23,7 @@ namespace CalMAN_Workflow
                 if (!calDBOpened)
                 {
                     calDBOpened = true;
-                    calDB = CalDB_Finder.Open(CalDB_Finder.DefaultFolder);
+                    calDB = CalDB_Finder.Open(CalDB_Finder.Folder(ConfigManager));
                 }
                 return calDB;
             }
@@ -107,7 +107,7 @@ namespace CalMAN_Workflow
             }
             if (string.IsNullOrEmpty(session.CalibrationFileNameFullPath))
             {
-                string folder = Directory.CreateDirectory(CalDB_Finder.DefaultFolder).FullName;
+                string folder = Directory.CreateDirectory(CalDB_Finder.Folder(ConfigManager)).FullName;
                 string name = string.Concat(session.Name.Split(Path.GetInvalidFileNameChars()));
                 string path = Path.Combine(folder, name + ".cdfx");
                 for (int i = 2; File.Exists(path); i++)

@@ -16,19 +16,11 @@ namespace Cal.CalDB
         /// The database folder: the loader file's "CalDB" folder, else "CalDB" in the user's data
         /// folder.
         /// </summary>
-        public static string DefaultFolder
+        public static string Folder(ConfigurationManager config)
         {
-            get
-            {
-                ConfigurationManager config = Bootstrapper.Instance == null ? null : Bootstrapper.Instance.ConfigManager;
-                string folder = config == null ? null : config.LoaderPaths.GetPath("CalDB");
-                return folder ?? Path.Combine(config == null ? UsersFileInfo.DefaultUserDataDirPath : config.UsersFileInfo.UserDataDirPath, "CalDB");
-            }
+            return config.LoaderPaths.GetPath("CalDB") ?? Path.Combine(config.UsersFileInfo.UserDataDirPath, "CalDB");
         }
 
-        /// <summary>
-        /// Opens the database kept in the folder; null when none is installed.
-        /// </summary>
         public static ICalDB_Source Open(string folder)
         {
             foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*CalDB*.dll"))

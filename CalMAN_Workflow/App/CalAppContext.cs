@@ -21,17 +21,10 @@ namespace CalMAN_Workflow
             {
                 WFLoadSave.WorkflowPath = workflows + System.IO.Path.DirectorySeparatorChar;
             }
-            // Without a licence, only the program's own simulated devices are usable: the
-            // simulated meter, and the source and display with ID 61.
+            // Without a licence, only the program's own simulated meter is usable.
             FollowEnteredLayout();
-            InitializeLicensing(loader.LicenseControler, LicensePermissions.Evaluation((int)MeterProductID.Simulated,
-                SimulatedDeviceID, "SIMULATED_SOURCE", SimulatedDeviceID, "SIMULATED_DISPLAY"));
+            InitializeLicensing(loader.LicenseControler, LicensePermissions.Evaluation((int)MeterProductID.Simulated));
         }
-
-        /// <summary>
-        /// The device ID of the simulated pattern source and display.
-        /// </summary>
-        public const int SimulatedDeviceID = 61;
 
         /// <summary>
         /// The brand file the program was started with (names, images, colours).

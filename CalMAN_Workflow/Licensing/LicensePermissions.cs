@@ -5,7 +5,7 @@ namespace CalMAN_Workflow
 {
     /// <summary>
     /// What the licences held permit. Without a licence they are the evaluation user's: the
-    /// program's own simulated meter, source and display, and nothing that is licensed per item.
+    /// program's own simulated meter, and nothing that is licensed per item.
     /// </summary>
     public class LicensePermissions
     {
@@ -22,15 +22,12 @@ namespace CalMAN_Workflow
         }
 
         /// <summary>
-        /// The permissions of an evaluation user, given the simulated devices' IDs and keys.
+        /// The permissions of an evaluation user, given the simulated meter's ID.
         /// </summary>
-        public static LicensePermissions Evaluation(int simulatedMeterID, int simulatedSourceID, string simulatedSourceKey,
-            int simulatedDisplayID, string simulatedDisplayKey)
+        public static LicensePermissions Evaluation(int simulatedMeterID)
         {
             var permissions = new LicensePermissions { IsEval = true };
             permissions.Meters.LicensedMeters.Add(simulatedMeterID, new ItemLicense(simulatedMeterID.ToString(), true));
-            permissions.Sources.LicensedSources.Add(simulatedSourceID, new SourceLicense(simulatedSourceKey, true));
-            permissions.Displays.LicensedDisplays.Add(simulatedDisplayID, new ItemLicense(simulatedDisplayKey, true));
             return permissions;
         }
 

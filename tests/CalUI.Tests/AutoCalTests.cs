@@ -145,10 +145,10 @@ namespace CalUI.Tests
             manager = app.TheContextManager;
             manager.MeterResponse = manager.GetMetersUSB().Single();
             manager.MeterResponse.Meter.Initialize(true, true);
-            SourceDeviceInfo sourceInfo = DeviceDrivers.SupportedSources.Values.Single(s => s.Value == CalAppContext.SimulatedDeviceID);
+            SourceDeviceInfo sourceInfo = DeviceDrivers.SupportedSources.Values.Single(s => s.Value == TestAppContext.SimulatedDeviceID);
             manager.SourceResponse = manager.AddSource(new SourceInitObject(sourceInfo.Key, 1, sourceInfo));
             manager.SourceResponse.Delay = 0.06;
-            DisplayDeviceInfo displayInfo = DeviceDrivers.SupportedDisplays.Values.Single(d => d.Value == CalAppContext.SimulatedDeviceID);
+            DisplayDeviceInfo displayInfo = DeviceDrivers.SupportedDisplays.Values.Single(d => d.Value == TestAppContext.SimulatedDeviceID);
             manager.DisplayResponse = display = manager.AddDisplay(new DisplayInitObject(displayInfo.Key, 1, displayInfo));
             display.InitDisplay();
             app.StartNewWorkFlow("AutoCal");

@@ -48,7 +48,7 @@ namespace CalUI.Tests
 
         private static ApplicationLicensing NewLicensing(string address)
         {
-            return new ApplicationLicensing(new LicenseControler(address), LicensePermissions.Evaluation(1, 2, "SimSource", 3, "SimDisplay"));
+            return new ApplicationLicensing(new LicenseControler(address), LicensePermissions.Evaluation(1));
         }
 
         [Fact]
@@ -112,17 +112,14 @@ namespace CalUI.Tests
         }
 
         [Fact]
-        public void EvaluationPermitsOnlyTheSimulatedDevices()
+        public void EvaluationPermitsOnlyTheSimulatedMeter()
         {
             LicensePermissions permissions = licensing.CurrentPermissions;
 
             Assert.True(permissions.IsEval);
             Assert.Equal(new[] { 1 }, permissions.Meters.LicensedMeters.Keys);
-            Assert.Equal("SimSource", permissions.Sources.LicensedSources[2].Key);
-            Assert.True(permissions.Sources.LicensedSources[2].Enabled);
-            Assert.Equal("SimDisplay", permissions.Displays.LicensedDisplays[3].Key);
-            Assert.Single(permissions.Sources.LicensedSources);
-            Assert.Single(permissions.Displays.LicensedDisplays);
+            Assert.Empty(permissions.Sources.LicensedSources);
+            Assert.Empty(permissions.Displays.LicensedDisplays);
             Assert.Empty(permissions.Gammas.LicensedGammas);
             Assert.Empty(permissions.Gamuts.LicensedGamuts);
             Assert.False(permissions.Features.IsDeveloperLicense);

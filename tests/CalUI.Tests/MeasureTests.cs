@@ -21,7 +21,7 @@ namespace CalUI.Tests
         {
             ContextManager manager = app.TheContextManager;
             manager.MeterResponse = manager.GetMetersUSB().Single();
-            SourceDeviceInfo sourceInfo = DeviceDrivers.SupportedSources.Values.Single(s => s.Value == CalAppContext.SimulatedDeviceID);
+            SourceDeviceInfo sourceInfo = DeviceDrivers.SupportedSources.Values.Single(s => s.Value == TestAppContext.SimulatedDeviceID);
             manager.SourceResponse = manager.AddSource(new SourceInitObject(sourceInfo.Key, 1, sourceInfo));
             manager.SourceResponse.Delay = 0.06;
             app.StartNewWorkFlow("Measure");

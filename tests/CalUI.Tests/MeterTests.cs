@@ -53,7 +53,7 @@ namespace CalUI.Tests
             manager = app.TheContextManager;
             simulated = manager.GetMetersUSB().Single();
             manager.MeterResponse = simulated;
-            SourceDeviceInfo sourceInfo = DeviceDrivers.SupportedSources.Values.Single(s => s.Value == CalAppContext.SimulatedDeviceID);
+            SourceDeviceInfo sourceInfo = DeviceDrivers.SupportedSources.Values.Single(s => s.Value == TestAppContext.SimulatedDeviceID);
             manager.SourceResponse = manager.AddSource(new SourceInitObject(sourceInfo.Key, 1, sourceInfo));
             app.StartNewWorkFlow("Calibration");
         }

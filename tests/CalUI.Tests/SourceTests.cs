@@ -65,7 +65,7 @@ namespace CalUI.Tests
         [Fact]
         public void SettingsListOnlyLicensedSourcesAndDisconnectTheCurrentOne()
         {
-            var app = new TestAppContext();
+            var app = new TestAppContext().LicenseSimulatedSourceAndDisplay();
             app.StartNewWorkFlow("Calibration");
             var window = new TextWindow();
             app.CurrentWorkflow.LayoutCategories[0].Layouts[0].ChildWindows.Add(window);

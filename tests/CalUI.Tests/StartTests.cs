@@ -86,7 +86,7 @@ namespace CalUI.Tests
         public void SettingsRememberTheConnectedHardwareForTheNextStart()
         {
             var context = new TestAppContext();
-            SourceDeviceInfo sourceInfo = context.ConfigManager.SupportedSources.Values.First(s => s.Value == CalAppContext.SimulatedDeviceID);
+            SourceDeviceInfo sourceInfo = context.ConfigManager.SupportedSources.Values.First(s => s.Value == TestAppContext.SimulatedDeviceID);
             var source = context.TheContextManager.AddSource(new SourceInitObject(sourceInfo.Key, 0, sourceInfo));
             context.TheContextManager.SourceResponse = source;
             try

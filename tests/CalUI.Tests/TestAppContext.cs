@@ -15,7 +15,22 @@ namespace CalUI.Tests
         {
         }
 
+        /// <summary>
+        /// The device ID of the simulated pattern source and display.
+        /// </summary>
+        public const int SimulatedDeviceID = 61;
+
         public int WindowsShown { get; private set; }
+
+        /// <summary>
+        /// Gives this context licences for the simulated source and display, which evaluation lacks.
+        /// </summary>
+        public TestAppContext LicenseSimulatedSourceAndDisplay()
+        {
+            LicensedFeatures.CurrentPermissions.Sources.LicensedSources[SimulatedDeviceID] = new SourceLicense("SIMULATED_SOURCE", true);
+            LicensedFeatures.CurrentPermissions.Displays.LicensedDisplays[SimulatedDeviceID] = new ItemLicense("SIMULATED_DISPLAY", true);
+            return this;
+        }
 
         private static Bootstrapper NewLoader()
         {

@@ -177,7 +177,7 @@ namespace CalUI
             //failed to find a matching record in the menu(there will always be one
             if (bestStart == null)
             {//find the workflow thatis actively being edited
-                string CurrentWorkflowFile = MainAppContext.CurrentWorkflow.WorkflowFileName;
+                string CurrentWorkflowFile = System.IO.Path.ChangeExtension(MainAppContext.CurrentWorkflow.WorkflowFileName, null);
                 bestStart = GetWorkflowMatch(MenuVM, CurrentWorkflowFile);
             }
             return bestStart;

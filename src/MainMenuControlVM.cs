@@ -1,20 +1,23 @@
 using System.Collections.Generic;
 using System.Linq;
 using CalAppPlatform;
+using CalBinding;
 using CalMAN_Workflow;
 
 namespace CalUI
 {
     /// <summary>
-    /// What the main menu lists: the workflows (and reports) that can be loaded.
+    /// What the main menu lists: the workflows (and reports) that can be loaded; the report list
+    /// follows the context's available reports.
     /// </summary>
-    public partial class MainMenuControlVM
+    public partial class MainMenuControlVM : SimpleDependencyObject
     {
         private readonly CalAppContext context;
 
         public MainMenuControlVM(CalAppContext context)
         {
             this.context = context;
+            context.AvailableReports.PropertyChanged += (sender, e) => OnPropertyChanged("ReportMenuItems");
         }
 
         /// <summary>

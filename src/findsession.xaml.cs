@@ -195,7 +195,7 @@ namespace CalUI
         #region User interaction
         private void OpenToReportClick(object sender, RoutedEventArgs e)
         {
-            LoadFromSelectedDB_Item(CalMAN_Workflow.WindowDisplayModes.Report);
+            LoadFromSelectedDB_Item(CalMAN_Workflow.WindowDisplayModes.ReportMode);
         }
         /// <summary>
         /// Load the selected item and show it in the editor.

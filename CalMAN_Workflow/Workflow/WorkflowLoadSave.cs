@@ -86,6 +86,7 @@ namespace CalMAN_Workflow
                 return false;
             }
             context.CurrentWorkflow = workflow;
+            context.CurrentAppSettings.UI_Preferences.LastWorkflowPath = path;
             Layout layout = workflow.LayoutCategories.SelectMany(c => c.Layouts).ElementAtOrDefault(layoutIndex);
             if (layout != null)
             {

@@ -83,6 +83,22 @@ namespace CalUI.Tests
         }
 
         [Fact]
+        public void MainMenuReportListChangesWhenTheContextOffersOtherReports()
+        {
+            var context = new TestAppContext();
+            var menu = new MainMenuControlVM(context);
+            Assert.True(menu.ReportMenuItems.Single().IsBrowse);
+            var raised = new List<string>();
+            menu.PropertyChanged += (sender, e) => raised.Add(e.PropertyName);
+            File.WriteAllText(Path.Combine(context.ConfigManager.UsersFileInfo.CustReportsDirPath, "Mine" + WorkflowLoadSave.ReportExtension), string.Empty);
+
+            context.StartNewWorkFlow("Calibration");
+
+            Assert.Contains("ReportMenuItems", raised);
+            Assert.Equal("Mine", menu.ReportMenuItems[0].Name);
+        }
+
+        [Fact]
         public void SettingsRememberTheConnectedHardwareForTheNextStart()
         {
             var context = new TestAppContext();

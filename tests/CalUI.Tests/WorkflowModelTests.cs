@@ -75,6 +75,23 @@ namespace CalUI.Tests
         }
 
         [Fact]
+        public void LoadingAWorkflowFile_MakesItTheLastWorkflow()
+        {
+            CalAppContext context = NewContext();
+            string path = Path.GetTempFileName();
+            try
+            {
+                WorkflowLoadSave.WriteWorkflow(context.CurrentWorkflow, path, WorkflowSaveRestoreTypes.XML_Workflow, false);
+                Assert.True(context.LoadWorkFlowFromFile(path, WorkflowSaveRestoreTypes.WF_FOLDER));
+                Assert.Equal(path, context.CurrentAppSettings.UI_Preferences.LastWorkflowPath);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
         public void CopyPaste_ChildWindowAndLayoutAreIndependentCopies()
         {
             Layout layout = NewContext().CurrentWorkflow.LayoutCategories[0].Layouts[0];

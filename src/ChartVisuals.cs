@@ -26,8 +26,8 @@ namespace CalUI
             SetBinding(MeasuredDataProperty, new Binding("Measurements"));
             SetBinding(OrientationProperty, new Binding("Camera"));
             SetBinding(GamutOutlineDataProperty, new Binding("Gamut"));
-            SetBinding(GamutOutlineTypeProperty, new Binding("OutlineType"));
-            SetBinding(GamutOutlineComplexityProperty, new Binding("OutlineComplexity"));
+            SetBinding(GamutOutlineTypeProperty, new Binding("OutlineProp.OutlineType"));
+            SetBinding(GamutOutlineComplexityProperty, new Binding("OutlineProp.OutlineComplexity"));
         }
     }
 

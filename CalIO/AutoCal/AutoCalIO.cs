@@ -17,7 +17,7 @@ namespace Cal.CalIO
             if (source == null || source.Source == null || meter == null || meter.Meter == null)
                 throw new InvalidOperationException("No meter or pattern source is connected");
             Func<double, int> code = s => Utility.GetBitFromPercent(Math.Max(0, Math.Min(1, s)) * 100, is8Bit, isVideo);
-            source.Source.ShowPattern(new SourcePattern { RedLevel = code(red), GreenLevel = code(green), BlueLevel = code(blue), Is8Bit = is8Bit, IsVideoLevel = isVideo, CommandWindowSize = 10 });
+            source.Source.ShowPattern(new RGB_SourcePattern { RedLevel = code(red), GreenLevel = code(green), BlueLevel = code(blue), Is8Bit = is8Bit, IsVideoLevel = isVideo, CommandWindowSize = 10 });
             return meter.Meter.Read();
         }
     }

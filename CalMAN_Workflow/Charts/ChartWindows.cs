@@ -150,7 +150,7 @@ namespace CalMAN_Workflow
         public UniformityDataSet DataSet { get; private set; }
 
         /// <summary>
-        /// Makes a cell the current one.
+        /// Makes a cell the current one, the cell the reads measure (Place).
         /// </summary>
         public void SetCollection(int col, int row)
         {
@@ -161,6 +161,16 @@ namespace CalMAN_Workflow
         protected override void OnDatasetChanged()
         {
             DataSet.Load(Measurements.ToList());
+        }
+
+        /// <summary>
+        /// Makes a read measure the current cell: its point takes the cell's index and is labelled
+        /// with the cell, so it stays apart from the same level read in other cells.
+        /// </summary>
+        internal virtual void Place(PointRead read)
+        {
+            read.Point.PatternIndex = DataSet.CurrentRow * totalCols + DataSet.CurrentCol;
+            read.Point.Label += string.Format(" ({0}, {1})", DataSet.CurrentRow + 1, DataSet.CurrentCol + 1);
         }
 
         private void SetGrid(int rows, int cols)
@@ -184,6 +194,16 @@ namespace CalMAN_Workflow
         public ANSIWindow() : base(ChildWindowTypes.ANSIWindow, 4, 4)
         {
         }
+
+        /// <summary>
+        /// The read shows the checkerboard at its levels, inverted for a black cell.
+        /// </summary>
+        internal override void Place(PointRead read)
+        {
+            base.Place(read);
+            SourcePattern level = read.Pattern;
+            read.Pattern = new ANSI_Pattern { RedLevel = level.RedLevel, GreenLevel = level.GreenLevel, BlueLevel = level.BlueLevel, Is8Bit = level.Is8Bit, IsVideoLevel = level.IsVideoLevel, IsInverse = !DataSet.Collections[read.Point.PatternIndex].IsWhite };
+        }
     }
 
     /// <summary>
@@ -193,6 +213,7 @@ namespace CalMAN_Workflow
     public partial class CIE_3D_Window : ChartWindowBase, I3D_PropProvider
     {
         private CameraOrientation camera = new CameraOrientation();
+        private Gamut_3D_OutlineProperty outlineProp = new Gamut_3D_OutlineProperty();
 
         public CIE_3D_Window() : base(ChildWindowTypes._1931_3D_Chart)
         {
@@ -204,9 +225,14 @@ namespace CalMAN_Workflow
             set { camera = value ?? new CameraOrientation(); }
         }
 
-        public GamutOutlineTypes OutlineType { get; set; } = GamutOutlineTypes.DeltaEStep;
-
-        public GamutOutlineComplexities OutlineComplexity { get; set; } = GamutOutlineComplexities.Medium;
+        /// <summary>
+        /// The kind and fineness of the gamut outline.
+        /// </summary>
+        public Gamut_3D_OutlineProperty OutlineProp
+        {
+            get { return outlineProp; }
+            set { outlineProp = value ?? new Gamut_3D_OutlineProperty(); }
+        }
 
         /// <summary>
         /// The gamut outlined: the HD gamut with a D65 white.
@@ -248,6 +274,11 @@ namespace CalMAN_Workflow
         public PropertyInfo Target_Z_Prop
         {
             get { return typeof(MeasureDataPoint).GetProperty("Target_L"); }
+        }
+
+        protected override IEnumerable<PropertiesControlVM> GetProperties()
+        {
+            return base.GetProperties().Concat(new[] { OutlineProp });
         }
     }
 }

@@ -328,7 +328,7 @@ namespace CalMAN_Workflow
     /// </summary>
     public partial class RadarChartWindow : BaseLineChartWindow
     {
-        public RadarChartWindow() : base(ChildWindowTypes.RadarChart, "PatternIndex", "Y", AxisType.Category, ChartStyle.Line, ChartStyle.Filled)
+        public RadarChartWindow() : base(ChildWindowTypes.RadarChart, "PatternIndex", "Y", AxisType.Category, ChartStyle.Line)
         {
         }
     }

@@ -66,22 +66,22 @@ namespace CalMAN_Workflow
                     IOManager.Instance.Cancel(context);
                     break;
                 case MeterActions.ReadContinuous:
-                    Read(context, run.Read(run.SelectedIndex, false), continuousRead = new object());
+                    Read(context, InCell(run.Read(run.SelectedIndex, false)), continuousRead = new object());
                     break;
                 case MeterActions.ReadSingleGrayscale:
-                    Read(context, action.Arguments.Length > 0 ? run.GrayRead(double.Parse(action.Arguments[0], CultureInfo.InvariantCulture)) : run.Read(run.SelectedIndex, true), null);
+                    Read(context, InCell(action.Arguments.Length > 0 ? run.GrayRead(double.Parse(action.Arguments[0], CultureInfo.InvariantCulture)) : run.Read(run.SelectedIndex, true)), null);
                     break;
                 case MeterActions.ReadAll:
                     for (int i = 0; i < run.AvailableIndexes.Length; i++)
                     {
-                        Read(context, run.Read(i, false), null);
+                        Read(context, InCell(run.Read(i, false)), null);
                     }
                     break;
                 case MeterActions.BlackRead:
-                    Read(context, run.GrayRead(0), null);
+                    Read(context, InCell(run.GrayRead(0)), null);
                     break;
                 default:
-                    Read(context, run.Read(run.SelectedIndex, false), null);
+                    Read(context, InCell(run.Read(run.SelectedIndex, false)), null);
                     break;
             }
         }
@@ -100,6 +100,19 @@ namespace CalMAN_Workflow
             Layout layout = workflow == null || workflow.SelectedCategory == null ? null : workflow.SelectedCategory.SelectedLayout;
             var history = layout == null ? null : layout.SelectedHistory as DataHistory;
             return history != null ? history.calContext : fallback ?? CurrentIOContext;
+        }
+
+        /// <summary>The read, measuring the current cell when the selected layout has a uniformity (or ANSI) grid.</summary>
+        private PointRead InCell(PointRead read)
+        {
+            Workflow workflow = CurrentWorkflow;
+            Layout layout = workflow == null || workflow.SelectedCategory == null ? null : workflow.SelectedCategory.SelectedLayout;
+            UniformityWindow grid = layout == null ? null : layout.ChildWindows.OfType<UniformityWindow>().FirstOrDefault();
+            if (grid != null)
+            {
+                grid.Place(read);
+            }
+            return read;
         }
 
         /// <summary>

@@ -115,7 +115,7 @@ namespace CalMAN_Workflow
             string percent = Utility.GetPercentRoundedFromBit(level, options.Is8Bit, options.VideoLevels).ToString(CultureInfo.CurrentCulture);
             var point = new MeasureDataPoint { Label = Localizer.LOC(runNames[run]) + " " + percent + "%", PatternIndex = index, WhiteY = 1 };
             point.SetTarget(target[0], target[1], target[2]);
-            return new PointRead(point, new SourcePattern { RedLevel = codes[0], GreenLevel = codes[1], BlueLevel = codes[2], Is8Bit = options.Is8Bit, IsVideoLevel = options.VideoLevels, CommandWindowSize = 10 });
+            return new PointRead(point, new RGB_SourcePattern { RedLevel = codes[0], GreenLevel = codes[1], BlueLevel = codes[2], Is8Bit = options.Is8Bit, IsVideoLevel = options.VideoLevels, CommandWindowSize = 10 });
         }
 
         private void Set<T>(T[] values, int channel, T value)
@@ -147,7 +147,7 @@ namespace CalMAN_Workflow
         }
 
         public MeasureDataPoint Point { get; private set; }
-        public SourcePattern Pattern { get; private set; }
+        public SourcePattern Pattern { get; set; }
         public bool ShowOnly { get; set; }
         public MeasureDataPoint Reading { get; private set; }
 

@@ -303,7 +303,7 @@ namespace CalMAN_Workflow
             {
                 for (int c = 0; c < 3; c++)
                 {
-                    source.Source.ShowPattern(new SourcePattern { RedLevel = c == 0 ? 255 : 0, GreenLevel = c == 1 ? 255 : 0, BlueLevel = c == 2 ? 255 : 0, Is8Bit = true, CommandWindowSize = 10 });
+                    source.Source.ShowPattern(new RGB_SourcePattern { RedLevel = c == 0 ? 255 : 0, GreenLevel = c == 1 ? 255 : 0, BlueLevel = c == 2 ? 255 : 0, Is8Bit = true, CommandWindowSize = 10 });
                     Column(meter.Meter.Read(), into, c);
                     if (second != null)
                         Column(second.Meter.Read(), secondInto, c);

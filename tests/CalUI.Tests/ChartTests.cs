@@ -177,11 +177,12 @@ namespace CalUI.Tests
             Assert.Equal(20, uniformity.DataSet.Collections.Count);
             Assert.Equal(16, ((ANSIWindow)new ANSIWindow().GetXMLData().Restore()).DataSet.Collections.Count);
 
-            var cie3D = new CIE_3D_Window { OutlineType = GamutOutlineTypes.TriangleMesh };
+            var cie3D = new CIE_3D_Window();
+            cie3D.OutlineProp.OutlineType = GamutOutlineTypes.TriangleMesh;
             cie3D.Camera.Yaw = 10;
             cie3D = (CIE_3D_Window)cie3D.GetXMLData().Restore();
             Assert.Equal(10, cie3D.Camera.Yaw);
-            Assert.Equal(GamutOutlineTypes.TriangleMesh, cie3D.OutlineType);
+            Assert.Equal(GamutOutlineTypes.TriangleMesh, cie3D.OutlineProp.OutlineType);
 
             var bar = new BarChartWindow();
             bar.ChartStyleProp.SelectedStyle = ChartStyle.BarPlot;

@@ -103,6 +103,45 @@ namespace CalUI.Tests
         }
 
         [Fact]
+        public void AMeasuredColourReachesThePatternWindowAsTheRGBPatternItDraws()
+        {
+            var window = new PatternWindow();
+            layout.ChildWindows.Add(window);
+            NoSyncContext();
+
+            AppActions.PerformAction("Meter.ReadSingleGrayscale(50)", app, null);
+            WaitForIO();
+
+            Assert.NotEqual(0, Assert.IsType<RGB_SourcePattern>(window.CurrentPattern).GreenLevel);
+            Assert.Equal(PatternWindowTypes.SingleColor, window.PatternWindowType);
+        }
+
+        [Fact]
+        public void ReadsLandInTheClickedCellOfAUniformityOrANSIGrid()
+        {
+            var uniformity = new UniformityWindow();
+            layout.ChildWindows.Add(uniformity);
+            NoSyncContext();
+            foreach (int col in new[] { 0, 1 })
+            {
+                uniformity.SetCollection(col, 1);
+                AppActions.PerformAction("Meter.ReadSingleGrayscale(100)", app, null);
+            }
+            WaitForIO();
+            Assert.Equal(new[] { 3, 4 }, Enumerable.Range(0, 9).Where(i => uniformity.DataSet.Collections[i].Reading != null));
+
+            layout.ChildWindows.Remove(uniformity);
+            var ansi = new ANSIWindow();
+            layout.ChildWindows.Add(ansi);
+            ansi.DataSet.CurrentRow = 1;
+            ansi.DataSet.CurrentCol = 2;
+            AppActions.PerformAction("Meter.BlackRead()", app, null);
+            WaitForIO();
+            Assert.NotNull(ansi.DataSet.Collections[6].Reading);
+            Assert.True(Assert.IsType<ANSI_Pattern>(app.TheContextManager.SourceResponse.LastPattern).IsInverse);
+        }
+
+        [Fact]
         public void DataFileKeepsTheMeasuredPoints()
         {
             var point = new MeasureDataPoint { Label = "White 100%", PatternIndex = 10, WhiteY = 100.5 };

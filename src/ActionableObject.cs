@@ -119,7 +119,7 @@ namespace CalUI
      /// </summary>
     public class aoAction
     {
-        public string Command;
+        public string Command { get; set; }
         public string Category;
         
         /// <summary>

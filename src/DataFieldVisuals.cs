@@ -313,7 +313,7 @@ namespace CalUI
                 };
                 result.SetBinding(TextBlock.TextProperty, myTextBinder);
                 result.HorizontalAlignment = HorizontalAlignment.Stretch;
-                result.SetBinding(TextBlock.TextAlignmentProperty, new Binding("TextAlignment") { Source = targetWindow.TextAlignmentProp });
+                result.SetBinding(TextBlock.TextAlignmentProperty, new Binding("TextAlignment") { Source = targetWindow.TextAlignmentProp, Converter = new TextAlignmentConverter() });
                 return result;
             }
 

@@ -83,8 +83,7 @@ namespace CalMAN_Workflow
         {
             foreach (PropertiesControlVM property in base.GetProperties())
                 yield return property;
-            yield return ExpandLevelsProp;
-            yield return IsForCalibration;
+            yield return new CheckBoxPropertyContainer(ExpandLevelsProp, IsForCalibration);
         }
 
         /// <summary>

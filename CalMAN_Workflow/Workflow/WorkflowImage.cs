@@ -122,6 +122,7 @@ namespace CalMAN_Workflow
         private readonly ChildWindow owner;
         private readonly WorkflowImageTypes? defaultImage;
         private string imageID;
+        private WorkflowImage shownImage;
 
         internal ButtonVisualsDescription(ChildWindow owner, WorkflowImageTypes? defaultImage)
         {
@@ -156,6 +157,7 @@ namespace CalMAN_Workflow
             {
                 WorkflowBase workflow = owner.ContainingWorkflow;
                 WorkflowImage image = workflow == null || imageID == null ? null : workflow.WorkflowImages.FirstOrDefault(i => i.ID == imageID);
+                Follow(image);
                 byte[] data = image == null ? null : image.CurrentImageData;
                 string name;
                 if (data == null && defaultImage.HasValue && UI_Provider.Provider != null)
@@ -163,6 +165,30 @@ namespace CalMAN_Workflow
                     UI_Provider.Provider.GetDefaultImage(defaultImage.Value, out data, out name);
                 }
                 return data == null || data.Length == 0 ? null : data;
+            }
+        }
+
+        /// <summary>
+        /// Follows the image shown, so that its replaced data shows at once.
+        /// </summary>
+        private void Follow(WorkflowImage image)
+        {
+            if (shownImage != null)
+            {
+                shownImage.PropertyChanged -= ShownImage_PropertyChanged;
+            }
+            shownImage = image;
+            if (image != null)
+            {
+                image.PropertyChanged += ShownImage_PropertyChanged;
+            }
+        }
+
+        private void ShownImage_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "CurrentImageData")
+            {
+                OnPropertyChanged("ImageData");
             }
         }
 

@@ -171,7 +171,8 @@ namespace CalMAN_Workflow
         }
 
         /// <summary>
-        /// Turns design mode on or off as the user asked; a locked workflow refuses it.
+        /// Turns design mode on or off as the user asked; a locked workflow refuses it unless
+        /// the user gives its password.
         /// </summary>
         public void HandleUserRequestedDesignMode(bool isDesignMode)
         {
@@ -180,12 +181,21 @@ namespace CalMAN_Workflow
             {
                 return;
             }
-            if (isDesignMode && !workflow.LockPosProp.AllowsDesign)
+            if (isDesignMode && !workflow.LockPosProp.AllowsDesign && !workflow.LockPosProp.Opens(AskDesignLockPassword()))
             {
                 UI_IUserInteraction.ShowUserMessage(Localizer.LOC("DESIGN_MODE_LOCKED"), string.Empty, MessageBoxIcon.Asterisk);
                 isDesignMode = false;
             }
             workflow.DesignModeProp.IsRequested = isDesignMode;
+        }
+
+        /// <summary>
+        /// Asks the user for the password of the design lock (null when none is given); the main
+        /// window's view model does.
+        /// </summary>
+        protected virtual string AskDesignLockPassword()
+        {
+            return null;
         }
 
         /// <summary>

@@ -542,6 +542,7 @@ namespace CalUI
 
                 this.WindowLogic.BaseProps.Left = newLeft;
                 this.WindowLogic.BaseProps.Top = newTop;
+                this.WindowLogic.SnapToGrid();
             }
         }
 
@@ -624,6 +625,8 @@ namespace CalUI
                     MessageBox.Show("Error in Resize");
                     break;
             }
+            if (this.WindowLogic != null)
+                this.WindowLogic.SnapToGrid();
         }
 
         private void Resize_Width_Left()

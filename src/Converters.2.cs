@@ -388,6 +388,33 @@ namespace CalUI
         #endregion
     }
     
+    /// <summary>
+    /// The design grid drawn behind a workflow canvas: from whether the grid is shown and its
+    /// spacing, a brush of grid lines, or none.
+    /// </summary>
+    public class DesignGridBrushConverter : IMultiValueConverter
+    {
+        public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            if (!(values[0] is bool) || !(bool)values[0] || !(values[1] is double) || (double)values[1] <= 0)
+                return null;
+            double length = (double)values[1];
+            var lines = new GeometryGroup();
+            lines.Children.Add(new LineGeometry(new Point(0, 0), new Point(length, 0)));
+            lines.Children.Add(new LineGeometry(new Point(0, 0), new Point(0, length)));
+            var tile = new Rect(0, 0, length, length);
+            return new DrawingBrush(new GeometryDrawing(null, new Pen(Brushes.LightGray, 1), lines))
+            {
+                TileMode = TileMode.Tile, Viewport = tile, ViewportUnits = BrushMappingMode.Absolute, Viewbox = tile, ViewboxUnits = BrushMappingMode.Absolute
+            };
+        }
+
+        public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+
     [ValueConversion(typeof(DataGridHeadersVisibility), typeof(Visibility))]
     public class DataGridHeaderVisiblityConverter : IValueConverter
     {

@@ -137,6 +137,20 @@ namespace CalMAN_Workflow
     }
 
     /// <summary>
+    /// The version of a workflow.
+    /// </summary>
+    public partial class WorkflowVersionProperty : PropertiesControlVM
+    {
+        private string version;
+
+        public string Version
+        {
+            get { return version; }
+            set { Set(ref version, value, "Version"); }
+        }
+    }
+
+    /// <summary>
     /// The tool tip of a window.
     /// </summary>
     public partial class ToolTipProperty : PropertiesControlVM

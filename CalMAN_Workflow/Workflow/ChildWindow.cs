@@ -76,6 +76,14 @@ namespace CalMAN_Workflow
         public HelpContent_ElementBase_XML Help { get; set; }
 
         /// <summary>
+        /// Help is saved once it holds text or topics, so reading it changes no design.
+        /// </summary>
+        public bool ShouldSerializeHelp()
+        {
+            return Help != null && !Help.IsEmpty;
+        }
+
+        /// <summary>
         /// The layout or report page that holds the window.
         /// </summary>
         [XmlIgnore]
@@ -206,6 +214,23 @@ namespace CalMAN_Workflow
             if (context != null && context.ActiveElement == this)
             {
                 context.ActiveElement = parent;
+            }
+        }
+
+        /// <summary>
+        /// Puts the window's place and size on its workflow's design grid while snapping is on.
+        /// </summary>
+        public void SnapToGrid()
+        {
+            var workflow = ContainingWorkflow as Workflow;
+            if (workflow != null && workflow.SnapToGrid && workflow.SnapGridLength > 0)
+            {
+                double length = workflow.SnapGridLength;
+                Func<double, double> snap = value => Math.Round(value / length) * length;
+                BaseProps.Left = snap(BaseProps.Left);
+                BaseProps.Top = snap(BaseProps.Top);
+                BaseProps.ChildWidth = Math.Max(length, snap(BaseProps.ChildWidth));
+                BaseProps.ChildHeight = Math.Max(length, snap(BaseProps.ChildHeight));
             }
         }
 

@@ -96,6 +96,14 @@ namespace CalMAN_Workflow
         {
             get { return helpTopics; }
         }
+
+        /// <summary>
+        /// Whether the help holds neither text nor topics.
+        /// </summary>
+        internal bool IsEmpty
+        {
+            get { return ContentType == HelpContentType.Invalid && helpTopics.Count == 0; }
+        }
     }
 
     /// <summary>

@@ -202,7 +202,8 @@ namespace CalMAN_Workflow
 
     /// <summary>
     /// The design lock of a workflow. A locked workflow stays out of design mode unless
-    /// OptionsDesignLock holds "Dev" (licensing adds it for a developer licence).
+    /// OptionsDesignLock holds "Dev" (licensing adds it for a developer licence) or the user
+    /// gives its password.
     /// </summary>
     public class LockPositionProperty : PropertiesControlVM
     {
@@ -222,6 +223,11 @@ namespace CalMAN_Workflow
             }
         }
 
+        /// <summary>
+        /// The password that opens the locked design (none: an empty entry does).
+        /// </summary>
+        public string Password { get; set; }
+
         [XmlIgnore]
         public ObservableCollection<string> OptionsDesignLock
         {
@@ -234,6 +240,14 @@ namespace CalMAN_Workflow
         internal bool AllowsDesign
         {
             get { return !IsLocked || optionsDesignLock.Contains("Dev"); }
+        }
+
+        /// <summary>
+        /// Whether password (null when the user gave none) opens the lock.
+        /// </summary>
+        internal bool Opens(string password)
+        {
+            return password != null && password == (Password ?? string.Empty);
         }
     }
 }

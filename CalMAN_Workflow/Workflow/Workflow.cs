@@ -17,12 +17,14 @@ namespace CalMAN_Workflow
     public partial class Workflow : WorkflowBase
     {
         public static readonly SimpleDependencyProperty SelectedCategoryProperty = SimpleDependencyProperty.Register("SelectedCategory", typeof(LayoutCategory), typeof(Workflow));
+        public static readonly SimpleDependencyProperty SnapGridLengthProperty = SimpleDependencyProperty.Register("SnapGridLength", typeof(double), typeof(Workflow), null, null, 20.0);
 
         private readonly ObservableCollection<LayoutCategory> categories;
         private readonly CheckBoxProperty designModeProp = new CheckBoxProperty(CheckBoxTypes.DesignMode);
         private readonly CheckBoxProperty showGridProp = new CheckBoxProperty(CheckBoxTypes.ShowGrid);
         private readonly CheckBoxPropertyContainer optionsProp;
         private LockPositionProperty lockPosProp = new LockPositionProperty();
+        private WorkflowVersionProperty versionProp = new WorkflowVersionProperty();
         private string savedDesign;
 
         public Workflow()
@@ -70,6 +72,12 @@ namespace CalMAN_Workflow
             set { lockPosProp = value ?? new LockPositionProperty(); }
         }
 
+        public WorkflowVersionProperty VersionProp
+        {
+            get { return versionProp; }
+            set { versionProp = value ?? new WorkflowVersionProperty(); }
+        }
+
         /// <summary>
         /// Design mode: child windows are arranged and edited rather than used. Set through
         /// CalAppContext.HandleUserRequestedDesignMode.
@@ -82,6 +90,22 @@ namespace CalMAN_Workflow
         public CheckBoxProperty ShowGridProp
         {
             get { return showGridProp; }
+        }
+
+        /// <summary>
+        /// Whether moved and sized child windows snap to the design grid.
+        /// </summary>
+        [XmlIgnore]
+        public bool SnapToGrid { get; set; }
+
+        /// <summary>
+        /// The spacing of the design grid.
+        /// </summary>
+        [XmlIgnore]
+        public double SnapGridLength
+        {
+            get { return (double)GetValue(SnapGridLengthProperty); }
+            set { SetValue(SnapGridLengthProperty, value); }
         }
 
         public CheckBoxPropertyContainer OptionsProp
@@ -207,7 +231,7 @@ namespace CalMAN_Workflow
 
         protected override IEnumerable<PropertiesControlVM> GetProperties()
         {
-            return base.GetProperties().Concat(new PropertiesControlVM[] { optionsProp, lockPosProp });
+            return base.GetProperties().Concat(new PropertiesControlVM[] { versionProp, optionsProp, lockPosProp });
         }
 
         protected internal override void SelectChild(WorkflowComponent child)

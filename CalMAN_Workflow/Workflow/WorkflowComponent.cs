@@ -30,6 +30,14 @@ namespace CalMAN_Workflow
         public HelpContent_ElementBase_XML Help { get; set; }
 
         /// <summary>
+        /// Help is saved once it holds text or topics, so reading it changes no design.
+        /// </summary>
+        public bool ShouldSerializeHelp()
+        {
+            return Help != null && !Help.IsEmpty;
+        }
+
+        /// <summary>
         /// The entry that holds this one (null for a workflow, or before it is added).
         /// </summary>
         [XmlIgnore]

@@ -15,7 +15,7 @@ namespace CalUI.Tests
             return context.CurrentWorkflow;
         }
 
-        private static Workflow SaveAndReload(Workflow workflow)
+        internal static Workflow SaveAndReload(Workflow workflow)
         {
             string path = Path.GetTempFileName();
             try

@@ -1,12 +1,25 @@
 using System;
+using System.IO;
 using System.Linq;
+using CalAppPlatform;
 using CalMAN_Workflow;
 using Xunit;
 
 namespace CalUI.Tests
 {
+    [Collection("Simulated devices")]
     public class WorkflowHubTests
     {
+        private class LockedContext : TestAppContext
+        {
+            public string Entry;
+
+            protected override string AskDesignLockPassword()
+            {
+                return Entry;
+            }
+        }
+
         private static CalAppContext NewContext()
         {
             var context = new TestAppContext();
@@ -71,6 +84,73 @@ namespace CalUI.Tests
             Assert.Equal(new[] { "pic", "photo" }, workflow.WorkflowImages.Select(i => i.ID));
         }
     
+        [Fact]
+        public void SelectingElementsAndReadingTheirHelp_LeavesAnUntouchedWorkflowUnchanged()
+        {
+            CalAppContext context = NewContext();
+            context.HandleUserRequestedDesignMode(true);
+            ChildWindow label = context.AddChildWindow(ChildWindowTypes.Label);
+            Workflow workflow = context.CurrentWorkflow;
+            Layout layout = workflow.SelectedCategory.SelectedLayout;
+            string path = Path.GetTempFileName();
+            WorkflowLoadSave.WriteWorkflow(workflow, path, WorkflowSaveRestoreTypes.XML_Workflow, false);
+            File.Delete(path);
+
+            foreach (Action select in new Action[] { workflow._Select, workflow.SelectedCategory._Select, layout._Select, label.SelectThisWindow })
+            {
+                select();
+                Assert.NotNull(context.ActiveElement.HelpContent);
+                Assert.NotEmpty(context.ActiveElement.PropertyList);
+            }
+            Assert.False(workflow.IsWorkflowDirty());
+            layout.HelpContent.RTF_File = new byte[] { 1 };
+            Assert.True(workflow.IsWorkflowDirty());
+        }
+
+        [Fact]
+        public void LockedWorkflow_EntersDesignModeOnlyWithThePasswordKeptInItsFile()
+        {
+            var context = new LockedContext();
+            context.StartNewWorkFlow("Locked");
+            context.CurrentWorkflow.LockPosProp.IsLocked = true;
+            context.CurrentWorkflow.LockPosProp.Password = "secret";
+            context.CurrentWorkflow.VersionProp.Version = "1.2";
+            context.CurrentWorkflow = PropertiesTests.SaveAndReload(context.CurrentWorkflow);
+            Assert.Equal("1.2", context.CurrentWorkflow.VersionProp.Version);
+            IUserInteraction previous = UI_IUserInteraction.Interaction;
+            UI_IUserInteraction.Interaction = new StartTests.RecordingInteraction();
+            try
+            {
+                context.Entry = "guess";
+                context.HandleUserRequestedDesignMode(true);
+                Assert.False(context.CurrentWorkflow.IsInDesignMode);
+                context.Entry = "secret";
+                context.HandleUserRequestedDesignMode(true);
+                Assert.True(context.CurrentWorkflow.IsInDesignMode);
+            }
+            finally
+            {
+                UI_IUserInteraction.Interaction = previous;
+            }
+        }
+
+        [Fact]
+        public void MovedWindow_LandsOnTheGridOnlyWhileSnappingIsOn()
+        {
+            CalAppContext context = NewContext();
+            context.HandleUserRequestedDesignMode(true);
+            ChildWindow label = context.AddChildWindow(ChildWindowTypes.Label);
+            label.BaseProps.Left = 33;
+            label.BaseProps.Top = 51;
+            label.BaseProps.ChildWidth = 305;
+            label.SnapToGrid();
+            Assert.Equal(33, label.BaseProps.Left);
+
+            context.CurrentWorkflow.SnapToGrid = true;
+            label.SnapToGrid();
+            Assert.Equal(new[] { 40.0, 60.0, 300.0, 200.0 }, new[] { label.BaseProps.Left, label.BaseProps.Top, label.BaseProps.ChildWidth, label.BaseProps.ChildHeight });
+        }
+
         [Fact]
         public void LogWindow_ShowsWhatTheLogWrote()
         {

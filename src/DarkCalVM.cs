@@ -64,13 +64,8 @@ namespace CalUI
             }
         }
 
-        /// <summary>
-        /// NotCalibrating returns to true only through the completion callback. If no meter
-        /// response is found, it stays false and the calibrate control stays disabled.
-        /// </summary>
         public void Calibrate()
         {
-            NotCalibrating = false;
             MeterCommand cmd = new MeterCommand(RunType.Meter, MeterCommandTypes.DarkCal);
 
             MeterHardwareResponse selectedresponse = null;
@@ -90,6 +85,7 @@ namespace CalUI
 
             if (selectedresponse != null)
             {
+                NotCalibrating = false;
                 IIOHardwareAction action = new DoDarkCalCommand(selectedresponse);
                 DirectHardwareCommand cs = new DirectHardwareCommand(action, state => CalibrationComplete(), null);
                 IOManager.Instance.ExecuteAsyncCommand(cs);

@@ -181,12 +181,16 @@ namespace CalUI
                     var vm = profilerVM;
                     vm.ProfileModeChanged -= profilerVM_ProfileModeChanged;
                     // DataContext is a dependency property and may only be cleared on the UI
-                    // thread; elsewhere it is left set.
+                    // thread, where the change handler disposes the view model; elsewhere it is
+                    // left set and the view model is disposed here.
                     if (Dispatcher.CheckAccess())
                     {
                         DataContext = null;
                     }
-                    vm.Dispose();
+                    else
+                    {
+                        vm.Dispose();
+                    }
                 }
                 _TheAppContext = null;
             }

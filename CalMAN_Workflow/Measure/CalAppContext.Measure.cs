@@ -130,7 +130,8 @@ namespace CalMAN_Workflow
 
         /// <summary>
         /// Adds a measured point to the context's data, replacing one of the same label. Targets are
-        /// scaled to the white, the brightest luminance of the data set, which every point carries.
+        /// scaled to the white, the luminance of the data's White 100% point, which every point
+        /// carries; until it is read they stay relative to white.
         /// </summary>
         private static void Store(CalContext context, MeasureDataPoint point)
         {
@@ -140,7 +141,7 @@ namespace CalMAN_Workflow
             {
                 set.Measurements.Remove(old);
             }
-            double white = set.Measurements.Select(p => p.Y).Concat(new[] { point.Y }).Max();
+            double white = set.Measurements.Concat(new[] { point }).Where(p => p.Label == Localizer.LOC("White") + " 100%").Select(p => p.Y).FirstOrDefault();
             foreach (MeasureDataPoint p in set.Measurements.Concat(new[] { point }).Where(p => white > 0 && p.WhiteY != white))
             {
                 double k = white / p.WhiteY;

@@ -103,6 +103,27 @@ namespace CalUI.Tests
         }
 
         [Fact]
+        public void ColourRunTargetsAreScaledByTheWhiteOnceItIsRead()
+        {
+            NoSyncContext();
+            app.CurrentDataSet.RunValue = 1;
+            app.CurrentDataSet.SelectedIndex = 10;
+            AppActions.PerformAction("Meter.ReadSingle()", app, null);
+            WaitForIO();
+            MeasureDataPoint red = data.CurrentDataset.Measurements.Single();
+            double relative = red.Target_Y;
+            Assert.Equal(1, red.WhiteY);
+
+            AppActions.PerformAction("Meter.ReadSingleGrayscale(100)", app, null);
+            WaitForIO();
+
+            double white = data.CurrentDataset.Measurements.Single(p => p != red).Y;
+            Assert.Equal(white, red.WhiteY);
+            Assert.Equal(relative * white, red.Target_Y, 6);
+            Assert.InRange(red.Y / red.Target_Y, 0.97, 1.03);
+        }
+
+        [Fact]
         public void DataFileKeepsTheMeasuredPoints()
         {
             var point = new MeasureDataPoint { Label = "White 100%", PatternIndex = 10, WhiteY = 100.5 };

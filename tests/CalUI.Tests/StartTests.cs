@@ -44,23 +44,27 @@ namespace CalUI.Tests
         }
 
         [Fact]
-        public void LocalizerLooksKeysUpInTheLoadedTableAndFallsBackToTheKey()
+        public void ShippedLanguageTableGivesTheTextWithTheCallersDetailAndUnknownKeysFallBack()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "CalUI.Tests", Path.GetRandomFileName());
-            Directory.CreateDirectory(Path.Combine(folder, "Languages"));
-            File.WriteAllText(Path.Combine(folder, "Languages", "English.xml"), "<Language Name=\"English\"><Text Key=\"HELLO\">Hello</Text></Language>");
-            File.WriteAllText(Path.Combine(folder, "Loader.ccfx"), "<Loader><Path Name=\"Languages\" Value=\"Languages\"/></Loader>");
+            var interaction = new RecordingInteraction();
+            IUserInteraction previousInteraction = UI_IUserInteraction.Interaction;
             ILocalizer previous = Localizer.LocalizerObj;
+            UI_IUserInteraction.Interaction = interaction;
             try
             {
-                LanguageManager.LoadLanguageSets(new LoaderInfo(Path.Combine(folder, "Loader.ccfx")));
+                LanguageManager.LoadLanguageSets(new LoaderInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Loader.ccfx")));
                 Localizer.LocalizerObj = LanguageSetLocalizer.GetLocalizer() as ILocalizer;
-                Assert.Equal("Hello", Localizer.LOC("HELLO"));
                 Assert.Equal("MISSING_KEY", Localizer.LOC("MISSING_KEY"));
+                string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + WorkflowLoadSave.WorkflowExtension);
+
+                Assert.False(new TestAppContext().LoadWorkFlowFromFile(path, WorkflowSaveRestoreTypes.Full));
+
+                Assert.Equal("The workflow " + path + " could not be loaded.", interaction.Messages.Single());
             }
             finally
             {
                 Localizer.LocalizerObj = previous;
+                UI_IUserInteraction.Interaction = previousInteraction;
             }
         }
 

@@ -5,7 +5,7 @@ namespace Cal.CalIO
         /// <summary>Writes every control's value to the display again, then reads them back.</summary>
         public void CommitValues()
         {
-            manager.DisplayIO(() =>
+            Drive(() =>
             {
                 foreach (DynamicControl control in Controls.Values)
                 {
@@ -22,7 +22,7 @@ namespace Cal.CalIO
         /// <summary>Loads the identity 1D LUT, so the display's curves pass the signal unchanged.</summary>
         public void Reset1DLut()
         {
-            manager.DisplayIO(() => Driver.Load1DLut(new[] { new[] { 0.0, 1 }, new[] { 0.0, 1 }, new[] { 0.0, 1 } }));
+            Drive(() => Driver.Load1DLut(new[] { new[] { 0.0, 1 }, new[] { 0.0, 1 }, new[] { 0.0, 1 } }));
         }
     }
 }

@@ -99,12 +99,12 @@ namespace Cal.CalIO
             if (rows.Count < 2)
                 throw new InvalidDataException(path + " holds no 1D LUT");
             double[][] lut = Enumerable.Range(0, 3).Select(c => rows.Select(row => row[c]).ToArray()).ToArray();
-            manager.DisplayIO(() => Driver.Load1DLut(lut));
+            Drive(() => Driver.Load1DLut(lut));
         }
 
         internal void Reset()
         {
-            manager.DisplayIO(Driver.Reset);
+            Drive(Driver.Reset);
             RefreshCache();
         }
 
@@ -114,7 +114,7 @@ namespace Cal.CalIO
                 return;
             var control = (DynamicControl)sender;
             var text = control as TextDisplayControl;
-            manager.DisplayIO(() =>
+            Drive(() =>
             {
                 if (text != null)
                     Driver.SetText(text.Key, text.TextValue);
@@ -122,6 +122,16 @@ namespace Cal.CalIO
                     Driver.SetValue(control.Key, control.Value);
             });
             RefreshCache();
+        }
+
+        /// <summary>
+        /// Writes to the display, unless it is Unlicensed (a client display without a client
+        /// licence), which is not driven.
+        /// </summary>
+        private void Drive(Action write)
+        {
+            if (response.Status != HardwareConnectionStatus.Unlicensed)
+                manager.DisplayIO(write);
         }
     }
 }

@@ -27,7 +27,7 @@ namespace Cal.CalIO
         /// <summary>Loads per-channel curves (output 0..1 at evenly spaced inputs) into the display.</summary>
         public void Load1DLut(double[][] lut)
         {
-            manager.DisplayIO(() => Driver.Load1DLut(lut));
+            Drive(() => Driver.Load1DLut(lut));
         }
     }
 }

@@ -58,6 +58,24 @@ namespace CalUI.Tests
         }
 
         [Fact]
+        public void UnlicensedClientDisplayTakesNoControlChangeCommitOrLut()
+        {
+            DisplayDeviceInfo info = DeviceDrivers.SupportedDisplays.Values.Single(d => d.SupportsCalmanDiscovery);
+            CalDisplay client = new TestAppContext().TheContextManager.AddDisplay(new DisplayInitObject(info.Key, 1, info) { IP = "127.0.0.1" }).Display;
+            double white = ReadY(255, 255, 255);
+
+            client.Controls["Contrast"].Value = 25;
+            client.Load1DLut(new[] { new[] { 0, 0.5 }, new[] { 0, 0.5 }, new[] { 0, 0.5 } });
+            Assert.Equal(50, client.Controls["Contrast"].Value);
+            Assert.Equal(1, ReadY(255, 255, 255) / white, 2);
+
+            display.Display.Controls["Contrast"].Value = 25;
+            double dimmed = ReadY(255, 255, 255);
+            client.CommitValues();
+            Assert.Equal(1, ReadY(255, 255, 255) / dimmed, 2);
+        }
+
+        [Fact]
         public void ReadingFollowsThePatternAndTheDisplayControls()
         {
             double black = ReadY(0, 0, 0);

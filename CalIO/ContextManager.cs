@@ -70,6 +70,7 @@ namespace Cal.CalIO
         /// <summary>
         /// Connects a meter, or returns the connected response of the same unit. The response is
         /// kept, Connected or UNRESPONSIVE, until RemoveMeter; null when the connect was cancelled.
+        /// A meter connected while none is current becomes current.
         /// </summary>
         public MeterHardwareResponse AddMeter(MeterInitObject init)
         {
@@ -85,6 +86,8 @@ namespace Cal.CalIO
             if (driver != null)
                 response.Meter = new CalMeter(this, response, driver);
             Add(meters, response, "ConnectedMeterResponses");
+            if (MeterResponse == null && driver != null)
+                MeterResponse = response;
             return response;
         }
 

@@ -108,6 +108,7 @@ namespace CalUI.Tests
             MeterHardwareResponse reconnected = vm.HardwareTarget.MeterResponse;
             Assert.NotSame(simulated, reconnected);
             Assert.Equal(HardwareConnectionStatus.Connected, reconnected.Status);
+            Assert.Same(reconnected, manager.MeterResponse);
             Assert.Equal(1.5, reconnected.Meter.Profiles.Single(p => p.Name == "Enhanced").Matrix[8]);
         }
 

@@ -253,6 +253,10 @@ namespace CalMAN_Workflow
         [XmlIgnore]
         public DDC_VM DDC_VM { get; private set; }
 
+        /// <summary>The display's general controls that are enabled: the list the DDC panel binds.</summary>
+        [XmlIgnore]
+        public DDC_FilteredList ControlsList { get; } = new DDC_FilteredList();
+
         protected override System.Collections.Generic.IEnumerable<PropertiesControlVM> GetProperties()
         {
             return base.GetProperties().Concat(new[] { subTypeProps });
@@ -264,7 +268,11 @@ namespace CalMAN_Workflow
             {
                 shown = ChildCalContext;
                 var hardware = shown as IHardwareConsumer;
-                DDC_VM = hardware == null ? null : new DDC_VM(hardware);
+                DDC_VM vm = hardware == null ? null : new DDC_VM(hardware);
+                if (vm != null)
+                    vm.PropertyChanged += (sender, e) => { if (DDC_VM == vm) ControlsList.Display = vm.CurrentDisplay; };
+                DDC_VM = vm;
+                ControlsList.Display = vm == null ? null : vm.CurrentDisplay;
                 OnPropertyChanged("DDC_VM");
             }
             base.OnDataChanged();

@@ -104,6 +104,20 @@ namespace CalUI.Tests
     
 
         [Fact]
+        public void DisplayDataGridWindowListsTheControlsOfTheConnectedDisplay()
+        {
+            var app = new TestAppContext().LicenseSimulatedSourceAndDisplay();
+            app.StartNewWorkFlow("Calibration");
+            var window = new DisplayDataGridWindow();
+            app.CurrentWorkflow.LayoutCategories[0].Layouts[0].ChildWindows.Add(window);
+            Assert.Empty(window.ControlsList);
+
+            app.TheContextManager.DisplayResponse = app.TheContextManager.AddDisplay(display.XMLInit);
+
+            Assert.Contains(app.TheContextManager.DisplayResponse.Display.Controls["Backlight"], window.ControlsList);
+        }
+
+        [Fact]
         public void MatchingTargetsTheDimmestWhiteAndComparesEachDisplay()
         {
             var app = new TestAppContext();

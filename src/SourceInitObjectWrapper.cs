@@ -298,10 +298,10 @@ namespace CalUI
         {
             get
             {
-                // The stored delay is shown unless a response exists and is Disconnected, in which
+                // The stored delay is shown unless a response exists and is Connected, in which
                 // case the response's delay is shown instead.
                 if (_CurrentHardwareResponse == null) return sourceInitObject.Delay;
-                if (_CurrentHardwareResponse.Status != HardwareConnectionStatus.Disconnected) return sourceInitObject.Delay;
+                if (_CurrentHardwareResponse.Status != HardwareConnectionStatus.Connected) return sourceInitObject.Delay;
 
                 return _CurrentHardwareResponse.Delay;
             }

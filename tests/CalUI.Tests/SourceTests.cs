@@ -60,6 +60,8 @@ namespace CalUI.Tests
             Assert.True(simulated.IsHardwareConnected && simulated.SyncReady);
             simulated.Delay = 0.25;
             Assert.Equal(0.25, response.Delay);
+            response.Delay = 0.06;
+            Assert.Equal(0.06, simulated.Delay);
         }
 
         [Fact]

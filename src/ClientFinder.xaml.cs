@@ -70,7 +70,10 @@ namespace CalUI
 
         private void HostSelectionListBox_SelectionChanged(object sender, RoutedEventArgs e)
         {
-            // The source and display share the one chosen host, so both get the same IP.
+            // The source and display share the one chosen host, so both get the same IP. A new
+            // search clears the hosts found, and with them the selection.
+            if (udpDisplay.HostSelectionListBox.SelectedValue == null)
+                return;
             findDisplayVM.SelectedDeviceInfo.IP = udpDisplay.HostSelectionListBox.SelectedValue.ToString();
             findSourceVM.SelectedDeviceInfo.IP = udpDisplay.HostSelectionListBox.SelectedValue.ToString();
         }

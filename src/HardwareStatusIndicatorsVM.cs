@@ -38,9 +38,9 @@ namespace CalUI
             DisplayVM = new UI_DisplaySettingsVM(mainAppContext);
             DDC_ControlsVM = new UI_DDC_VM(mainAppContext);
             this.MainAppContext = mainAppContext;
-            // Keeps CurrentHardware following the app context's CurrentIOContext without manual
+            // Keeps CurrentHardware following the app context's GlobalHardware without manual
             // change handling.
-            BindingOperations.SetBinding(this, CurrentHardwareProperty, new Binding("CurrentIOContext") { Source = mainAppContext });
+            BindingOperations.SetBinding(this, CurrentHardwareProperty, new Binding("GlobalHardware") { Source = mainAppContext });
 
             this.MainAppContext.TheContextManager.StartMeterIO += onMeterIOStarted;
             this.MainAppContext.TheContextManager.EndMeterIO += onMeterIOEnded;

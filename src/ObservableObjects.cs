@@ -335,7 +335,7 @@ namespace CalUI
     /// These viewmodels declare hardware access to the user and use the host-driven method.
     /// </summary>
     /// Important!!! This object is given inside the WPF/MVVM window as the context object, as the entire Applicaiton Context.
-    public class AppContextAsHardwareConsumer : Cal.CalIO.IHardwareConsumer, INotifyPropertyChanged, System.Windows.IWeakEventListener
+    public class AppContextAsHardwareConsumer : Cal.CalIO.IHardwareConsumer, INotifyPropertyChanged
     {
         CalAppContext appContext;
 
@@ -344,31 +344,10 @@ namespace CalUI
         public AppContextAsHardwareConsumer(CalAppContext appContext)
         {
             this.appContext = appContext;
-            // Listens to both the context manager and the app context; each sender is handled by
-            // its own method below.
-            PropertyChangedEventManager.AddListener(appContext.TheContextManager, this, string.Empty);
-            PropertyChangedEventManager.AddListener(appContext, this, string.Empty);
-        }
-
-        public bool ReceiveWeakEvent(Type managerType, object sender, EventArgs e)
-        {
-            if (managerType == typeof(PropertyChangedEventManager))
-            {
-                if (sender == appContext)
-                {
-                    PropertyChangedEventArgs args = e as PropertyChangedEventArgs;
-                    AppContextPropChanged(args);
-                    return true;
-                }
-                if (sender == appContext.TheContextManager)
-                {
-                    PropertyChangedEventArgs args = e as PropertyChangedEventArgs;
-                    TheContextManager_PropertyChanged(args);
-                    return true;
-                }
-            }
-            // Reached for any sender or manager not handled above.
-            throw new Exception("Unhandled weak event in type '" + this.GetType()?.ToString() + "'");
+            // Listens to both the context manager and the app context, which live as long as this
+            // object (the app context's GlobalHardware); each sender is handled by its own method below.
+            appContext.TheContextManager.PropertyChanged += (sender, e) => TheContextManager_PropertyChanged(e);
+            appContext.PropertyChanged += (sender, e) => AppContextPropChanged(e);
         }
 
         private void AppContextPropChanged(PropertyChangedEventArgs e)

@@ -33,7 +33,6 @@ namespace CalUI
         public UI_MeterSettingsVM(CalAppContext appContext)
             : base(appContext)
         {
-            ContextScope = ContextScopes.Environment;
             // DoWork runs on a thread-pool thread, while RunWorkerCompleted is raised back on the
             // thread that started the worker when that thread has a synchronization context, such
             // as the WPF dispatcher.

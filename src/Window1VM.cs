@@ -17,6 +17,7 @@ namespace CalUI
 
         public Window1VM(Bootstrapper loader) : base(loader)
         {
+            GlobalHardware = new AppContextAsHardwareConsumer(this);
         }
 
         /// <summary>

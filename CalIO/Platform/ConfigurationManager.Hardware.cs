@@ -14,8 +14,8 @@ namespace Cal.CalIO
         public SerialMeterManufacturer[] SupportedSerialMeters { get { return DeviceDrivers.SupportedSerialMeters; } }
 
         /// <summary>
-        /// The machine's serial ports by name, numbered from 1; with includeAuto, "Auto" (0)
-        /// comes first, meaning every port.
+        /// The machine's serial ports by name, with the number of their name (COM3 is 3); with
+        /// includeAuto, "Auto" (0) comes first, meaning every port.
         /// </summary>
         public Dictionary<string, int> SerialPorts(bool includeAuto)
         {
@@ -27,7 +27,9 @@ namespace Cal.CalIO
             string[] names = SerialPort.GetPortNames();
             for (int i = 0; i < names.Length; i++)
             {
-                ports[names[i]] = i + 1;
+                int number;
+                if (int.TryParse(names[i].Replace("COM", ""), out number) && number > 0)
+                    ports[names[i]] = number;
             }
             return ports;
         }

@@ -17,13 +17,10 @@ namespace CalMAN_Workflow
         }
 
         /// <summary>
-        /// The application-wide hardware: the context that follows the context manager's
-        /// current meter, source and display.
+        /// The application-wide hardware: the context manager's current meter, source and
+        /// display. The program sets it once, to the one object every caller shares.
         /// </summary>
-        public IHardwareConsumer GlobalHardware
-        {
-            get { return GlobalContext; }
-        }
+        public IHardwareConsumer GlobalHardware { get; protected set; }
 
         private CalContext GlobalContext
         {

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading;
 using Cal.CalIO;
+using CalMAN_Workflow;
 using Xunit;
 
 namespace CalUI.Tests
@@ -151,6 +152,42 @@ namespace CalUI.Tests
             Assert.Equal(128, edid.Length);
             Assert.Equal(0, edid.Sum(b => b) % 256);
             Assert.Contains("Bench TV", System.Text.Encoding.ASCII.GetString(edid));
+        }
+
+        [Fact]
+        public void MeterAndSourcePickedInTheSettingsAreTheOnesTheWorkflowReadsWith()
+        {
+            var app = new TestAppContext().LicenseSimulatedSourceAndDisplay();
+            IHardwareConsumer global = app.GlobalHardware;
+            ContextManager devices = app.TheContextManager;
+            MeterHardwareResponse first = devices.GetMetersUSB().Single();
+            MeterHardwareResponse second = devices.AddMeter(new MeterInitObject(first.XMLInit.MeterTypeID, "87654321", first.XMLInit.MeterDeviceInfo));
+            app.StartNewWorkFlow("Measure");
+            var window = new TextWindow();
+            app.CurrentWorkflow.LayoutCategories[0].Layouts[0].ChildWindows.Add(window);
+            SourceDeviceInfo sourceInfo = DeviceDrivers.SupportedSources.Values.Single(s => s.Value == TestAppContext.SimulatedDeviceID);
+            SourceHardwareResponse connected = devices.AddSource(new SourceInitObject(sourceInfo.Key, 1, sourceInfo));
+            var settings = new SourceSettingsVM(new ChildWindowBaseVM(window));
+            MeterHardwareResponse readWith = null;
+            SourceHardwareResponse shownOn = null;
+            devices.StartSourceIO += (s, e) => shownOn = e.Response;
+            devices.StartMeterIO += (s, e) => readWith = e.Response;
+
+            global.MeterResponse = second;
+            settings.SelectedDeviceInfo = settings.LicensedSources.Single();
+            AppActions.PerformAction("Meter.ReadSingleGrayscale(100)", app, null);
+
+            Assert.True(SpinWait.SpinUntil(() => readWith != null, 30000));
+            Assert.Same(global, app.GlobalHardware);
+            Assert.Same(second, readWith);
+            Assert.Same(connected, shownOn);
+        }
+
+        [Fact]
+        public void SerialPortsAreNumberedByTheirNames()
+        {
+            foreach (var port in new TestAppContext().ConfigManager.SerialPorts(false))
+                Assert.Equal("COM" + port.Value, port.Key);
         }
 
         [Fact]

@@ -13,6 +13,7 @@ namespace CalUI.Tests
     {
         public TestAppContext() : base(NewLoader())
         {
+            GlobalHardware = new AppContextAsHardwareConsumer(this);
         }
 
         /// <summary>

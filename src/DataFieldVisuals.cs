@@ -153,6 +153,8 @@ namespace CalUI
                     throw new ArgumentNullException("fieldValue", "Cannot build dropdown when the ActiveGrayscaleLUT value does not support IFieldValueFromList");
                 }
                 ComboBox inner = new ComboBox();
+                // The keyed style attaches ComboBoxOptionSelected, which runs the field's actions.
+                inner.Style = (Style)Application.Current.FindResource("ComboBoxOptionStyle");
                 inner.SetBinding(ItemsControl.ItemsSourceProperty, new Binding(@"CurrentDataField.ValueItemsSource") { Source = targetWindow });
                 inner.SetBinding(Selector.SelectedValueProperty, new Binding("CurrentDataField.ValueObj") { Source = targetWindow, Mode = BindingMode.TwoWay });
                 // With no display path the items are shown through the shared enum-to-text

@@ -80,7 +80,11 @@ namespace CalUI
 					var sourceIndex = ViewModel.DataGridProp.FindIndex(row);
 					var destIndex = ViewModel.DataGridProp.FindIndex(_targetRow);
 
-					if(sourceIndex != destIndex) ViewModel.DataGridProp.ReOrder(sourceIndex, destIndex);
+					if(sourceIndex != destIndex)
+					{
+						ViewModel.DataGridProp.ReOrder(sourceIndex, destIndex);
+						ViewModel.DataGridProp.SetFilterAndOrder();
+					}
 
 					_targetRow = null;
 					theDataGrid.SelectedItems.Clear();

@@ -53,11 +53,16 @@ namespace CalUI
         }
 
         /// <summary>
-        /// Brings the property or help panel into view when the core asks for it.
+        /// Brings the property or help panel into view when the core asks for it; in report
+        /// mode, where the panels are hidden until asked for, it shows them.
         /// </summary>
         private void ChildWindowRequested(ChildWindow window, ChildWindowRequestType requestType)
         {
-            if (requestType == ChildWindowRequestType.GenericHelp)
+            if (MainWindowVM.CurrentWindowMode == WindowDisplayModes.ReportMode)
+            {
+                sidePanel.SetCurrentValue(VisibilityProperty, Visibility.Visible);
+            }
+            if (window == ChildWindow.HelpPanel)
             {
                 helpPanel.BringIntoView();
             }

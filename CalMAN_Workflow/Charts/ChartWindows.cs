@@ -92,7 +92,7 @@ namespace CalMAN_Workflow
 
         private IEnumerable<IContextInfo> SelectContexts()
         {
-            var workflow = ContainingWorkflow as Workflow;
+            var workflow = childContext.ParentWorkflow;
             return DataSourceProp.Locations.Count > 0 && workflow != null ? DataSourceProp.GetContexts(workflow) : new[] { childContext.ChildCalContext };
         }
 

@@ -17,7 +17,7 @@ namespace CalMAN_Workflow
         public static readonly SimpleDependencyProperty SelectedHistoryProperty = SimpleDependencyProperty.Register("SelectedHistory", typeof(DataHistory), typeof(ReportPage));
 
         private ReportSource source;
-        private VisibilityBoolLogicProperty visibilityProp = new VisibilityBoolLogicProperty();
+        private VisibilityBoolLogicProperty visibilityProp;
         private bool unhookToggle;
 
         /// <summary>
@@ -34,12 +34,16 @@ namespace CalMAN_Workflow
         }
 
         /// <summary>
-        /// Whether the page is shown and printed.
+        /// Whether the page is shown and printed; its statement reads the page's own data.
         /// </summary>
         public VisibilityBoolLogicProperty VisibilityProp
         {
-            get { return visibilityProp; }
-            set { visibilityProp = value ?? new VisibilityBoolLogicProperty(); }
+            get { return visibilityProp ?? (VisibilityProp = new VisibilityBoolLogicProperty()); }
+            set
+            {
+                visibilityProp = value ?? new VisibilityBoolLogicProperty();
+                visibilityProp.Context = new ChildWindowBaseVM(new ChildWindow { WorkflowParent = this });
+            }
         }
 
         /// <summary>
@@ -72,7 +76,7 @@ namespace CalMAN_Workflow
 
         protected override IEnumerable<PropertiesControlVM> GetProperties()
         {
-            return base.GetProperties().Concat(new PropertiesControlVM[] { visibilityProp });
+            return base.GetProperties().Concat(new PropertiesControlVM[] { VisibilityProp });
         }
     }
 

@@ -34,9 +34,13 @@ namespace CalMAN_Workflow
             get { return TheAppContext == null ? null : TheAppContext.ConfigManager; }
         }
 
+        /// <summary>
+        /// The workflow the window is on; on a report page, the workflow the report is of (the
+        /// application's current workflow).
+        /// </summary>
         public Workflow ParentWorkflow
         {
-            get { return window.ContainingWorkflow as Workflow; }
+            get { return window.ContainingWorkflow is ReportWorkflow && TheAppContext != null ? TheAppContext.CurrentWorkflow : window.ContainingWorkflow as Workflow; }
         }
 
         /// <summary>

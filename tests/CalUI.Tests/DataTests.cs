@@ -255,6 +255,34 @@ namespace CalUI.Tests
         }
     
         [Fact]
+        public void ListFieldRunsItsActionsWhenAValueIsPicked()
+        {
+            var mode = new MultiValueUserField("Mode");
+            mode.ValueOptions.Add("Cinema");
+            app.CurrentWorkflow.UserFieldSource.UserFields.Add(mode);
+            var field = new DataFieldWindow();
+            app.CurrentWorkflow.LayoutCategories[0].Layouts[0].ChildWindows.Add(field);
+            DataProviderProperty chooser = field.FieldChooserProp;
+            chooser.MyDataSource = chooser.Providers.Single(p => p.ProviderName == "USER_FIELDS");
+            chooser.MyDataSource.CurrentPropertyName = chooser.MyDataSource.PropertyNames.Single(n => n.Key == "Mode");
+            ActionLogicBaseProperty actions = field.ConditionalActionProperty;
+            actions.PreLogicAction = "Workflow.ToggleShowGrid()";
+            actions.LogicActions.ElseClause.ActionString = "Workflow.ToggleDesignMode()";
+            bool grid = app.CurrentWorkflow.ShowGridProp.IsRequested;
+
+            // As the list's selection handler (ComboBoxOptionSelected) picks and runs them.
+            var list = Assert.IsType<BoundMultiObjFieldValue>(field.CurrentDataField);
+            list.ValueObj = "Cinema";
+            CalAppContext context = field.ContainingWorkflow.MainAppContext;
+            foreach (string step in new[] { actions.PreLogicAction, actions.LogicActionString, actions.PostLogicAction })
+                AppActions.PerformAction(step, context, context.CurrentIOContext);
+
+            Assert.Equal("Cinema", mode.Value);
+            Assert.NotEqual(grid, app.CurrentWorkflow.ShowGridProp.IsRequested);
+            Assert.True(app.CurrentWorkflow.DesignModeProp.IsRequested);
+        }
+
+        [Fact]
         public void ExportSettingsKeepTheirChoicesAsXmlAttributes()
         {
             var settings = new XML_DataExportSettings { SelectedDataTypes_XML = "BASE,Bogus,Meter", Delimeter_XML = "Tab", CurrentExportFormat_XML = "csv" };

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Cal.CalIO;
 using CalMAN_Workflow;
 using Xunit;
 
@@ -70,6 +71,37 @@ namespace CalUI.Tests
             {
                 Directory.Delete(folder, true);
             }
+        }
+
+        [Fact]
+        public void ReportPage_FieldsChartsAndVisibilityReadThePagesOwnData()
+        {
+            CalAppContext context = NewContext();
+            LayoutCategory category = context.CurrentWorkflow.LayoutCategories[0];
+            var point = new MeasureDataPoint();
+            point.SetMeasured(15, 16, 17);
+            ((DataHistory)category.Layouts[1].SelectedHistory).calContext.AddMeasurement(RunType.NONE, point);
+            var gamutSource = new DataSourceLocation { Category = 0, Layout = 1, History = -1 };
+            var field = new DataFieldWindow();
+            field.ChartSourceProp.Locations.Add(gamutSource);
+            var chart = new LineChartWindow();
+            chart.DataSourceProp.Locations.Add(gamutSource);
+            category.Layouts[0].ChildWindows.Add(field);
+            category.Layouts[0].ChildWindows.Add(chart);
+            DataProviderSource data = field.FieldChooserProp.MyDataSource;
+            data.CurrentPropertyName = data.PropertyNames.Single(n => n.Key == "Y");
+            var check = new PassFailDataFieldEvaluator(context, context.CurrentWorkflow, category.Layouts[1], null) { Operator = CompareOperators.Greater, StaticValue = "10" };
+            data = check.LeftFieldContext.FieldChooserProp.MyDataSource;
+            data.CurrentPropertyName = data.PropertyNames.Single(n => n.Key == "Y");
+
+            context.StartNewReport();
+            ReportPage[] pages = context.CurrentReport.SelectedReport.History.Cast<ReportPage>().ToArray();
+            pages[1].VisibilityProp.StatementNode = check.GetSavedPropertyNode();
+            category.SelectedLayout = category.Layouts[0];
+
+            Assert.Equal(MeasureDataPoint.Format(16), ((DataFieldWindow)pages[0].ChildWindows[1]).CurrentDataField.ValueAsString);
+            Assert.Single(((LineChartWindow)pages[0].ChildWindows[2]).Measurements);
+            Assert.True(pages[1].VisibilityProp.Statement.IsTrue);
         }
 
         [Fact]

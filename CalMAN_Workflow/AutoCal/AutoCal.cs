@@ -184,6 +184,10 @@ namespace CalMAN_Workflow
         public override void Run()
         {
             DisplayHardwareResponse display = RequireDisplay();
+            if (Context.SourceResponse == null || Context.SourceResponse.Source == null || Context.MeterResponse == null || Context.MeterResponse.Meter == null)
+            {
+                throw new InvalidOperationException("No meter or pattern source is connected");
+            }
             bool loads = display.Display.Available1DFormats.Any();
             double[] identity = { 0, 1 };
             var loading = new BlockingIOEventArg(Localizer.LOC("LOADING_1D_LUT"), BlockingStatusTypes.Simple, false);
@@ -226,7 +230,8 @@ namespace CalMAN_Workflow
             return new[] { xyz[0] / xyz.Sum(), xyz[1] / xyz.Sum() };
         }
 
-        protected void Tune(string[] keys, Func<double[]> measure, double[] target)
+        /// <summary>True when the readings were within tolerance before any control was turned.</summary>
+        protected bool Tune(string[] keys, Func<double[]> measure, double[] target)
         {
             NumericDynamicControl[] controls = keys.Select(Control).ToArray();
             Context.ReportStatus(new BlockingIOEventArg(Localizer.LOC("AUTOCAL_ADJUSTING") + " " + string.Join(", ", keys), BlockingStatusTypes.Simple, true));
@@ -236,7 +241,7 @@ namespace CalMAN_Workflow
                 double[] error = target.Select((t, i) => t - reading[i]).ToArray();
                 if (error.All(e => Math.Abs(e) < Tolerance))
                 {
-                    return;
+                    return pass == 0;
                 }
                 var jacobian = new double[target.Length][];
                 for (int i = 0; i < target.Length; i++)
@@ -262,6 +267,7 @@ namespace CalMAN_Workflow
                     controls[j].Value = Math.Max(controls[j].Min, Math.Min(controls[j].Max, controls[j].Value + delta[j]));
                 }
             }
+            return false;
         }
 
         private NumericDynamicControl Control(string key)
@@ -295,8 +301,9 @@ namespace CalMAN_Workflow
 
     /// <summary>
     /// Two-point AutoCal: brings the gray at the high level to the target white with two RGB gains,
-    /// then the gray at the low level with the same two offsets. The channel the target white
-    /// needs most (by the primaries read at the high level) is left alone.
+    /// then the gray at the low level with the same two offsets, again until both grays are
+    /// within tolerance (at most MaxIterations times). The channel the target white needs most
+    /// (by the primaries read at the high level) is left alone.
     /// </summary>
     public class TwoPointAutoCalSettings : ControlAutoCalSettings
     {
@@ -322,8 +329,15 @@ namespace CalMAN_Workflow
             double[] need = Profile.Multiply(Profile.Invert(Enumerable.Range(0, 3).Select(k => primaries.Select(p => p[k]).ToArray()).ToArray()),
                 new[] { white[0] / white[1], 1, (1 - white[0] - white[1]) / white[1] });
             string[] tuned = Channels.Where((c, i) => i != Array.IndexOf(need, need.Max())).ToArray();
-            Tune(tuned.Select(c => c + "Gain").ToArray(), () => Chromaticity(Read(high, high, high)), white);
-            Tune(tuned.Select(c => c + "Offset").ToArray(), () => Chromaticity(Read(low, low, low)), white);
+            // The offsets move the high gray too: both are tuned until neither needs turning.
+            for (int round = 0; round < MaxIterations; round++)
+            {
+                if (Tune(tuned.Select(c => c + "Gain").ToArray(), () => Chromaticity(Read(high, high, high)), white)
+                    & Tune(tuned.Select(c => c + "Offset").ToArray(), () => Chromaticity(Read(low, low, low)), white))
+                {
+                    break;
+                }
+            }
         }
     }
 
@@ -393,8 +407,8 @@ namespace CalMAN_Workflow
     }
 
     /// <summary>
-    /// The kinds of cube calibration. Those named with a number give the LUT size; those starting
-    /// "RGB" correct only each channel's tone.
+    /// The kinds of cube calibration. Those named Standard with a number give the LUT size;
+    /// those starting "RGB" correct only each channel's tone.
     /// </summary>
     public enum CubeCalibrationTypes
     {
@@ -524,9 +538,9 @@ namespace CalMAN_Workflow
             }
             Profile measured = Profile.Measure(Context, Options, Enumerable.Range(0, PointsCount).Select(i => i / (PointsCount - 1.0)), isSet ? patches : null);
             measured.Save(ProfilePath + ".xml");
-            Match size = Regex.Match(SelectedCubeCalType, @"\d+");
+            Match size = Regex.Match(SelectedCubeCalType, @"^Standard(\d+)");
             measured.WriteCube(WithExtension(display.OutputPath3D, display.SelectedCubeFormat), Profile.FromTarget(Options, measured, 256),
-                size.Success && !isSet ? int.Parse(size.Value) : 17, SelectedCubeCalType.StartsWith("RGB"));
+                size.Success && !isSet ? int.Parse(size.Groups[1].Value) : 17, SelectedCubeCalType.StartsWith("RGB"));
         }
     }
 
@@ -554,7 +568,8 @@ namespace CalMAN_Workflow
 
         /// <summary>
         /// AutoCalCurrent(kind) prepares an AutoCal of the kind named (grayscale when none),
-        /// SetAllGamutSat a gamut saturation one, on the action's data or the workflow's options.
+        /// SetAllGamutSat a gamut saturation one, AutoCal&lt;kind&gt; one of its kind, on the
+        /// action's data or the workflow's options.
         /// </summary>
         private void PerformDisplayAction(DecodedAppAction action)
         {
@@ -562,6 +577,10 @@ namespace CalMAN_Workflow
             if ((DisplayActions)action.Action == DisplayActions.AutoCalCurrent && !(action.Arguments.Length > 0 && Enum.TryParse(action.Arguments[0], true, out type)))
             {
                 type = AutoCalTypes.Grayscale;
+            }
+            else if ((DisplayActions)action.Action > DisplayActions.SetAllGamutSat)
+            {
+                type = (AutoCalTypes)Enum.Parse(typeof(AutoCalTypes), action.Action.ToString().Substring("AutoCal".Length));
             }
             CalContext context = action.IOContext ?? TheContextManager.GetNewContext(CurrentWorkflow == null ? new ColorspaceOptions() : CurrentWorkflow.ColorspaceOptions);
             Action<Exception> release = e =>

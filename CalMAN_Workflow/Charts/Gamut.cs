@@ -36,15 +36,16 @@ namespace CalMAN_Workflow
         }
 
         /// <summary>
-        /// The XYZ of a linear RGB colour of the gamut, with white at Y = 1.
+        /// The XYZ of a linear RGB colour of the gamut, with white at Y = 1 (each primary at its
+        /// TargetY where one is set).
         /// </summary>
         public double[] ToXYZ(double r, double g, double b)
         {
             double[][] p = { Column(Red), Column(Green), Column(Blue) };
             double[] w = Column(White);
-            // Scale each primary so that R = G = B = 1 gives the white (Cramer's rule).
+            // Scale each primary to its TargetY, else so that R = G = B = 1 gives the white (Cramer's rule).
             double det = Det(p[0], p[1], p[2]);
-            double[] s = { Det(w, p[1], p[2]) / det, Det(p[0], w, p[2]) / det, Det(p[0], p[1], w) / det };
+            double[] s = TargetY ?? new[] { Det(w, p[1], p[2]) / det, Det(p[0], w, p[2]) / det, Det(p[0], p[1], w) / det };
             return Enumerable.Range(0, 3).Select(i => r * s[0] * p[0][i] + g * s[1] * p[1][i] + b * s[2] * p[2][i]).ToArray();
         }
 

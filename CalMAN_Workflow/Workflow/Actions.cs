@@ -41,10 +41,16 @@ namespace CalMAN_Workflow
         [Category("Pattern")] Previous
     }
 
+    /// <summary>The members after SetAllGamutSat are "AutoCal" and the AutoCalTypes member they start.</summary>
     public enum DisplayActions
     {
         [Category("Calibration")] AutoCalCurrent,
-        [Category("Calibration")] SetAllGamutSat
+        [Category("Calibration")] SetAllGamutSat,
+        [Category("Calibration")] AutoCalGamut,
+        [Category("Calibration")] AutoCalCube,
+        [Category("Calibration")] AutoCalLuminance,
+        [Category("Calibration")] AutoCalTwoPoint,
+        [Category("Calibration")] AutoCalICC
     }
 
     public enum DataSetActions

@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Threading;
+using System.Windows.Forms;
 using Cal.CalIO;
 using CalAppPlatform;
 using CalMAN_Workflow;
@@ -111,6 +115,16 @@ namespace CalUI.Tests
         }
 
         [Fact]
+        public void TargetLuminanceSetInTheGamutEditorIsThePrimarysTarget()
+        {
+            var options = new ColorspaceOptions { TargetGamut = new CalGamut { Key = "Mine", Editable = true, Red = new[] { 0.64, 0.33 }, Green = new[] { 0.30, 0.60 }, Blue = new[] { 0.15, 0.06 }, White = new[] { 0.3127, 0.3290 } } };
+            options.TargetGamut.Colors[(int)GamutColor.Blue].Luminance = 0.08;
+            Profile target = Profile.FromTarget(options, new double[3], 100, 2);
+            Assert.Equal(8, target.Primaries[2][1], 6);
+            Assert.Equal(21.26, target.Primaries[0][1], 2);
+        }
+
+        [Fact]
         public void IccProfileHoldsTheModelAdaptedToD50()
         {
             string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".icc");
@@ -210,16 +224,74 @@ namespace CalUI.Tests
             luminance.Run();
             Assert.InRange(ReadY(1), 99, 101);
 
-            app.CurrentWorkflow.ColorspaceOptions.TargetGamut.White = new[] { 0.3457, 0.3585 };
+            // The offsets set at 20% move 100% off target again, so the gains need another turn.
+            display.Display.Controls["RedGain"].Value = 92;
+            display.Display.Controls["BlueOffset"].Value = -8;
+            display.Display.Controls["GreenOffset"].Value = 8;
             new MasterAutoCalSetting(AutoCalTypes.TwoPoint, context).Setting.Run();
+            // Both end within the tolerance, 0.001, give or take the meter's noise in this read and the run's last.
             foreach (double s in new[] { 1, 0.2 })
             {
                 double[] xyz = Read(s);
-                Assert.Equal(0.3457, xyz[0] / xyz.Sum(), 2);
-                Assert.Equal(0.3585, xyz[1] / xyz.Sum(), 2);
+                Assert.InRange(xyz[0] / xyz.Sum(), 0.3127 - 0.0015, 0.3127 + 0.0015);
+                Assert.InRange(xyz[1] / xyz.Sum(), 0.3290 - 0.0015, 0.3290 + 0.0015);
             }
-            // Red is what a warmer white needs most, so its gain stays.
-            Assert.Equal(100, display.Display.Controls["RedGain"].Value);
+            // Red is what the white needs most, so its gain stays.
+            Assert.Equal(92, display.Display.Controls["RedGain"].Value);
+        }
+
+        [Fact]
+        public void GrayscaleAutoCalWithoutASourceFailsBeforeTouchingTheDisplay()
+        {
+            var steps = new List<BlockingIOEventArg>();
+            context.BlockingIOStatus += (s, e) => steps.Add(e);
+            manager.SourceResponse = null;
+            Assert.Throws<InvalidOperationException>(() => new MasterAutoCalSetting(AutoCalTypes.Grayscale, context).Setting.Run());
+            Assert.Empty(steps);
+        }
+
+        /// <summary>The UI of the setup windows, each answered OK, and of the run's blocking window.</summary>
+        private class SetupUI : RealProxy, IAutoCalSetupWindow, IDisposable
+        {
+            public readonly List<AutoCalTypes> Prepared = new List<AutoCalTypes>();
+
+            public SetupUI() : base(typeof(IUI_Provider)) { }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                if (call.MethodName == "NewAutoCalSetupWindow")
+                    Prepared.Add(((MasterAutoCalSetting)call.Args[0]).Type);
+                return new ReturnMessage(this, null, 0, call.LogicalCallContext, call);
+            }
+
+            public DialogResult ShowDialog() { return DialogResult.OK; }
+            public void Dispose() { }
+        }
+
+        [Fact]
+        public void EachAutoCalKindIsADisplayActionOfTheActionDialogAndRuns()
+        {
+            SynchronizationContext.SetSynchronizationContext(null);
+            var ui = new SetupUI();
+            var interaction = new StartTests.RecordingInteraction();
+            UI_Provider.Provider = (IUI_Provider)ui.GetTransparentProxy();
+            UI_IUserInteraction.Interaction = interaction;
+            try
+            {
+                foreach (aoAction action in ActionableObject.GetActions().Single(a => a.Command == ActionAgents.Display.ToString()).FilteredObjectActions)
+                    AppActions.PerformAction("Display." + action.Command, app, null);
+                var done = new ManualResetEventSlim();
+                IOManager.Instance.EnqueueSyncCommand(new ContextIOCommand(new DoDarkCalCommand(manager.MeterResponse), context, s => done.Set(), null));
+                Assert.True(done.Wait(120000));
+            }
+            finally
+            {
+                UI_Provider.Provider = null;
+                UI_IUserInteraction.Interaction = null;
+            }
+            Assert.Equal(Enum.GetValues(typeof(AutoCalTypes)).Cast<AutoCalTypes>().OrderBy(t => t), ui.Prepared.OrderBy(t => t));
+            Assert.Equal(Enumerable.Repeat(Localizer.LOC("AUTOCAL_COMPLETE"), ui.Prepared.Count), interaction.Messages);
         }
 
         [Fact]
@@ -229,6 +301,8 @@ namespace CalUI.Tests
             Assert.Contains("Standard65_2", cube.AvailableCubeCalTypes);
             cube.PointsCount = 5;
             cube.ProfilePath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            // A 3x3 matrix type names no cube size: it keeps 17 points.
+            cube.SelectedCubeCalType = CubeCalibrationTypes.Linear3x3.ToString();
             cube.Run();
             Assert.Equal("LUT_3D_SIZE 17", File.ReadAllLines(display.OutputPath3D + ".cube")[1]);
 

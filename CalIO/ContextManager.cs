@@ -109,7 +109,7 @@ namespace Cal.CalIO
         /// <summary>Looks for serial meters whose mask bits are in the mask, on the port or, for port 0, on every port.</summary>
         public MeterHardwareResponse[] GetMetersSerial(int mask, int port)
         {
-            int[] ports = port != 0 ? new[] { port } : SerialPort.GetPortNames().Select(name => { int n; return int.TryParse(name.Replace("COM", ""), out n) ? n : 0; }).Where(n => n > 0).ToArray();
+            int[] ports = port != 0 ? new[] { port } : SerialPort.GetPortNames().Select(ConfigurationManager.PortNumber).Where(n => n > 0).ToArray();
             return SearchMeters(mask, d => !d.UsesIPAddress, ports.Select(p => (Action<MeterInitObject>)(init => init.CommPort = p)));
         }
 

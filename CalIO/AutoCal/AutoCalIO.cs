@@ -12,13 +12,17 @@ namespace Cal.CalIO
         {
             if (!Proceed())
                 throw new OperationCanceledException();
-            SourceHardwareResponse source = SourceResponse;
-            MeterHardwareResponse meter = MeterResponse;
-            if (source == null || source.Source == null || meter == null || meter.Meter == null)
-                throw new InvalidOperationException("No meter or pattern source is connected");
+            RequireMeterAndSource();
             Func<double, int> code = s => Utility.GetBitFromPercent(Math.Max(0, Math.Min(1, s)) * 100, is8Bit, isVideo);
-            source.Source.ShowPattern(new RGB_SourcePattern { RedLevel = code(red), GreenLevel = code(green), BlueLevel = code(blue), Is8Bit = is8Bit, IsVideoLevel = isVideo, CommandWindowSize = 10 });
-            return meter.Meter.Read();
+            SourceResponse.Source.ShowPattern(new RGB_SourcePattern { RedLevel = code(red), GreenLevel = code(green), BlueLevel = code(blue), Is8Bit = is8Bit, IsVideoLevel = isVideo, CommandWindowSize = 10 });
+            return MeterResponse.Meter.Read();
+        }
+
+        /// <summary>Throws unless the context has a meter and a pattern source to read with.</summary>
+        public void RequireMeterAndSource()
+        {
+            if (SourceResponse == null || SourceResponse.Source == null || MeterResponse == null || MeterResponse.Meter == null)
+                throw new InvalidOperationException("No meter or pattern source is connected");
         }
     }
 

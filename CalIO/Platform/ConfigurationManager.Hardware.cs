@@ -24,14 +24,22 @@ namespace Cal.CalIO
             {
                 ports.Add("Auto", 0);
             }
-            string[] names = SerialPort.GetPortNames();
-            for (int i = 0; i < names.Length; i++)
+            foreach (string name in SerialPort.GetPortNames())
             {
-                int number;
-                if (int.TryParse(names[i].Replace("COM", ""), out number) && number > 0)
-                    ports[names[i]] = number;
+                int number = PortNumber(name);
+                if (number > 0)
+                    ports[name] = number;
             }
             return ports;
+        }
+
+        /// <summary>
+        /// The number a serial port's name gives (COM3 is 3); 0 when it gives none.
+        /// </summary>
+        internal static int PortNumber(string name)
+        {
+            int number;
+            return int.TryParse(name.Replace("COM", ""), out number) && number > 0 ? number : 0;
         }
     }
 }

@@ -184,10 +184,7 @@ namespace CalMAN_Workflow
         public override void Run()
         {
             DisplayHardwareResponse display = RequireDisplay();
-            if (Context.SourceResponse == null || Context.SourceResponse.Source == null || Context.MeterResponse == null || Context.MeterResponse.Meter == null)
-            {
-                throw new InvalidOperationException("No meter or pattern source is connected");
-            }
+            Context.RequireMeterAndSource();
             bool loads = display.Display.Available1DFormats.Any();
             double[] identity = { 0, 1 };
             var loading = new BlockingIOEventArg(Localizer.LOC("LOADING_1D_LUT"), BlockingStatusTypes.Simple, false);

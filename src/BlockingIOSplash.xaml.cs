@@ -113,15 +113,16 @@ namespace CalUI
 
         /// <summary>
         /// Polls every 500 ms after a close request. The window only really closes once the context
-        /// reports that the hardware is no longer in IO. The close arguments saved in OnClosing are
-        /// passed back to the base handler.
+        /// reports that the hardware is no longer in IO. The timer is then stopped and the window
+        /// is closed again.
         /// </summary>
         void ClosingTimerTick(object sender, EventArgs e)
         {
             if (CurrentContext != null && !CurrentContext.HardwareInIO)
             {
+                closingTimer.Stop();
                 IOComplete = true;
-                base.OnClosing(closeEventArgs);
+                Close();
             }
         }
         
@@ -135,15 +136,16 @@ namespace CalUI
         {
             if (this.CanCancel || this.IOComplete)
             {
-                if (CurrentContext != null)
+                if (CurrentContext != null && !IOComplete)
                 {
                     if (!IOComplete)
                     {
-                        // Cancel is issued only once per close request. When the timer calls the
-                        // base handler, IOComplete is already true.
+                        // Cancel is issued only once per close request. When the timer closes
+                        // the window, IOComplete is already true.
                         IOManager.Instance.Cancel(CurrentContext);
                     }
 
+                    e.Cancel = true;
                     closeEventArgs = e;
                     closingTimer.Start();
                 }
@@ -332,6 +334,9 @@ namespace CalUI
                     // Only the managed path unhooks from the static MeterRead event. Until
                     // Dispose() is called, the static event keeps this window reachable.
                     CalMeter.MeterRead -= CalMeter_MeterRead;
+                    // A close deferred by the user may still be polling when the run's end
+                    // closes the window.
+                    closingTimer.Stop();
                 }
 
                 disposedValue = true;

@@ -197,12 +197,13 @@ namespace CalUI
                     System.Windows.Forms.DialogResult result = InvokeMsg(sender, e);
                     if(result == System.Windows.Forms.DialogResult.Cancel)
                     {
-                        // After Cancel, CancelRan is reset and CancelRan2 set, so the next
-                        // InvokeMsg call skips the prompt once and lets loading go on.
-                        CancelRan2 = true;
+                        // After Cancel, both flags are reset, so the next InvokeMsg call shows
+                        // the prompt again.
+                        CancelRan2 = false;
                         CancelRan = false;
                         return;
                     }
+                    SuppressNo = false;
                 }
             }
             var mi2 = sender as MenuItem;
@@ -399,7 +400,8 @@ namespace CalUI
         }
 
         /// <summary>
-        /// Set by InvokeMsg on a No answer and used up by the next LoadWorkflow_Click.
+        /// Set by InvokeMsg on a No answer; used up by the browse entry's LoadWorkflow_Click and
+        /// cleared after any other pick.
         /// </summary>
         bool SuppressNo = false;
 

@@ -170,7 +170,7 @@ namespace CalUI
                 // If a valid length, return
                 if (Double.TryParse(parameterString, out parameterDouble) == true)
                 {
-                    return parameterDouble;
+                    return new GridLength(parameterDouble);
                 }
                 // Return the input parameter
                 else if (parameter is GridLength == true)
@@ -179,12 +179,12 @@ namespace CalUI
                 }
 
                 //*** DEFAULT RETURN, return auto
-                return DataGridLength.Auto;
+                return GridLength.Auto;
             }
             // Something went wrong, return auto.
             catch
             {
-                return DataGridLength.Auto;
+                return GridLength.Auto;
             }
         }
         /// <summary>
@@ -229,7 +229,7 @@ namespace CalUI
 
                 // Row is enabled, hide it.
                 if (enabled == false)
-                    return 0;
+                    return new GridLength(0);
 
                 // If a parameter picked, check the string and convert to grid length.
                 string parameterString = "";
@@ -240,9 +240,9 @@ namespace CalUI
                 // If a valid length, return
                 if (Double.TryParse(parameterString, out parameterDouble) == true)
                 {
-                    // "40" gives 40.0. A parameter that neither parses nor is a GridLength gives
+                    // "40" gives a length of 40. A parameter that neither parses nor is a GridLength gives
                     // UnsetValue, not Auto as in the enabled variant.
-                    return parameterDouble;
+                    return new GridLength(parameterDouble);
                 }
                 // Return the input parameter
                 else if (parameter is GridLength == true)

@@ -117,13 +117,19 @@ namespace CalUI
         }
 
         /// <summary>
-        /// Runs on a worker thread; IsCalibrationResetting stays true until InitDisplay returns,
-        /// and stays true if InitDisplay throws.
+        /// Runs on a worker thread; IsCalibrationResetting stays true until InitDisplay returns
+        /// or throws.
         /// </summary>
         private void resetCalWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            SelectedDeviceInfo.CurrentHardwareResponse.InitDisplay();
-            IsCalibrationResetting = false;
+            try
+            {
+                SelectedDeviceInfo.CurrentHardwareResponse.InitDisplay();
+            }
+            finally
+            {
+                IsCalibrationResetting = false;
+            }
         }
 
         #endregion

@@ -118,8 +118,8 @@ namespace CalUI
             LinearGradientBrush binder = new LinearGradientBrush();
 
             GradientStop stopOrigin = new GradientStop() { Offset = 0.0 };
-            // Bindings on the stops are attached before Freeze; a frozen brush keeps the values
-            // resolved at that moment and does not follow later changes on refPoint.
+            // Bindings on the stops leave the brush unfreezable, so it stays mutable and follows
+            // later changes on refPoint.
             BindingOperations.SetBinding(stopOrigin, GradientStop.ColorProperty, new Binding(OriginValuePath) { Source = refPoint });
             binder.GradientStops.Add(stopOrigin);
 
@@ -164,7 +164,10 @@ namespace CalUI
                 return renderBrush;
             }
 
-            binder.Freeze();
+            if (binder.CanFreeze)
+            {
+                binder.Freeze();
+            }
             return binder;
         }
 

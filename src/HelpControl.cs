@@ -27,6 +27,7 @@ namespace CalUI
         //RichTB Helpers
         private object loadSaveLocker = new object();
         private bool inLoad = false;
+        private bool inSave = false;
 
         #region IActivate ActiveElement
 
@@ -105,10 +106,10 @@ namespace CalUI
         /// </summary>
         protected void UpdateFlowDoc(object sender, PropertyChangedEventArgs e)
         {
-            // Only a change to RTF_File reloads the editor. Changes to other properties leave the
-            // current text and caret alone.
-            if(e.PropertyName == "RTF_File")
-                RichTextBox_DataContextChanged_1(ActiveElement as IHelpContent);
+            // Only a change to RTF_File from outside reloads the editor. Changes to other
+            // properties, and the editor's own saves, leave the current text and caret alone.
+            if(e.PropertyName == "RTF_File" && !inSave)
+                RichTextBox_DataContextChanged_1(ActiveHelp);
 
         }
 
@@ -177,7 +178,9 @@ namespace CalUI
                     // holds the complete text.
                     TextRange range = new TextRange(flowDocHelp.Document.ContentStart, flowDocHelp.Document.ContentEnd);
                     range.Save(ms, DataFormats.Rtf);
+                    inSave = true;
                     ActiveHelp.RTF_File = ms.ToArray();
+                    inSave = false;
                 }
             }
         }

@@ -443,13 +443,13 @@ namespace CalUI
                 }
 
 
-                // Masks whose flag is false are dropped, so if both fail the family is left with
-                // no levels in memory even though nothing is written to disk.
-                CurrentLevelFamily.currentLevels = calLevelArray.ToArray();
+                // Masks whose flag is false are dropped; if both fail the family keeps its
+                // previous levels and nothing is written to disk.
 
                 //Only save to Disk if PC or Video have been modified
                 if (OkayToMakePCLevels | OkayToMakeVideoLevels)
                 {
+                    CurrentLevelFamily.currentLevels = calLevelArray.ToArray();
                     ConfigManager.SaveLevelsToDisk();
                     MessageBox.Show("Levels Saved");
                 }         
@@ -462,8 +462,11 @@ namespace CalUI
         {
             ConfigManager.RemoveLevelFamily(CurrentLevelFamily);
 
-            // Assumes at least one family remains after removal; an empty list throws here.
-            CurrentLevelFamily = ConfigManager.SupportedLevelOptions[0];
+            // Selects the first remaining family, if any remains after removal.
+            if (ConfigManager.SupportedLevelOptions.Count > 0)
+            {
+                CurrentLevelFamily = ConfigManager.SupportedLevelOptions[0];
+            }
         }
 
         #endregion

@@ -756,16 +756,18 @@ namespace CalUI
                 yAxis = lineChart.yCatAxis;
             }
 
-            // This visibility binding always goes on yCatAxis, whatever y axis type was chosen
-            // above.
+            // This visibility binding goes on the y axis chosen above, along the dimension that
+            // matches its orientation.
             if (lineChart.ChartVM.IsHorizontal)
             {
-                lineChart.yCatAxis.SetBinding(FrameworkElement.HeightProperty,
+                BindingOperations.ClearBinding(yAxis, FrameworkElement.WidthProperty);
+                yAxis.SetBinding(FrameworkElement.HeightProperty,
                 new Binding("ChartVM.LineChartWindow.AxisProp.Y.ShowAxis") { Source = lineChart, Converter = chart.FindResource("AxisConverterBoolToWidth") as IValueConverter });
             }
             else
             {
-                lineChart.yCatAxis.SetBinding(FrameworkElement.WidthProperty,
+                BindingOperations.ClearBinding(yAxis, FrameworkElement.HeightProperty);
+                yAxis.SetBinding(FrameworkElement.WidthProperty,
                 new Binding("ChartVM.LineChartWindow.AxisProp.Y.ShowAxis") { Source = lineChart, Converter = chart.FindResource("AxisConverterBoolToWidth") as IValueConverter });
             }
 

@@ -61,6 +61,7 @@ namespace CalUI
         /// </summary>
         private void FindMetersWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            FinderVM.Searching = false;
             this.Close();
             findMetersWorker.Dispose();
         }
@@ -88,10 +89,10 @@ namespace CalUI
                         //we have a valid integer to look for this meter mfg in serial channels
                         if (int.TryParse(mfg.Value, out int intMfgFlags))
                         {
-                            // The manufacturer values are added together as bit flags, so two
+                            // The manufacturer values are combined as bit flags, so two
                             // enabled makers with values 2 and 4 give a mask of 6. If two entries
-                            // share a bit, adding them sets a wrong bit instead of the same one.
-                            serialFlags += intMfgFlags;
+                            // share a bit, that bit is set once.
+                            serialFlags |= intMfgFlags;
                         }
                     }
                 }
@@ -119,8 +120,8 @@ namespace CalUI
                     FinderVM.FindMetersIpAddress(serialFlags);
                 }
             }
-            // This line is skipped if a FindMeters call throws, so Searching would stay true and
-            // OnClosing would keep cancelling every later close.
+            // This line is skipped if a FindMeters call throws; RunWorkerCompleted then clears
+            // Searching so OnClosing does not keep cancelling every later close.
             FinderVM.Searching = false;
         }
 

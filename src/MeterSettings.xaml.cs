@@ -37,9 +37,8 @@ namespace CalUI
         }
 
         /// <summary>
-        /// PropertyChanged is raised only when the scope actually changes. The event name is
-        /// "ContextScopes", which is not the property's own name, so bindings to contextscope are
-        /// not notified by it.
+        /// PropertyChanged is raised only when the scope actually changes, under the property's
+        /// own name, so bindings to contextscope are notified by it.
         /// </summary>
         public ContextScopes contextscope
         {
@@ -50,7 +49,7 @@ namespace CalUI
                 if(settingsVM.contextscope!=value)
                 {
                     settingsVM.contextscope = value;
-                    OnPropertyChange("ContextScopes");
+                    OnPropertyChange("contextscope");
                 }
             }
         }
@@ -73,9 +72,10 @@ namespace CalUI
 
         private void Calibrate_Click(object sender, RoutedEventArgs e)
         {
-            // Assumes an item is selected and that it is a MeterHardwareResponse. Otherwise the
-            // next line throws NullReferenceException.
+            // Does nothing unless an item is selected and it is a MeterHardwareResponse.
             var meterAndResult = this.MeterListCB.SelectedItem as MeterHardwareResponse;
+            if (meterAndResult == null)
+                return;
             meterAndResult.Meter.Initialize(true, true);
         }
        

@@ -26,6 +26,7 @@ namespace CalUI
         /// </summary>
         private static CalAppContext _persistedAppContext;
         private static TemporaryCalibration PersistedCalibration;
+        private static bool _persistedFromEdit;
         private TemporaryCalibration _CurrentCalibration;
         private WorkflowMenuItemInfo _SelectedWorkflow;
 
@@ -111,15 +112,16 @@ namespace CalUI
 
         /// <summary>
         /// A persisted calibration takes priority over the control state, so edits made before
-        /// moving to a sub-screen survive the round trip. Its name is refreshed from the active
-        /// session each time.
+        /// moving to a sub-screen survive the round trip. When it came from editing, its name is
+        /// refreshed from the active session each time.
         /// </summary>
         private void SetCurrentCalibration()
         {
             if (NewEditSession.PersistedCalibration != null)
             {
                 this.CurrentCalibration = NewEditSession.PersistedCalibration;
-                this.CurrentCalibration.Name = _persistedAppContext.ActiveCalibrationSession.Name;
+                if (_persistedFromEdit)
+                    this.CurrentCalibration.Name = _persistedAppContext.ActiveCalibrationSession.Name;
                 return;
             }
 
@@ -133,6 +135,7 @@ namespace CalUI
                 {
                     CurrentCalibration = new TemporaryCalibration(context.ActiveCalibrationSession);
                     NewEditSession.PersistedCalibration = CurrentCalibration;
+                    _persistedFromEdit = true;
                 }
             }
             else
@@ -143,6 +146,7 @@ namespace CalUI
                     // next call builds it again.
                     CurrentCalibration = context.CalDB.GetDefaultTempCalibration();
                     NewEditSession.PersistedCalibration = CurrentCalibration;
+                    _persistedFromEdit = false;
                 }
                 else
                     CurrentCalibration = new TemporaryCalibration();

@@ -160,9 +160,9 @@ namespace CalUI
                     if (hardwareTarget == null)
                         throw new System.ArgumentNullException("IHardwareConsumer object was null");
 
-                    // The raised name is "ContextScopes", not the property name, so bindings to
-                    // contextscope do not refresh from it.
-                    OnPropertyChange("ContextScopes");
+                    // The raised name matches the property name, so bindings to contextscope
+                    // refresh from it.
+                    OnPropertyChange("contextscope");
                 }
             }
         }
@@ -314,9 +314,9 @@ namespace CalUI
                     if (hardwareTarget == null)
                         throw new System.ArgumentNullException("IHardwareConsumer object was null");
 
-                    // Same non-matching name as in HardwareVMBase; bindings to ContextScope do not
+                    // The raised name matches the property name, so bindings to ContextScope
                     // refresh from it.
-                    OnPropertyChanged("ContextScopes");
+                    OnPropertyChanged("ContextScope");
                 }
             }
         }

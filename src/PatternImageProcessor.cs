@@ -92,7 +92,8 @@ namespace CalUI
             int foo;
             byte[] sourceImage = GetRawImage(nativeImage, out foo);
 
-            byte[] rawImage = new byte[foo * height];
+            int outStride = width * 4;
+            byte[] rawImage = new byte[outStride * height];
             System.Drawing.Imaging.PixelFormat format = nativeImage.PixelFormat;
             // Each iteration writes only the pixels of its own column, so the parallel loop needs
             // no locking.
@@ -102,7 +103,7 @@ namespace CalUI
                 {
                     ReadRawBytes(sourceImage, foo, x, y, format, out byte r, out byte g, out byte b, out byte a);
                     virtualLUT.Interpolate_RGB_8Bit(ref r, ref g, ref b, isVideo);
-                    WriteRawBytes(rawImage, foo, x, y, r, g, b, a);
+                    WriteRawBytes(rawImage, outStride, x, y, r, g, b, a);
                 }
             });
 
@@ -400,8 +401,8 @@ namespace CalUI
                         b = currentData[index];
                         g = currentData[index + 1];
                         r = currentData[index + 2];
-                        // 24bpp has no alpha channel, so alpha reads as 0.
-                        a = 0;
+                        // 24bpp has no alpha channel, so alpha reads as fully opaque.
+                        a = byte.MaxValue;
                         break;
                     }
                 case PixelFormat.Format32bppArgb: //Used to verify and be compliant with what UYVY needs to be

@@ -108,7 +108,9 @@ namespace CalUI
         /// </summary>
         private void UpdatePattern()
         {
-            if (this.IsVisible && lastVM.IsForCalibration.EffectiveCheck)
+            bool isVisible = this.Dispatcher.Invoke(() => this.IsVisible);
+
+            if (isVisible && lastVM.IsForCalibration.EffectiveCheck)
             {
                 this.Dispatcher.Invoke(
                     delegate ()

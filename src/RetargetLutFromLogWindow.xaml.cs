@@ -85,7 +85,8 @@ namespace CalUI
 
         /// <summary>
         /// Unhooks and clears the worker so a later click can start a fresh one, then closes the
-        /// window. This runs whether DoWork finished or threw.
+        /// window. This runs whether DoWork finished or threw; if it threw, the error is shown and
+        /// the window stays open.
         /// </summary>
         private void runBehind_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
@@ -93,6 +94,12 @@ namespace CalUI
             runBehind.RunWorkerCompleted -= runBehind_RunWorkerCompleted;
             runBehind.Dispose();
             runBehind = null;
+
+            if (e.Error != null)
+            {
+                System.Windows.MessageBox.Show(this, e.Error.Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
 
             this.Close();
         }

@@ -18,6 +18,8 @@ namespace CalUI
             PropertyChangedCallback = new PropertyChangedCallback(RichTextBoxHelper.docChanged)
         });
 
+        private static bool writingBack;
+
         public static string GetDocumentXaml(DependencyObject obj)
         {
             return (string)obj.GetValue(DocumentXamlProperty);
@@ -29,10 +31,14 @@ namespace CalUI
         }
 
         /// <summary>
-        /// Each change builds a fresh FlowDocument from the XAML string and swaps it in.
+        /// Each change from the bound source builds a fresh FlowDocument from the XAML string and swaps it in.
         /// </summary>
         protected static void docChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
+            if (writingBack)
+            {
+                return;
+            }
             RichTextBox richTextBox = (RichTextBox)obj;
             string documentXaml = RichTextBoxHelper.GetDocumentXaml(richTextBox);
             FlowDocument flowDocument = new FlowDocument();
@@ -49,9 +55,16 @@ namespace CalUI
                     using (MemoryStream memoryStream = new MemoryStream())
                     {
                         textRange.Save(memoryStream, DataFormats.Xaml);
-                        // Writing back re-enters docChanged and rebuilds the document, which moves
-                        // the caret.
-                        RichTextBoxHelper.SetDocumentXaml(richTextBox, Encoding.UTF8.GetString(memoryStream.ToArray()));
+                        // Writing back re-enters docChanged, which skips the rebuild so the caret stays.
+                        writingBack = true;
+                        try
+                        {
+                            RichTextBoxHelper.SetDocumentXaml(richTextBox, Encoding.UTF8.GetString(memoryStream.ToArray()));
+                        }
+                        finally
+                        {
+                            writingBack = false;
+                        }
                     }
                 }
             };

@@ -44,6 +44,9 @@ namespace CalUI
         public SourceFinder(UI_SourceSettingsVM findSourceVM, bool startSurvey = true)
         {
             this.sourceVM = findSourceVM;
+            // The surveyor is owned by this window, is released only in Dispose, and is shared
+            // with the discovery control for display.
+            this.clientSurveyor = new Surveyor(UDP_DISCOVERY_PORT, UDP_RESPONSE_PORT);
             this.sourceVM.PropertyChanged += SourceVM_PropertyChanged;
             this.Owner = Application.Current.MainWindow;
             this.InitializeComponent();
@@ -52,9 +55,6 @@ namespace CalUI
             this.findSourcewWorker.DoWork += findSourceWorker_DoWork;
             this.findSourcewWorker.RunWorkerCompleted += findMetersWorker_RunWorkerCompleted;
 
-            // The surveyor is owned by this window, is released only in Dispose, and is shared
-            // with the discovery control for display.
-            this.clientSurveyor = new Surveyor(UDP_DISCOVERY_PORT, UDP_RESPONSE_PORT);
             this.udpDisplay.HostSelectionListBox.SelectionChanged += HostSelectionListBox_SelectionChanged;
             this.udpDisplay.UDP_Surveyor = clientSurveyor;
             if (startSurvey)
@@ -101,6 +101,7 @@ namespace CalUI
         /// </summary>
         void findMetersWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            sourceVM.Searching = false;
             if(autoConnectSourceIDs != null)
             {
                 // Restores DLL error dialogs, which DoConnect turned off for the auto-connect
@@ -302,6 +303,7 @@ namespace CalUI
             {
                 if (disposing)
                 {
+                    this.sourceVM.PropertyChanged -= SourceVM_PropertyChanged;
                     findSourcewWorker.Dispose();
                 }
                 if (clientSurveyor != null)

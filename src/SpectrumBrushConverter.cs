@@ -292,13 +292,13 @@ namespace CalUI
             }
 
             // A span narrower than about two table steps can hold fewer than two stops. In that
-            // case the brush falls back to a two-stop gradient from the first table colour to the
-            // last.
+            // case the brush falls back to a two-stop gradient from the table colour nearest the
+            // shape's start wavelength to the one nearest its end wavelength.
             if (newBrush.GradientStops.Count < 2)
             {
                 newBrush.GradientStops.Clear();
-                newBrush.GradientStops.Add(new GradientStop(nmLookUp.First().Value, 0));
-                newBrush.GradientStops.Add(new GradientStop(nmLookUp.Last().Value, 1));
+                newBrush.GradientStops.Add(new GradientStop(nmLookUp.OrderBy(kv => Math.Abs(kv.Key - start_nm)).First().Value, 0));
+                newBrush.GradientStops.Add(new GradientStop(nmLookUp.OrderBy(kv => Math.Abs(kv.Key - end_nm)).First().Value, 1));
             }
 
             return newBrush;

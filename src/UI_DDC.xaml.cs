@@ -44,13 +44,13 @@ namespace CalUI
             var vm = this.DataContext as UI_DDC_VM;
             if (vm != null)
             {
-                // If the current mode is not in DDC_Modes, the index is -1: Prev then reads index
-                // -2 and throws, while Next goes to the first mode.
+                // If the current mode is not in DDC_Modes, the index is -1: Prev then goes to the
+                // last mode, while Next goes to the first mode.
                 var index = Array.IndexOf(vm.DDC_Modes, vm.DDC_Mode);
 
                 // Wraps from the first mode to the last; with 3 modes, index 0 becomes 3 and then
                 // 2.
-                if (index == 0)
+                if (index <= 0)
                     index = vm.DDC_Modes.Length;
                 index--;
 

@@ -48,12 +48,17 @@ namespace CalUI
         }
 
         /// <summary>
-        /// This assumes the selected item is a MeterHardwareResponse; with no selection or another
-        /// item type, this line throws.
+        /// This expects the selected item to be a MeterHardwareResponse; with no selection or another
+        /// item type, this does nothing.
         /// </summary>
         private void Calibrate_Click(object sender, RoutedEventArgs e)
         {
-            (MeterListCB.SelectedItem as MeterHardwareResponse).Meter.Initialize( true, true );
+            MeterHardwareResponse selectedResponse = MeterListCB.SelectedItem as MeterHardwareResponse;
+
+            if( selectedResponse != null )
+            {
+                selectedResponse.Meter.Initialize( true, true );
+            }
         }
 
         /// <summary>

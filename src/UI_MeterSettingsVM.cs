@@ -176,7 +176,7 @@ namespace CalUI
             IsCheckingForProfiles = false;
             String meterSerial = "";
 
-            if (e.Result != null)
+            if (e.Error == null && e.Result != null)
             {
                 meterSerial = e.Result.ToString();
 

@@ -373,10 +373,10 @@ namespace CalUI
             if (windowOwner != null)
             {
                 // Dividing the spare space by 2.5 rather than 2 puts the window above and left of
-                // true center. The result is relative to the owner's size, not its screen
-                // position. Example: owner 1000 wide, window 500 gives left 200.
-                double left = Math.Round((windowOwner.Width - window.Width) / 2.5, 0);
-                double top = Math.Round((windowOwner.Height - window.Height) / 2.5, 0);
+                // true center. The result is offset from the owner's screen position. Example:
+                // owner 1000 wide, window 500 gives left 200 past the owner's left edge.
+                double left = windowOwner.Left + Math.Round((windowOwner.Width - window.Width) / 2.5, 0);
+                double top = windowOwner.Top + Math.Round((windowOwner.Height - window.Height) / 2.5, 0);
 
                 window.Left = left;
                 window.Top = top;

@@ -62,9 +62,9 @@ namespace CalUI
 
     void workCompleted(object sender, RunWorkerCompletedEventArgs e)
     {
-      // A non-bool result throws here. Reading Result also rethrows any exception the work handler
-      // raised.
-      completedSuccessfully = (bool?)(e.Result);
+      // A non-bool result throws here. A job that raised an exception counts as not completed
+      // successfully; Result is not read then, since reading it would rethrow that exception.
+      completedSuccessfully = e.Error == null ? (bool?)(e.Result) : false;
       NotifyPropertyChanged("CompletedSuccessfully");
       myBackgroundWork.Dispose();
       // Closing ends the modal ShowDialog call, so callers read CompletedSuccessfully after it

@@ -111,16 +111,19 @@ namespace CalUI
             // the first item and would otherwise replace this selection.
             if (TheWorkflow != null)
             {
-                // Assumes a non-null workflow always has a SelectedCategory with a SelectedLayout;
-                // either being null throws here.
-                TheWorkflow.SelectedCategory.SelectedLayout._Select();
+                // Nothing is reselected when the workflow has no SelectedCategory or that category
+                // has no SelectedLayout.
+                if (TheWorkflow.SelectedCategory != null && TheWorkflow.SelectedCategory.SelectedLayout != null)
+                {
+                    TheWorkflow.SelectedCategory.SelectedLayout._Select();
+                }
             }
         }
 
         /// <summary>
         /// Expands every category of the current workflow and then selects the first top-level
-        /// item. Expects CurrentWorkflow to be set and to have at least one category, since
-        /// Items[0] throws on an empty tree.
+        /// item. Does nothing when CurrentWorkflow is not set, and selects nothing when the tree
+        /// is empty.
         /// </summary>
         private void ExpandAll()
         {
@@ -134,12 +137,19 @@ namespace CalUI
             // before the caller goes on to set its own selection.
             this.Dispatcher.Invoke(() =>
             {
+                if (CurrentAppContext.CurrentWorkflow == null)
+                {
+                    return;
+                }
                 foreach (LayoutCategory Cat in CurrentAppContext.CurrentWorkflow.LayoutCategories)
                 {
                     TreeViewHelper.ExpandItem(this.WorkflowTree, Cat);
 
                 }
-                TreeViewHelper.SetSelectedItem(this.WorkflowTree, WorkflowTree.Items[0]);
+                if (WorkflowTree.Items.Count > 0)
+                {
+                    TreeViewHelper.SetSelectedItem(this.WorkflowTree, WorkflowTree.Items[0]);
+                }
             }
             );
 
@@ -243,9 +253,9 @@ namespace CalUI
                 return;
             }
 
-            // Unlike NewCategory_Click, CurrentWorkflow is not checked for null before
+            // As in NewCategory_Click, CurrentWorkflow is checked for null before
             // SelectedCategory is read.
-            if (CurrentAppContext.CurrentWorkflow.SelectedCategory == null)
+            if (CurrentAppContext.CurrentWorkflow == null || CurrentAppContext.CurrentWorkflow.SelectedCategory == null)
             {
                 return;
             }
@@ -300,9 +310,8 @@ namespace CalUI
                 return;
             }
 
-            // The guard tests the workflow's selected layout, but the entry actually renamed is
-            // the one stored in Tag, which may be a category.
-            if (CurrentAppContext.CurrentWorkflow.SelectedCategory.SelectedLayout == null)
+            // The entry renamed is the one stored in Tag, which may be a category.
+            if (CurrentAppContext.CurrentWorkflow == null)
             {
                 return;
             }

@@ -17,7 +17,8 @@ namespace CalUI
         /// <returns></returns>
         public static Control GetVisual(ChildWindowTypes windowType)
         {
-            return (Control) Activator.CreateInstance(WorkflowVisualsFactory.GetVisualType(windowType));
+            Type visualType = WorkflowVisualsFactory.GetVisualType(windowType);
+            return visualType == null ? null : (Control) Activator.CreateInstance(visualType);
         }
 
         /// <summary>

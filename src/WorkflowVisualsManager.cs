@@ -123,11 +123,11 @@ namespace CalUI
             /// </summary>
             public double AvgBind
             {
-                // Whole milliseconds are divided as integers before the result is widened to
-                // double. For example, 7 ms over 2 binds gives 3.
+                // Whole milliseconds are divided as doubles. For example, 7 ms over 2 binds
+                // gives 3.5. With no binds the average is 0.
                 get
                 {
-                    return this.BindTime.ElapsedMilliseconds/this.BindCount;
+                    return this.BindCount == 0 ? 0 : (double)this.BindTime.ElapsedMilliseconds/this.BindCount;
                 }
             }
 

@@ -65,7 +65,7 @@ namespace CalUI
             get { return _XProp; }
             set
             {
-                if (_XProp != value && value.ReflectedType == typeof(MeasureDataPoint))
+                if (_XProp != value && (value == null || value.ReflectedType == typeof(MeasureDataPoint)))
                 {
                     _XProp = value;
                     BuildList();
@@ -78,7 +78,7 @@ namespace CalUI
             get { return _YProp; }
             set
             {
-                if (_YProp != value && value.ReflectedType == typeof(MeasureDataPoint))
+                if (_YProp != value && (value == null || value.ReflectedType == typeof(MeasureDataPoint)))
                 {
                     _YProp = value;
                     BuildList();
@@ -91,7 +91,7 @@ namespace CalUI
             get { return _ZProp; }
             set
             {
-                if (_ZProp != value && value.ReflectedType == typeof(MeasureDataPoint))
+                if (_ZProp != value && (value == null || value.ReflectedType == typeof(MeasureDataPoint)))
                 {
                     _ZProp = value;
                     BuildList();
@@ -104,7 +104,7 @@ namespace CalUI
             get { return _ColorProp; }
             set
             {
-                if (_ColorProp != value && value.ReflectedType == typeof(MeasureDataPoint))
+                if (_ColorProp != value && (value == null || value.ReflectedType == typeof(MeasureDataPoint)))
                 {
                     _ColorProp = value;
                     BuildList();

@@ -200,9 +200,13 @@ namespace CalUI
 			_PatternContainer = DataContext as IPatternControlContainer;
 
             // These bindings name the container as their source explicitly. They replace the
-            // bindings set in the constructor, including the ExpandLevels multi-binding.
+            // bindings set in the constructor with equivalent ones, including the ExpandLevels multi-binding.
             SetBinding(CurrentPatternProperty, new Binding("CurrentPattern") { Source = _PatternContainer });
-			SetBinding(ExpandLevelsProperty, new Binding("ExpandLevelsProp.EffectiveCheck") { Source = _PatternContainer });
+			var multiBinding = new MultiBinding();
+			multiBinding.Converter = new MultiBoolConverter();
+			multiBinding.Bindings.Add(new Binding("ExpandLevelsProp.EffectiveCheck") { Source = _PatternContainer });
+			multiBinding.Bindings.Add(new Binding("MetadataMode") { Converter = new EnumMatchToBooleanConverter(), ConverterParameter = HDRMetadataModes.None, Source = _PatternContainer });
+			SetBinding(ExpandLevelsProperty, multiBinding);
 		}
 	}
 }

@@ -77,7 +77,7 @@ namespace CalUI
 
         private void DoDrawWork(ulong thisDraw, int width, int height)
         {
-            var nativeImage = GetPatternGamutEdge(width, height);
+            var nativeImage = GetPatternCubeSlices(width, height);
             UpdateImage(thisDraw, width, height, nativeImage);
         }
 

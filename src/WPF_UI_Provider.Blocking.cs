@@ -21,7 +21,8 @@ namespace CalUI
                 {
                     context.BlockingIOStatus -= splash.UpdateStatusText;
                     // The IO has ended: without a context the window closes at once, with no polling.
-                    // A cancel by the user has closed it already.
+                    // A cancel by the user has closed it already once the IO stopped, or is
+                    // still waiting for that.
                     splash.IOComplete = true;
                     splash.CurrentContext = null;
                     if (PresentationSource.FromVisual(splash) != null)

@@ -83,6 +83,7 @@ namespace CalUI
         /// </summary>
         private void findMetersWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            displayVM.Searching = false;
             Close();
             findDisplayWorker.Dispose();
         }

@@ -52,6 +52,15 @@ namespace CalUI.Tests
         }
 
         [Fact]
+        public void LevelsEditorRemovesTheLastFamily()
+        {
+            var vm = new LevelsEditorVM(new TestAppContext().Loader);
+            while (vm.ConfigManager.SupportedLevelOptions.Count > 0)
+                vm.RemoveCurrentLevel();
+            Assert.Empty(vm.ConfigManager.SupportedLevelOptions);
+        }
+
+        [Fact]
         public void SavedFamilyReloadsWithItsMasksAndOptionsPickTheLevelsOfTheirEncoding()
         {
             var app = new TestAppContext();

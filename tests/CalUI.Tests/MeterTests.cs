@@ -113,6 +113,16 @@ namespace CalUI.Tests
         }
 
         [Fact]
+        public void MeterSettings_ScopeChangeIsRaisedUnderThePropertyName()
+        {
+            var vm = new MeterSettingsVM(NewChildContext());
+            var raised = new List<string>();
+            vm.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+            vm.contextscope = ContextScopes.Global;
+            Assert.Contains("contextscope", raised);
+        }
+
+        [Fact]
         public void HardwareSettingsWindow_KeepsItsPanelKindAndGivesPanelsItsLayoutsData()
         {
             var window = new HardwareSettingsWindow();

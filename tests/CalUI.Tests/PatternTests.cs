@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Cal.CalIO;
 using CalAppPlatform;
 using CalMAN_Workflow;
@@ -94,6 +95,21 @@ namespace CalUI.Tests
             }
             Assert.Equal(~crc, Enumerable.Range(2 + length, 4).Aggregate(0u, (c, n) => c << 8 | read(n)));
             Assert.Throws<ArgumentException>(() => PatternImageProcessor.ApplyDolbyTunneling(Solid(8, 2, Color.Gray), DV_Mapping_Mode.ClipLow, config, false));
+        }
+
+        [Fact]
+        public void LutCooksA24BitImageIntoOpaque32BitPixels()
+        {
+            // Four pixels a row: 12 bytes in, 16 out. The public overloads wrap the result in a
+            // WPF image, so the LUT pass is called directly.
+            var image = new Bitmap(4, 2, PixelFormat.Format24bppRgb);
+            image.SetPixel(3, 1, Color.FromArgb(200, 100, 50));
+            MethodInfo update = typeof(PatternImageProcessor).GetMethod("UpdateImage", BindingFlags.NonPublic | BindingFlags.Static);
+            var cooked = (Bitmap)update.Invoke(null, new object[] { new PatternAdaptive3D_Spline(), image, false });
+
+            Assert.Equal(PixelFormat.Format32bppArgb, cooked.PixelFormat);
+            Assert.Equal(Color.FromArgb(255, 200, 100, 50), cooked.GetPixel(3, 1));
+            Assert.Equal(Color.FromArgb(255, 0, 0, 0), cooked.GetPixel(0, 0));
         }
 
         [Fact]

@@ -151,7 +151,7 @@ namespace CalUI
         {
             IsCheckingForProfiles = false;
             string meterSerial = "";
-            if (e.Result != null)
+            if (e.Error == null && e.Result != null)
             {
                 meterSerial = e.Result.ToString();
                 if (!String.IsNullOrEmpty(meterSerial))

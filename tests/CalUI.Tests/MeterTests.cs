@@ -112,6 +112,43 @@ namespace CalUI.Tests
             Assert.Equal(1.5, reconnected.Meter.Profiles.Single(p => p.Name == "Enhanced").Matrix[8]);
         }
 
+        /// <summary>
+        /// Keeps what is posted to it, to be run on the test thread as the UI dispatcher would.
+        /// </summary>
+        private class UiThreadContext : SynchronizationContext
+        {
+            public readonly System.Collections.Concurrent.BlockingCollection<Action> Posted = new System.Collections.Concurrent.BlockingCollection<Action>();
+            public override void Post(SendOrPostCallback d, object state) { Posted.Add(() => d(state)); }
+        }
+
+        /// <summary>
+        /// Starts a profile search as the UI thread does, then runs its completion on this thread.
+        /// </summary>
+        private static void SearchOnUiThread(Action search)
+        {
+            SynchronizationContext previous = SynchronizationContext.Current;
+            var ui = new UiThreadContext();
+            SynchronizationContext.SetSynchronizationContext(ui);
+            try { search(); }
+            finally { SynchronizationContext.SetSynchronizationContext(previous); }
+            Action completed;
+            Assert.True(ui.Posted.TryTake(out completed, 5000));
+            completed();
+        }
+
+        [Fact]
+        public void MeterSettings_ProfileSearchWithNoMeterEndsWithoutThrowing()
+        {
+            app.CurrentAppSettings.Connections = new List<Connection> { new Connection { Type = ConnectionTypes.Argyll, URI = "http://localhost/profiles/" } };
+            var vm = new MeterSettingsVM(NewChildContext());
+            vm.RemoverCurrentMeter();
+
+            SearchOnUiThread(vm.SearchForCalTable);
+
+            Assert.False(vm.IsCheckingForProfiles);
+            Assert.Null(vm.HardwareTarget.MeterResponse);
+        }
+
         [Fact]
         public void MeterSettings_ScopeChangeIsRaisedUnderThePropertyName()
         {

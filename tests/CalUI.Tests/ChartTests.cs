@@ -67,6 +67,11 @@ namespace CalUI.Tests
             Assert.Equal(2, series.DataPoints.Count);
             series.DataPoints.ForEach(p => p.DrawModel(new SharpGL.OpenGL()));
 
+            series.ZProp = null;
+            Assert.Empty(series.DataPoints);
+            series.ZProp = window.Target_Z_Prop;
+            Assert.Equal(2, series.DataPoints.Count);
+
             series.ClearSeriesBindings();
             Assert.Empty(series.DataPoints);
         }

@@ -152,6 +152,12 @@ namespace CalUI.Tests
         }
 
         [Fact]
+        public void BindTimer_WithoutBindsAveragesZero()
+        {
+            Assert.Equal(0, new WorkflowVisualsManager.createCountTimer().AvgBind);
+        }
+
+        [Fact]
         public void LogWindow_ShowsWhatTheLogWrote()
         {
             string mark = Guid.NewGuid().ToString();

@@ -11,7 +11,7 @@ namespace CalUI
         {
             Loaded += PrintableWorkflowCanvas_Loaded;
 
-            var printResources = new ResourceDictionary { Source = new Uri("pack://application:,,,/CalUI;component/XamlStlyes/PrintBrushes.xaml") };
+            var printResources = new ResourceDictionary { Source = new Uri("pack://application:,,,/CalUI;component/XamlStyles/PrintBrushes.xaml") };
             foreach (var key in printResources.Keys)
             {
                 if (printResources[key] is SolidColorBrush)

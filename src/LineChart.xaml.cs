@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -91,16 +90,12 @@ namespace CalUI
             )
         {
 
-            var w1 = new Stopwatch();
-            w1.Start();
             this.yLogAxis = new LogarithmicAxis();
             this.yLinearAxis = new LinearAxis();
             this.yCatAxis = new CategoryAxis();
             this.xLogAxis = new LogarithmicAxis();
             this.xLinearAxis = new LinearAxis();
             this.xCatAxis = new CategoryAxis();
-
-            w1.Stop();
 
             this.InitializeComponent();
 
@@ -309,9 +304,6 @@ namespace CalUI
 
             set
             {
-                var w1 = new Stopwatch();
-               var w12 = new Stopwatch();
-
                 if (this._ChartVM != value)
                 {
                     // ChartVMChanging keeps the trend-line and axis-type callbacks from rebuilding
@@ -326,13 +318,9 @@ namespace CalUI
 
                     this.ChartVMChanging = false;
 
-                    w12.Start();
                     this.ResetChart();
-                    w12.Stop();
 
-                    w1.Start();
                     this.OnPropertyChanged("ChartVM");
-                    w1.Stop();
                 }
             }
         }
@@ -382,40 +370,28 @@ namespace CalUI
         /// </summary>
         private void ResetChart()
         {
-            Stopwatch stopwatch = new Stopwatch();
-            Stopwatch stopwatch1 = new Stopwatch();
-            Stopwatch stopwatch2 = new Stopwatch();
-            Stopwatch stopwatch3 = new Stopwatch();
-
             // While ChartVM is being swapped, rebuilding is skipped; the ChartVM setter calls this
             // again once ChartVMChanging is false.
             if (!this.ChartVMChanging)
             {
-                stopwatch.Start();
                 // Null out any pointers to extraneous items so they can be GCed
                 this.DestroyChart(this.MainChart);
                 this.DestroyChart(this.SecondChart);
                 this.MainChart = null;
                 this.SecondChart = null;
-                stopwatch.Stop();
 
                 // With no view model the chart stays empty: MainChart is left null and no series
                 // or axes are created.
                 if (this.ChartVM != null)
                 {
-                    stopwatch1.Start();
                     this.MainChart = this.CreateChart();
-                    stopwatch1.Stop();
 
-                    stopwatch2.Start();
                     LineChart.SetAxes(this, this.MainChart, true);
                     // Series are built against Axes[0] as the independent axis and Axes[1] as the
                     // dependent axis; SetAxes adds x first and y second, so this relies on that
                     // order.
                     this.DependentAxis = this.MainChart.Axes[1] as IRangeAxis;
-                    stopwatch2.Stop();
 
-                    stopwatch3.Start();
                     this.SetSeries(
                         StaticChartInfo.TargetSeriesPrefix,
                         this.MainChart,
@@ -426,7 +402,6 @@ namespace CalUI
                         this.MainChart,
                         this.MeasuredSeriesData,
                         false);
-                    stopwatch3.Stop();
 
                 }
             }
@@ -616,17 +591,9 @@ namespace CalUI
         /// <param name="bindGridLines">The bind grid lines.</param>
         protected static void SetAxes(LineChart lineChart, Chart chart, bool bindGridLines)
         {
-            Stopwatch stopwatch = new Stopwatch();
-            Stopwatch xStopwatch = new Stopwatch();
-            Stopwatch yStopwatch = new Stopwatch();
-            Stopwatch addStopwatch = new Stopwatch();
-
-            stopwatch.Start();
             // Null out any pointers to extraneous items so they can be GCed
             LineChart.DestroyChartAxis(lineChart, chart);
-            stopwatch.Stop();
 
-            xStopwatch.Start();
             Axis xAxis;
             if (lineChart.XAxisType == AxisType.Linear)
             {
@@ -665,8 +632,6 @@ namespace CalUI
             }
             else
             {
-                Stopwatch tempGridStopwatch = new Stopwatch();
-                tempGridStopwatch.Start();
                 if (bindGridLines)
                 {
                     lineChart.xCatAxis.SetBinding(DisplayAxis.ShowGridLinesProperty, new Binding("ChartVM.LineChartWindow.AxisProp.X.ShowGridlines") { Source = lineChart, Mode = BindingMode.OneWay });
@@ -675,7 +640,6 @@ namespace CalUI
                 {
                     lineChart.xCatAxis.ShowGridLines = false;
                 }
-                tempGridStopwatch.Stop();
 
 
                 xAxis = lineChart.xCatAxis;
@@ -694,9 +658,6 @@ namespace CalUI
                 new Binding("ChartVM.LineChartWindow.AxisProp.X.ShowAxis") { Source = lineChart, Converter = chart.FindResource("AxisConverterBoolToWidth") as IValueConverter });
             }
 
-            xStopwatch.Stop();
-
-            yStopwatch.Start();
             Axis yAxis;
             if (lineChart.YAxisType == AxisType.Linear)
             {
@@ -772,8 +733,6 @@ namespace CalUI
             }
 
 
-            yStopwatch.Stop();
-
             // Chart X Position
             xAxis.SetBinding(Axis.LocationProperty,
                 new Binding("ChartVM.IsHorizontal") { Source = lineChart, Converter = new IsHorizontalAxisLocation(), ConverterParameter = true });
@@ -792,12 +751,10 @@ namespace CalUI
             xAxis.SetBinding(DisplayAxis.TitleProperty,
                 new Binding("ChartVM.LineChartWindow.AxisProp.X.AxisTitle") { Source = lineChart });
 
-            addStopwatch.Start();
             // The order matters: x is added first and y second, because series and DependentAxis
             // read Axes[0] and Axes[1].
             chart.Axes.Add(xAxis);
             chart.Axes.Add(yAxis);
-            addStopwatch.Stop();
 
         }
 

@@ -172,18 +172,12 @@ namespace CalUI
             lock (AddRemoveLocker)
             {
                 var watch = new Stopwatch();
-                var watchD = new Stopwatch();
-                var watchE = new Stopwatch();
-                var watchF = new Stopwatch();
-                var watchG = new Stopwatch();
-                var watchH = new Stopwatch();
                 watch.Start();
                 // A lock is reentrant on the same thread, so this flag also stops a nested call,
                 // for example one raised during layout, from starting a second swap.
                 if (this.ListLockerGuard == 0)
                 {
                     this.ListLockerGuard = 1;
-                    watchD.Start();
                     IList<ChildWindow> workingList;
                     lock (this.NextListLocker)
                     {
@@ -213,33 +207,24 @@ namespace CalUI
                     }
 
                     if (workingList != null) AddCanvasItems(workingList as IList, BackBuffer);
-                    watchD.Stop();
 
                     var temp = this.CurrentBuffer;
                     this.CurrentBuffer = this.BackBuffer;
                     this.BackBuffer = temp;
 
-                    watchE.Start();
                     BackBuffer.Visibility = Visibility.Hidden;
-                    watchE.Stop();
 
-                    watchF.Start();
                     CurrentBuffer.Visibility = Visibility.Visible;
-                    watchF.Stop();
 
-                    watchG.Start();
                     // The cast to object lets the interface test compile against the list type.
                     // Unsubscribing stops the previous list's edits from reaching the canvas.
                     if ((object)this.CurrentList is INotifyCollectionChanged)
                         ((this.CurrentList as INotifyCollectionChanged)).CollectionChanged -= UpdateCanvasItems;
-                    watchG.Stop();
 
-                    watchH.Start();
                     this.CurrentList = workingList;
                     // Frames of the previous list are removed from WindowsInUse here and unbound
                     // from their windows.
                     ClearCanvas(this.BackBuffer);
-                    watchH.Stop();
                     if (this.BackBuffer.Children.Count > 0)
                     {
                         this.BackBuffer.UpdateLayout();
@@ -286,8 +271,6 @@ namespace CalUI
         /// <param name="oldWindowsE"></param>
         private void RemoveCanvasItems(IList oldWindowsE, Canvas buffer)
         {
-            Stopwatch sw = new Stopwatch();
-            sw.Start();
             if (oldWindowsE != null)
             {
                 // The items are copied before the lock is taken, so the loop works on a fixed
@@ -308,7 +291,6 @@ namespace CalUI
                     }
                 }
             }
-            sw.Stop();
         }
 
         /// <summary>
@@ -317,12 +299,8 @@ namespace CalUI
         /// <param name="buffer"></param>
         private void ClearCanvas(Canvas buffer)
         {
-            Stopwatch sw = new Stopwatch();
-            Stopwatch clearSw = new Stopwatch();
-            Stopwatch visCleanupSw = new Stopwatch();
             lock (AddRemoveLocker)
             {
-                sw.Start();
                 List<FrameworkElement> collToClean = new List<FrameworkElement>();
                 foreach (var oldWindow in buffer.Children)
                 {
@@ -340,18 +318,13 @@ namespace CalUI
                         var visualsFrame = this.WindowsInUse[oldWindow];
                         this.WindowsInUse.Remove(oldWindow);
 
-                        visCleanupSw.Start();
                         WorkflowVisualsManager.ReturnFinalVisuals(visualsFrame, this.isPrintable);
-                        visCleanupSw.Stop();
                     }
                 }
             }
-            clearSw.Start();
             // The children are cleared after the lock is released, once the bookkeeping is done.
             if (buffer.Children.Count > 0)
                 buffer.Children.Clear();
-            clearSw.Stop();
-            sw.Stop();
         }
 
         /// <summary>
@@ -363,11 +336,6 @@ namespace CalUI
         {
             WorkflowVisualsManager.getTimer.Reset();
             WorkflowVisualsManager.bindTimer.Reset();
-            Stopwatch sw = new Stopwatch();
-            Stopwatch getSw = new Stopwatch();
-            Stopwatch addtoWinSw = new Stopwatch();
-            Stopwatch buffSw = new Stopwatch();
-            sw.Start();
             if (newWindows != null)
             {
                 ChildWindow[] windows = newWindows.Cast<ChildWindow>().ToArray();
@@ -383,14 +351,9 @@ namespace CalUI
                         {
                             if (!this.WindowsInUse.ContainsKey(currWin))
                             {
-                                getSw.Start();
                                 ChildWindowFrame newFrame = WorkflowVisualsManager.GetFinalVisual(currWin, this.isPrintable);
-                                getSw.Stop();
-                                addtoWinSw.Start();
                                 WindowsInUse.Add(currWin, newFrame);
-                                addtoWinSw.Stop();
 
-                                buffSw.Start();
                                 try
                                 {
                                     buffer.Children.Add(newFrame);
@@ -415,13 +378,11 @@ namespace CalUI
                                         throw new ArgumentException("Could not determine cause of ArgumentException", ex);
                                     }
                                 }
-                                buffSw.Stop();
                             }
                         }
                     }
                 }
             }
-            sw.Stop();
         }
 
         /// <summary>

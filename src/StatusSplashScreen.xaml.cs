@@ -305,12 +305,9 @@ namespace CalUI
             }
 
             DateTime? networkTime;
-                var sw = new System.Diagnostics.Stopwatch();
-                sw.Start();
                 // The stopwatch timing is never read. The network time, which may be null, goes
                 // into the bootstrapper along with the user name.
                 networkTime = NetworkTime.GetNetworkTime();
-                sw.Stop();
 
             // Hardware callbacks are marshalled to the application dispatcher at Render priority.
             calLoader = new Bootstrapper(new WinCOM_Bootstrapper(LoaderPaths, Environment.UserName, networkTime),

@@ -2,7 +2,6 @@ using Cal.CalIO;
 using Cal.CalDB;
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -217,11 +216,7 @@ namespace CalUI
         /// </summary>
         public static System.Windows.Media.Imaging.BitmapSource GetBitmapSource(Bitmap image)
         {
-            Stopwatch sw = new Stopwatch();
-            sw.Start();
-
             byte[] data = ImageByteConverter.GetBytes(image);
-            sw.Stop();
 
 
             return GetBitmapSource(data);

@@ -305,8 +305,8 @@ namespace CalUI
             }
 
             DateTime? networkTime;
-                // The stopwatch timing is never read. The network time, which may be null, goes
-                // into the bootstrapper along with the user name.
+                // The network time, which may be null, goes into the bootstrapper along with the
+                // user name.
                 networkTime = NetworkTime.GetNetworkTime();
 
             // Hardware callbacks are marshalled to the application dispatcher at Render priority.

@@ -211,8 +211,7 @@ namespace CalUI
         }
 
         /// <summary>
-        /// Encodes the bitmap to bytes and decodes them as a WPF image; the stopwatch result is
-        /// never read.
+        /// Encodes the bitmap to bytes and decodes them as a WPF image.
         /// </summary>
         public static System.Windows.Media.Imaging.BitmapSource GetBitmapSource(Bitmap image)
         {

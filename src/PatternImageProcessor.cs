@@ -89,8 +89,8 @@ namespace CalUI
         {
             int width = nativeImage.Width;
             int height = nativeImage.Height;
-            int foo;
-            byte[] sourceImage = GetRawImage(nativeImage, out foo);
+            int inStride;
+            byte[] sourceImage = GetRawImage(nativeImage, out inStride);
 
             int outStride = width * 4;
             byte[] rawImage = new byte[outStride * height];
@@ -101,7 +101,7 @@ namespace CalUI
             {
                 for (int y = 0; y < height; y++)
                 {
-                    ReadRawBytes(sourceImage, foo, x, y, format, out byte r, out byte g, out byte b, out byte a);
+                    ReadRawBytes(sourceImage, inStride, x, y, format, out byte r, out byte g, out byte b, out byte a);
                     virtualLUT.Interpolate_RGB_8Bit(ref r, ref g, ref b, isVideo);
                     WriteRawBytes(rawImage, outStride, x, y, r, g, b, a);
                 }
@@ -239,8 +239,8 @@ namespace CalUI
             int height = nativeImage.Height;
 
             // Get the raw pixel data (ARGB32) as 8-bits per pixel.  Will need to clip appropriately to facilitate PQ in color space linear metadata.          
-            int foo;
-            byte[] sourceImage = GetRawImage(nativeImage, out foo);
+            int stride;
+            byte[] sourceImage = GetRawImage(nativeImage, out stride);
             byte[] retVal = new byte[nativeImage.Width * nativeImage.Height * 4];
 
             //Setup variables for the MD
@@ -253,8 +253,8 @@ namespace CalUI
             {
                 for (int x = 0; x < width - 1; x += 2)
                 {
-                    ReadRawBytes(sourceImage, foo, x, y, nativeImage.PixelFormat, out byte r1, out byte g1, out byte b1, out byte a1);
-                    ReadRawBytes(sourceImage, foo, x+1, y, nativeImage.PixelFormat, out byte r2, out byte g2, out byte b2, out byte a2);
+                    ReadRawBytes(sourceImage, stride, x, y, nativeImage.PixelFormat, out byte r1, out byte g1, out byte b1, out byte a1);
+                    ReadRawBytes(sourceImage, stride, x+1, y, nativeImage.PixelFormat, out byte r2, out byte g2, out byte b2, out byte a2);
                     //Left justify to 12.  This allows full range to occur with the bright/dim bits in 
 
                     ushort red_1 = r1 == 255 ? (ushort)0xffe : (ushort)(r1 << 4);

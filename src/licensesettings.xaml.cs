@@ -48,10 +48,10 @@ namespace CalUI
             // Most handlers then do nothing.
             get
             {
-                var cwb = this.DataContext as ILicenseSettingsDataContext;
-                if (cwb != null)
+                var dataContext = this.DataContext as ILicenseSettingsDataContext;
+                if (dataContext != null)
                 {
-                    return cwb.LicenseContext;
+                    return dataContext.LicenseContext;
                 }
 
                 return null;

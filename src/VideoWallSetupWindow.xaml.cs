@@ -59,14 +59,14 @@ namespace CalUI
             var list = AppContext.GlobalHardware.DisplayResponse.WallSegments;
 
 
-            List<double> idin = new List<double>();
+            List<double> seenIDs = new List<double>();
             List<double> duplicates = new List<double>();
             foreach(var item in list)
             {
                 double current = item.MonitorID.Value;
                 if (current != Cal.CalIO.DisplayWallSegment.NotSet.Value)
                 {
-                    if (idin.Contains(current))
+                    if (seenIDs.Contains(current))
                     {
                         if (!duplicates.Contains(current))
                         {
@@ -75,7 +75,7 @@ namespace CalUI
                     }
                     else
                     {
-                        idin.Add(current);
+                        seenIDs.Add(current);
                     }
                 }
             }

@@ -25,19 +25,19 @@ namespace CalUI
 
         public override object GetVisuals()
         {
-            ToggleButton boxer = new ToggleButton();
-            boxer.HorizontalAlignment = HorizontalAlignment.Left;
+            ToggleButton toggle = new ToggleButton();
+            toggle.HorizontalAlignment = HorizontalAlignment.Left;
             // The localized on/off text is used only when the plugin gives no label.
-            boxer.Content = Localizer.LOC("ON_OFF");
+            toggle.Content = Localizer.LOC("ON_OFF");
             if (string.IsNullOrEmpty(buttonControl.Label) == false)
             {
-                boxer.Content = buttonControl.Label;
+                toggle.Content = buttonControl.Label;
             }
             // ControlValue is a double, so the shared converter resource maps it to and from the
             // toggle's checked state.
-            boxer.SetBinding(ToggleButton.IsCheckedProperty, new Binding("ControlValue"){ Source= this, Converter = (IValueConverter)Application.Current.Resources["DoubleToBoolConverter"], Mode = BindingMode.Default});
+            toggle.SetBinding(ToggleButton.IsCheckedProperty, new Binding("ControlValue"){ Source= this, Converter = (IValueConverter)Application.Current.Resources["DoubleToBoolConverter"], Mode = BindingMode.Default});
             
-            return boxer;
+            return toggle;
         }
     }
 }

@@ -441,23 +441,23 @@ namespace CalUI
                             if (!myProp.ReadOnly)
                             {
 
-                                PromptDialog myPD = new PromptDialog(
+                                PromptDialog prompt = new PromptDialog(
                                     Localizer.LOC("ENTER_NEW_VALUE"),
                                     Localizer.LOC("ENTER_NEW_VALUE"));
 
-                                myPD.TextBox1.Text = myProp.ValueAsString;
+                                prompt.TextBox1.Text = myProp.ValueAsString;
                                 if (targetWindow.ScalingProp.SelectedScaling == ScalingTypes.MultiLine)
                                 {
-                                    myPD.SetMultiLineMode();
+                                    prompt.SetMultiLineMode();
                                 }
-                                myPD.ShowDialog();
+                                prompt.ShowDialog();
                                 // The value is written only on an explicit OK; cancelling or
                                 // closing leaves it unchanged.
-                                if (myPD.DialogResult.HasValue)
+                                if (prompt.DialogResult.HasValue)
                                 {
-                                    if (myPD.DialogResult.Value)
+                                    if (prompt.DialogResult.Value)
                                     {
-                                        myProp.ValueAsString = myPD.TextBox1.Text;
+                                        myProp.ValueAsString = prompt.TextBox1.Text;
 
                                     }
                                 }

@@ -25,11 +25,11 @@ namespace CalUI
 
         public static void Update_UDP_Surveyor(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            Surveyor oldvar = e.OldValue as Surveyor;
-            Surveyor newvar = e.NewValue as Surveyor;
+            Surveyor oldSurveyor = e.OldValue as Surveyor;
+            Surveyor newSurveyor = e.NewValue as Surveyor;
             // The surveyor fills its list on its own thread, under a lock on the list.
-            if (newvar != null)
-                System.Windows.Data.BindingOperations.EnableCollectionSynchronization(newvar.ClientsFound, newvar.ClientsFound);
+            if (newSurveyor != null)
+                System.Windows.Data.BindingOperations.EnableCollectionSynchronization(newSurveyor.ClientsFound, newSurveyor.ClientsFound);
         }
 
         void SearchForClients(object sender, RoutedEventArgs e)

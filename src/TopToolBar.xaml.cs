@@ -30,11 +30,11 @@ namespace CalUI
             HardwareStatusIndicators t = obj as HardwareStatusIndicators;
             if (t != null)
             {
-                CalAppContext ctext = e.NewValue as CalAppContext;
+                CalAppContext context = e.NewValue as CalAppContext;
                 // A null context leaves the previous view model and DataContext in place.
-                if (ctext != null)
+                if (context != null)
                 {
-                    t.indicatorVM = new HardwareStatusIndicatorsVM(ctext);
+                    t.indicatorVM = new HardwareStatusIndicatorsVM(context);
                     t.DataContext = t.indicatorVM;
                 }
             }

@@ -626,7 +626,7 @@ namespace CalUI
             if (null != parameter)
             {
                 List<string> parameters = null;
-                System.Windows.Visibility defaultStatioc = System.Windows.Visibility.Visible;
+                System.Windows.Visibility visibility = System.Windows.Visibility.Visible;
                 try
                 {
                     parameters = testBools.Split(new System.Char[] { ',' }).ToList();
@@ -658,19 +658,19 @@ namespace CalUI
                             }
                             else
                             {
-                                defaultStatioc = System.Windows.Visibility.Collapsed;
+                                visibility = System.Windows.Visibility.Collapsed;
                                 break;
                             }
                         }
                         else
                         {
                             // An entry that does not parse as a bool counts as a mismatch.
-                            defaultStatioc = System.Windows.Visibility.Collapsed;
+                            visibility = System.Windows.Visibility.Collapsed;
                             break;
                         }
                     }
 
-                    return defaultStatioc;
+                    return visibility;
                 }
             }
 

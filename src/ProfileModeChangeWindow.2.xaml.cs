@@ -94,15 +94,15 @@ namespace CalUI
         /// </summary>
         static void UpdateMargin(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            MainWindowMarginManager mwmm = obj as MainWindowMarginManager;
-            if (mwmm != null)
+            MainWindowMarginManager manager = obj as MainWindowMarginManager;
+            if (manager != null)
             {
-                Thickness thk = new Thickness()
+                Thickness margin = new Thickness()
                 {
-                    Left = mwmm.LeftPinned ? mwmm.LeftWidth : 0.0,
-                    Right = mwmm.RightPinned ? mwmm.RightWidth : 0.0,
+                    Left = manager.LeftPinned ? manager.LeftWidth : 0.0,
+                    Right = manager.RightPinned ? manager.RightWidth : 0.0,
                 };
-                mwmm.MainMargin = thk;
+                manager.MainMargin = margin;
             }
         }
 

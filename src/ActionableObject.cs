@@ -36,7 +36,7 @@ namespace CalUI
         /// <summary>
         /// An Action that can be triggered.
         /// </summary>
-        private aoAction  Name;
+        private aoAction  agent;
         /// <summary>
         /// All Actions that this Action Could possibly have
         /// </summary>
@@ -60,9 +60,9 @@ namespace CalUI
         /// </summary>
         private static ActionableObject CreateAction(ActionAgents AgentType, Type enumType)
         {     
-            // Name holds the agent itself, so ToString and Command describe the agent, not any
+            // The agent field holds the agent itself, so ToString and Command describe the agent, not any
             // single action in the list.
-            ActionableObject ret = new ActionableObject() { Name = new aoAction(AgentType) };
+            ActionableObject ret = new ActionableObject() { agent = new aoAction(AgentType) };
             string[] memberStrings = Enum.GetNames(enumType);
             // The DeclaringType check drops members inherited from Enum and object, leaving only
             // the members the enum declares.
@@ -99,14 +99,14 @@ namespace CalUI
         /// </summary>
         public override string ToString()
         {
-            return Name.DisplayString;
+            return agent.DisplayString;
         }
 
 
         /// <summary>
         /// the enum representing the action to be triggered.
         /// </summary>
-        public string Command{get{return Name.Command;}
+        public string Command{get{return agent.Command;}
         }
             
     }

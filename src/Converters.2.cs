@@ -110,11 +110,11 @@ namespace CalUI
                 case CalAppPlatform.GamutColor.Red:
                     // The level fills one channel and the other two stay 0, so a level of 128 with
                     // Red gives an opaque brush of (128, 0, 0).
-                    return new SolidColorBrush(Color.FromRgb(colorValue, ((byte)0), ((byte)0)));
+                    return new SolidColorBrush(Color.FromRgb(colorValue, 0, 0));
                 case CalAppPlatform.GamutColor.Green:
-                    return new SolidColorBrush(Color.FromRgb(((byte)0), colorValue, ((byte)0)));
+                    return new SolidColorBrush(Color.FromRgb(0, colorValue, 0));
                 case CalAppPlatform.GamutColor.Blue:
-                    return new SolidColorBrush(Color.FromRgb(((byte)0), ((byte)0), colorValue));
+                    return new SolidColorBrush(Color.FromRgb(0, 0, colorValue));
                 default:
                     return DependencyProperty.UnsetValue;
             }

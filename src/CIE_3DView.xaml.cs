@@ -300,7 +300,7 @@ namespace CalUI
             // Sets an 80 degree vertical field of view with the aspect ratio width/height, for
             // example 800/600 gives about 1.33. A zero height gives an infinite or NaN aspect
             // ratio.
-            gl.Perspective(80.0, (double)openGLControl.ActualWidth / (double)openGLControl.ActualHeight, .0001, 400.0);
+            gl.Perspective(80.0, openGLControl.ActualWidth / openGLControl.ActualHeight, .0001, 400.0);
             gl.MatrixMode(OpenGL.GL_MODELVIEW);
         }
         #endregion

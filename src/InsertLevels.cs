@@ -11,7 +11,7 @@ namespace CalUI
             // as "35%" with 35.0.
             for (int c = 0; c <= 100; c += 5)
             {
-                this.Add(new KeyValuePair<string, double>(string.Format("{0}%", c), (double)c));
+                this.Add(new KeyValuePair<string, double>(string.Format("{0}%", c), c));
             }
         }
     }

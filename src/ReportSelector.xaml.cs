@@ -35,8 +35,7 @@ namespace CalUI
         {
             // Writing back pushes the same value to both sources.
             bool ConvertedValue = (bool)value;
-            object[] result = new object[] { ConvertedValue, ConvertedValue };
-            return result;
+            return new object[] { ConvertedValue, ConvertedValue };
         }
     }
 }

@@ -40,7 +40,7 @@ namespace CalUI
             // this window's own ConnectSource and ConnectDisplay.
             this.DataContext = findDisplayVM;
             // The surveyor starts surveying below and is released only in Dispose.
-            clientSurveyor = new Surveyor(3529, 3530);
+            clientSurveyor = new Surveyor(SourceFinder.UDP_DISCOVERY_PORT, SourceFinder.UDP_RESPONSE_PORT);
 
             clientSurveyor.ClientServiceID = findDisplayVM.SelectedDeviceInfo.SocketPort;
 

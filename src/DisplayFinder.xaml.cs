@@ -41,7 +41,7 @@ namespace CalUI
             // nothing, so only serial or manually entered addresses apply.
             if (createUDPSurveyor)
             {
-                clientSurveyor = new Surveyor(3529, 3530);
+                clientSurveyor = new Surveyor(SourceFinder.UDP_DISCOVERY_PORT, SourceFinder.UDP_RESPONSE_PORT);
                 udpDisplay.HostSelectionListBox.SelectionChanged += HostSelectionListBox_SelectionChanged;
                 udpDisplay.UDP_Surveyor = clientSurveyor;
                 UpdateUDPSurveyor();

@@ -26,8 +26,8 @@ namespace CalUI
         /// Fixed UDP port pair the Surveyor is built with: discovery requests go out on the first
         /// and replies come back on the second, so both must match what the devices use.
         /// </summary>
-        private const int UDP_DISCOVERY_PORT = 3529;
-        private const int UDP_RESPONSE_PORT = 3530;
+        internal const int UDP_DISCOVERY_PORT = 3529;
+        internal const int UDP_RESPONSE_PORT = 3530;
 
         protected UI_SourceSettingsVM sourceVM;
         private Surveyor clientSurveyor;

@@ -146,7 +146,7 @@ namespace CalUI
             extMD.max_PQ = mdWrapper.source_max_PQ;
             // Midpoint of the source range. For example, min_PQ 100 and max_PQ 3000 give avg_PQ
             // 1550.
-            double avg = ((double)extMD.min_PQ + (double)extMD.max_PQ) / 2.0;
+            double avg = (extMD.min_PQ + extMD.max_PQ) / 2.0;
             extMD.avg_PQ = (ushort)avg; //This would be pixel dependent
             mdObject.AddMD(extMD);
             // The level 255 block is added only for the clip and active-mapping modes. RunMode

@@ -27,48 +27,48 @@ namespace CalUI
         /// </summary>
         private static readonly Dictionary<int, Color> nmLookUp = new Dictionary<int, Color>
         {
-            {370, Color.FromRgb((byte)0,(byte)0,(byte)0)},
-            {380, Color.FromRgb((byte)4,(byte)0,(byte)20)},
-            {390, Color.FromRgb((byte)12,(byte)0,(byte)40)},
-            {400, Color.FromRgb((byte)29,(byte)0,(byte)76)},
-            {410, Color.FromRgb((byte)53,(byte)0,(byte)130)},
-            {420, Color.FromRgb((byte)92,(byte)0,(byte)217)},
-            {430, Color.FromRgb((byte)127,(byte)0,(byte)255)},
-            {440, Color.FromRgb((byte)130,(byte)0,(byte)255)},
-            {450, Color.FromRgb((byte)107,(byte)0,(byte)255)},
-            {460, Color.FromRgb((byte)36,(byte)0,(byte)255)},
-            {470, Color.FromRgb((byte)0,(byte)53,(byte)255)},
-            {480, Color.FromRgb((byte)0,(byte)124,(byte)236)},
-            {490, Color.FromRgb((byte)0,(byte)166,(byte)179)},
-            {500, Color.FromRgb((byte)0,(byte)206,(byte)130)},
-            {510, Color.FromRgb((byte)0,(byte)249,(byte)72)},
-            {520, Color.FromRgb((byte)0,(byte)255,(byte)0)},
-            {530, Color.FromRgb((byte)0,(byte)255,(byte)0)},
-            {540, Color.FromRgb((byte)0,(byte)255,(byte)0)},
-            {550, Color.FromRgb((byte)0,(byte)255,(byte)0)},
-            {560, Color.FromRgb((byte)169,(byte)255,(byte)0)},
-            {570, Color.FromRgb((byte)255,(byte)255,(byte)0)},
-            {580, Color.FromRgb((byte)255,(byte)224,(byte)0)},
-            {590, Color.FromRgb((byte)255,(byte)175,(byte)0)},
-            {600, Color.FromRgb((byte)255,(byte)110,(byte)0)},
-            {610, Color.FromRgb((byte)255,(byte)0,(byte)0)},
-            {620, Color.FromRgb((byte)255,(byte)0,(byte)0)},
-            {630, Color.FromRgb((byte)255,(byte)0,(byte)0)},
-            {640, Color.FromRgb((byte)255,(byte)0,(byte)0)},
-            {650, Color.FromRgb((byte)226,(byte)0,(byte)0)},
-            {660, Color.FromRgb((byte)178,(byte)0,(byte)0)},
-            {670, Color.FromRgb((byte)133,(byte)0,(byte)0)},
-            {680, Color.FromRgb((byte)99,(byte)0,(byte)0)},
-            {690, Color.FromRgb((byte)70,(byte)0,(byte)0)},
-            {700, Color.FromRgb((byte)49,(byte)0,(byte)0)},
-            {710, Color.FromRgb((byte)34,(byte)0,(byte)0)},
-            {720, Color.FromRgb((byte)22,(byte)0,(byte)0)},
-            {730, Color.FromRgb((byte)13,(byte)0,(byte)0)},
-            {740, Color.FromRgb((byte)6,(byte)0,(byte)0)},
-            {750, Color.FromRgb((byte)3,(byte)0,(byte)0)},
-            {760, Color.FromRgb((byte)1,(byte)0,(byte)0)},
-            {770, Color.FromRgb((byte)1,(byte)0,(byte)0)},
-            {780, Color.FromRgb((byte)0,(byte)0,(byte)0)},
+            {370, Color.FromRgb(0,0,0)},
+            {380, Color.FromRgb(4,0,20)},
+            {390, Color.FromRgb(12,0,40)},
+            {400, Color.FromRgb(29,0,76)},
+            {410, Color.FromRgb(53,0,130)},
+            {420, Color.FromRgb(92,0,217)},
+            {430, Color.FromRgb(127,0,255)},
+            {440, Color.FromRgb(130,0,255)},
+            {450, Color.FromRgb(107,0,255)},
+            {460, Color.FromRgb(36,0,255)},
+            {470, Color.FromRgb(0,53,255)},
+            {480, Color.FromRgb(0,124,236)},
+            {490, Color.FromRgb(0,166,179)},
+            {500, Color.FromRgb(0,206,130)},
+            {510, Color.FromRgb(0,249,72)},
+            {520, Color.FromRgb(0,255,0)},
+            {530, Color.FromRgb(0,255,0)},
+            {540, Color.FromRgb(0,255,0)},
+            {550, Color.FromRgb(0,255,0)},
+            {560, Color.FromRgb(169,255,0)},
+            {570, Color.FromRgb(255,255,0)},
+            {580, Color.FromRgb(255,224,0)},
+            {590, Color.FromRgb(255,175,0)},
+            {600, Color.FromRgb(255,110,0)},
+            {610, Color.FromRgb(255,0,0)},
+            {620, Color.FromRgb(255,0,0)},
+            {630, Color.FromRgb(255,0,0)},
+            {640, Color.FromRgb(255,0,0)},
+            {650, Color.FromRgb(226,0,0)},
+            {660, Color.FromRgb(178,0,0)},
+            {670, Color.FromRgb(133,0,0)},
+            {680, Color.FromRgb(99,0,0)},
+            {690, Color.FromRgb(70,0,0)},
+            {700, Color.FromRgb(49,0,0)},
+            {710, Color.FromRgb(34,0,0)},
+            {720, Color.FromRgb(22,0,0)},
+            {730, Color.FromRgb(13,0,0)},
+            {740, Color.FromRgb(6,0,0)},
+            {750, Color.FromRgb(3,0,0)},
+            {760, Color.FromRgb(1,0,0)},
+            {770, Color.FromRgb(1,0,0)},
+            {780, Color.FromRgb(0,0,0)},
         };
 
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
@@ -167,48 +167,48 @@ namespace CalUI
     {
         private static readonly Dictionary<int, Color> nmLookUp = new Dictionary<int, Color>
         {
-            {370, Color.FromRgb((byte)0,(byte)0,(byte)0)},
-            {380, Color.FromRgb((byte)4,(byte)0,(byte)20)},
-            {390, Color.FromRgb((byte)12,(byte)0,(byte)40)},
-            {400, Color.FromRgb((byte)29,(byte)0,(byte)76)},
-            {410, Color.FromRgb((byte)53,(byte)0,(byte)130)},
-            {420, Color.FromRgb((byte)92,(byte)0,(byte)217)},
-            {430, Color.FromRgb((byte)127,(byte)0,(byte)255)},
-            {440, Color.FromRgb((byte)130,(byte)0,(byte)255)},
-            {450, Color.FromRgb((byte)107,(byte)0,(byte)255)},
-            {460, Color.FromRgb((byte)36,(byte)0,(byte)255)},
-            {470, Color.FromRgb((byte)0,(byte)53,(byte)255)},
-            {480, Color.FromRgb((byte)0,(byte)124,(byte)236)},
-            {490, Color.FromRgb((byte)0,(byte)166,(byte)179)},
-            {500, Color.FromRgb((byte)0,(byte)206,(byte)130)},
-            {510, Color.FromRgb((byte)0,(byte)249,(byte)72)},
-            {520, Color.FromRgb((byte)0,(byte)255,(byte)0)},
-            {530, Color.FromRgb((byte)0,(byte)255,(byte)0)},
-            {540, Color.FromRgb((byte)0,(byte)255,(byte)0)},
-            {550, Color.FromRgb((byte)0,(byte)255,(byte)0)},
-            {560, Color.FromRgb((byte)169,(byte)255,(byte)0)},
-            {570, Color.FromRgb((byte)255,(byte)255,(byte)0)},
-            {580, Color.FromRgb((byte)255,(byte)224,(byte)0)},
-            {590, Color.FromRgb((byte)255,(byte)175,(byte)0)},
-            {600, Color.FromRgb((byte)255,(byte)110,(byte)0)},
-            {610, Color.FromRgb((byte)255,(byte)0,(byte)0)},
-            {620, Color.FromRgb((byte)255,(byte)0,(byte)0)},
-            {630, Color.FromRgb((byte)255,(byte)0,(byte)0)},
-            {640, Color.FromRgb((byte)255,(byte)0,(byte)0)},
-            {650, Color.FromRgb((byte)226,(byte)0,(byte)0)},
-            {660, Color.FromRgb((byte)178,(byte)0,(byte)0)},
-            {670, Color.FromRgb((byte)133,(byte)0,(byte)0)},
-            {680, Color.FromRgb((byte)99,(byte)0,(byte)0)},
-            {690, Color.FromRgb((byte)70,(byte)0,(byte)0)},
-            {700, Color.FromRgb((byte)49,(byte)0,(byte)0)},
-            {710, Color.FromRgb((byte)34,(byte)0,(byte)0)},
-            {720, Color.FromRgb((byte)22,(byte)0,(byte)0)},
-            {730, Color.FromRgb((byte)13,(byte)0,(byte)0)},
-            {740, Color.FromRgb((byte)6,(byte)0,(byte)0)},
-            {750, Color.FromRgb((byte)3,(byte)0,(byte)0)},
-            {760, Color.FromRgb((byte)1,(byte)0,(byte)0)},
-            {770, Color.FromRgb((byte)1,(byte)0,(byte)0)},
-            {780, Color.FromRgb((byte)0,(byte)0,(byte)0)},
+            {370, Color.FromRgb(0,0,0)},
+            {380, Color.FromRgb(4,0,20)},
+            {390, Color.FromRgb(12,0,40)},
+            {400, Color.FromRgb(29,0,76)},
+            {410, Color.FromRgb(53,0,130)},
+            {420, Color.FromRgb(92,0,217)},
+            {430, Color.FromRgb(127,0,255)},
+            {440, Color.FromRgb(130,0,255)},
+            {450, Color.FromRgb(107,0,255)},
+            {460, Color.FromRgb(36,0,255)},
+            {470, Color.FromRgb(0,53,255)},
+            {480, Color.FromRgb(0,124,236)},
+            {490, Color.FromRgb(0,166,179)},
+            {500, Color.FromRgb(0,206,130)},
+            {510, Color.FromRgb(0,249,72)},
+            {520, Color.FromRgb(0,255,0)},
+            {530, Color.FromRgb(0,255,0)},
+            {540, Color.FromRgb(0,255,0)},
+            {550, Color.FromRgb(0,255,0)},
+            {560, Color.FromRgb(169,255,0)},
+            {570, Color.FromRgb(255,255,0)},
+            {580, Color.FromRgb(255,224,0)},
+            {590, Color.FromRgb(255,175,0)},
+            {600, Color.FromRgb(255,110,0)},
+            {610, Color.FromRgb(255,0,0)},
+            {620, Color.FromRgb(255,0,0)},
+            {630, Color.FromRgb(255,0,0)},
+            {640, Color.FromRgb(255,0,0)},
+            {650, Color.FromRgb(226,0,0)},
+            {660, Color.FromRgb(178,0,0)},
+            {670, Color.FromRgb(133,0,0)},
+            {680, Color.FromRgb(99,0,0)},
+            {690, Color.FromRgb(70,0,0)},
+            {700, Color.FromRgb(49,0,0)},
+            {710, Color.FromRgb(34,0,0)},
+            {720, Color.FromRgb(22,0,0)},
+            {730, Color.FromRgb(13,0,0)},
+            {740, Color.FromRgb(6,0,0)},
+            {750, Color.FromRgb(3,0,0)},
+            {760, Color.FromRgb(1,0,0)},
+            {770, Color.FromRgb(1,0,0)},
+            {780, Color.FromRgb(0,0,0)},
         };
 
         /// <summary>
@@ -626,7 +626,7 @@ namespace CalUI
             if (null != parameter)
             {
                 List<string> parameters = null;
-                System.Windows.Visibility defaultStatioc = System.Windows.Visibility.Visible;
+                System.Windows.Visibility visibility = System.Windows.Visibility.Visible;
                 try
                 {
                     parameters = testBools.Split(new System.Char[] { ',' }).ToList();
@@ -658,19 +658,19 @@ namespace CalUI
                             }
                             else
                             {
-                                defaultStatioc = System.Windows.Visibility.Collapsed;
+                                visibility = System.Windows.Visibility.Collapsed;
                                 break;
                             }
                         }
                         else
                         {
                             // An entry that does not parse as a bool counts as a mismatch.
-                            defaultStatioc = System.Windows.Visibility.Collapsed;
+                            visibility = System.Windows.Visibility.Collapsed;
                             break;
                         }
                     }
 
-                    return defaultStatioc;
+                    return visibility;
                 }
             }
 

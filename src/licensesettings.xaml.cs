@@ -48,10 +48,10 @@ namespace CalUI
             // Most handlers then do nothing.
             get
             {
-                var dataContext = this.DataContext as ILicenseSettingsDataContext;
-                if (dataContext != null)
+                var cwb = this.DataContext as ILicenseSettingsDataContext;
+                if (cwb != null)
                 {
-                    return dataContext.LicenseContext;
+                    return cwb.LicenseContext;
                 }
 
                 return null;

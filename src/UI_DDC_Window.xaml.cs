@@ -45,11 +45,10 @@ namespace CalUI
             UI_DDC_VM vm = this.DataContext as UI_DDC_VM;
             if(vm != null)
             {
-                // Steps back and wraps from the first mode to the last. A mode not in the list
-                // gives index -1, which becomes -2 after the decrement and throws, so DDC_Mode
-                // must be one of DDC_Modes.
+                // Steps back and wraps from the first mode to the last; a mode not in the list
+                // gives -1, which becomes the last mode.
                 int indOf = Array.IndexOf(vm.DDC_Modes, vm.DDC_Mode);
-                if (indOf == 0) indOf = vm.DDC_Modes.Length;
+                if (indOf <= 0) indOf = vm.DDC_Modes.Length;
                 indOf--;
                 vm.DDC_Mode = vm.DDC_Modes[indOf];
             }

@@ -35,7 +35,6 @@ namespace CalUI
         WorkflowStatusSplashArg workEventArg = new WorkflowStatusSplashArg();
         public CalContext CurrentContext;
 
-        protected CancelEventArgs closeEventArgs;
         protected string blockingDeviceName = "...";
         private DispatcherTimer closingTimer = new DispatcherTimer();
 
@@ -138,15 +137,11 @@ namespace CalUI
             {
                 if (CurrentContext != null && !IOComplete)
                 {
-                    if (!IOComplete)
-                    {
-                        // Cancel is issued only once per close request. When the timer closes
-                        // the window, IOComplete is already true.
-                        IOManager.Instance.Cancel(CurrentContext);
-                    }
+                    // Cancel is issued only once per close request. When the timer closes the
+                    // window, IOComplete is already true and this branch is skipped.
+                    IOManager.Instance.Cancel(CurrentContext);
 
                     e.Cancel = true;
-                    closeEventArgs = e;
                     closingTimer.Start();
                 }
                 else

@@ -124,28 +124,22 @@ namespace CalUI
         }
 
         /// <summary>
-        /// CancelRan and CancelRan2 record a Cancel answer so the prompt is not shown again while
+        /// CancelRan records a Cancel answer so the prompt is not shown again while
         /// the same load request is still being handled.
         /// </summary>
         bool CancelRan = false; 
-        bool CancelRan2 = false;
         /// <summary>
-        /// Asks whether to save before a load. With either cancel flag set no prompt is shown and
+        /// Asks whether to save before a load. With the cancel flag set no prompt is shown and
         /// the result stays Abort, so nothing is saved and loading goes on.
         /// </summary>
         private System.Windows.Forms.DialogResult InvokeMsg(object sender, RoutedEventArgs e)
         {
             System.Windows.Forms.DialogResult Result = System.Windows.Forms.DialogResult.Abort;
-            if (CancelRan == false && CancelRan2 == false) 
+            if (CancelRan == false) 
             { 
                 Result = UI_IUserInteraction.GetUserResponse(Localizer.LOC("CLOSING_SAVE_DATA"),
                     Localizer.LOC("CLOSING_SAVE_HEADER"),
                     System.Windows.Forms.MessageBoxButtons.YesNoCancel, System.Windows.Forms.MessageBoxIcon.Asterisk);
-            }
-            else if(CancelRan2 == true)
-            {
-                // CancelRan2 lets exactly one later call skip the prompt and then clears itself.
-                CancelRan2 = false;
             }
             if (Result == System.Windows.Forms.DialogResult.Yes)
             {
@@ -197,9 +191,8 @@ namespace CalUI
                     System.Windows.Forms.DialogResult result = InvokeMsg(sender, e);
                     if(result == System.Windows.Forms.DialogResult.Cancel)
                     {
-                        // After Cancel, both flags are reset, so the next InvokeMsg call shows
-                        // the prompt again.
-                        CancelRan2 = false;
+                        // After Cancel, the flag is reset, so the next InvokeMsg call shows the
+                        // prompt again.
                         CancelRan = false;
                         return;
                     }

@@ -21,8 +21,8 @@ namespace CalUI
                 {
                     context.BlockingIOStatus -= splash.UpdateStatusText;
                     // The IO has ended: without a context the window closes at once, with no polling.
-                    // A cancel by the user has closed it already once the IO stopped, or is
-                    // still waiting for that.
+                    // A close asked for by the user has happened already, or is still waiting
+                    // for the IO to stop.
                     splash.IOComplete = true;
                     splash.CurrentContext = null;
                     if (PresentationSource.FromVisual(splash) != null)

@@ -315,10 +315,12 @@ namespace CalUI
                     ChildWindow oldWindow = fw.DataContext as ChildWindow;
                     if (oldWindow != null && this.WindowsInUse.ContainsKey(oldWindow))
                     {
-                        var visualsFrame = this.WindowsInUse[oldWindow];
-                        this.WindowsInUse.Remove(oldWindow);
+                        // A window the new list shares has its entry on the new buffer's frame
+                        // by now; only this buffer's frame is let go.
+                        if (this.WindowsInUse[oldWindow] == fw)
+                            this.WindowsInUse.Remove(oldWindow);
 
-                        WorkflowVisualsManager.ReturnFinalVisuals(visualsFrame, this.isPrintable);
+                        WorkflowVisualsManager.ReturnFinalVisuals(fw as ChildWindowFrame, this.isPrintable);
                     }
                 }
             }
@@ -349,10 +351,12 @@ namespace CalUI
                         }
                         if (IsSupportedWindowType(currWin.ItemType) && WorkflowVisualsFactory.GetVisualType(currWin.ItemType) != null)
                         {
-                            if (!this.WindowsInUse.ContainsKey(currWin))
+                            // A window whose frame stands on the other buffer, one the new list
+                            // shares with the shown one, gets a frame on this buffer too.
+                            if (!this.WindowsInUse.ContainsKey(currWin) || this.WindowsInUse[currWin].Parent != buffer)
                             {
                                 ChildWindowFrame newFrame = WorkflowVisualsManager.GetFinalVisual(currWin, this.isPrintable);
-                                WindowsInUse.Add(currWin, newFrame);
+                                WindowsInUse[currWin] = newFrame;
 
                                 try
                                 {

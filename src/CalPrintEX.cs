@@ -121,8 +121,10 @@ namespace CalUI
                         UpdateDocForMargin(mainAppContext.FixedDoc, new Size(ContentWidth, ContentHeight), true, capabilities); 
                         pdi.PrintDocument(mainAppContext.FixedDoc.DocumentPaginator, title);
                     }
-                    catch
+                    catch (Exception exc)
                     {
+                        AppLogger.WriteExceptionMessage(exc);
+                        UI_IUserInteraction.ShowUserMessage(Localizer.LOC("PRINT_ERROR").Replace("{0}", exc.Message), "", MessageBoxIcon.Error);
                     }
                     finally
                     {

@@ -170,10 +170,17 @@ namespace CalUI
         }
 
         /// <summary>
-        /// The window closes after the attempt whatever the outcome.
+        /// The window closes after the attempt whatever the outcome. An attempt that threw skipped
+        /// the worker's own reset of Searching, and its error is shown here.
         /// </summary>
         private void findMetersWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            findDisplayVM.Searching = false;
+            if (e.Error != null)
+            {
+                CalMAN_Workflow.AppLogger.WriteExceptionMessage(e.Error);
+                UI_IUserInteraction.ShowUserMessage(e.Error.Message, Title, System.Windows.Forms.MessageBoxIcon.Error);
+            }
             Close();
         }
 

@@ -199,7 +199,11 @@ namespace CalUI
         {
             System.Windows.DataObject dataObject = new System.Windows.DataObject();
 
-            dataObject.SetImage(GetWindowBitmap());
+            // The render gives null when it fails, for example at zero width or height; the copy
+            // then goes on without the image.
+            var bitmap = GetWindowBitmap();
+            if (bitmap != null)
+                dataObject.SetImage(bitmap);
 
             // A design-element copy adds text and a ChildWindowSaved next to the image. A plain
             // copy carries only the image.
@@ -330,11 +334,12 @@ namespace CalUI
 
         private void SaveImageAsToFileBitmapEncoder(string fileName, RenderTargetBitmap bitmap, BitmapEncoder encoder)
         {
-            // The encoder gets exactly one frame, so GIF and TIFF output is a single image.
-            BitmapFrame imageFrame = BitmapFrame.Create(bitmap);
-            encoder.Frames.Add(imageFrame);
+            // The encoder gets exactly one frame, so GIF and TIFF output is a single image. A
+            // failed render (a null bitmap) is reported like a failed write.
             try
             {
+                BitmapFrame imageFrame = BitmapFrame.Create(bitmap);
+                encoder.Frames.Add(imageFrame);
                 // File.Create replaces an existing file. The overwrite question was already asked
                 // by the dialog.
                 using (FileStream fileStream = File.Create(fileName))
@@ -444,8 +449,8 @@ namespace CalUI
             catch { }
 
             // This is null when anything above throws, for example when the layout has zero width
-            // or height or WindowLogic is not set. Callers pass it straight on to encoders and the
-            // clipboard.
+            // or height or WindowLogic is not set. The clipboard copy leaves the image out and the
+            // save reports the error.
             return rtb;
         }
 
